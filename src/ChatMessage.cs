@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Chat bubble that grows with the length of the message.
+/// </summary>
+public class ChatMessage : MonoBehaviour
+{
+	public Image Dp;
+
+	public Text senderName;
+
+	public Text messageTxt;
+
+	public Text msgTimeTxt;
+
+	public LayoutElement layout;
+
+	private int minChar = 39;
+
+	public void Init(ChatGetCall.ConversationList conversation)
+	{
+		int num = 0;
+		bool flag = conversation.message.Length > this.minChar;
+		if (flag)
+		{
+			num = conversation.message.Length / this.minChar;
+			bool flag2 = conversation.message.Length % this.minChar > 0;
+			if (flag2)
+			{
+				num++;
+			}
+		}
+		// One extra 30-unit line per started 39 characters beyond a single line; 80 characters
+		// gives 3 lines and 90 more height. The height is added, so calling Init twice grows it
+		// twice.
+		this.layout.minHeight += (float)(num * 30);
+		this.senderName.text = conversation.name;
+		this.messageTxt.text = conversation.message;
+		this.msgTimeTxt.text = conversation.elapsed_time;
+	}
+}

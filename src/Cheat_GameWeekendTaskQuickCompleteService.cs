@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using Newtonsoft.Json;
+using UniWWWKit;
+
+using Model;
+using Services;
+
+public class Cheat_GameWeekendTaskQuickCompleteService : ServiceCallBase
+{
+    MonoBehaviour m_mono = null;
+		
+		
+	public Cheat_GameWeekendTaskQuickCompleteService(MonoBehaviour mono)
+	{
+		m_mono = mono;
+	}
+
+    /// <summary>
+    /// Posts the group ID to the cheat group task completion endpoint. The reply is parsed as bool
+    /// and handled by the base class.
+    /// </summary>
+    public void Init(string userId, string accessToken, int groupId, Action<object> onResponseRecievedCallback)
+    {
+        Init(onResponseRecievedCallback);
+
+        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler.Init(typeof(bool), OnRequestCompleted);
+
+        m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.cheat_groupTaskComplete, m_mono, m_responseHandler);
+
+        m_request.AddField(Wparam.APPLICATION_KEY, Wparam.APPLICATION_KEY_VALUE);
+        m_request.AddField(Wparam.USER_ID, userId);
+        m_request.AddField(Wparam.ACCESS_TOKEN, accessToken);
+        m_request.AddField(Wparam.GROUP_ID, groupId);
+
+        m_requestHandler = new WWWPostRequestHandler(m_request);
+    }
+}

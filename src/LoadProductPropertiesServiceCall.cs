@@ -1,0 +1,45 @@
+using Model;
+using Newtonsoft.Json;
+using System;
+using UnityEngine;
+using UniWWWKit;
+
+/// <summary>
+/// Loads master product property data. The request carries only the application key, with no user
+/// or access token.
+/// </summary>
+public class LoadProductPropertiesServiceCall : ServiceCallBase
+{
+    MonoBehaviour m_mono = null;
+
+    public LoadProductPropertiesServiceCall(MonoBehaviour mono)
+    {
+        m_mono = mono;
+    }
+
+    public override void Reset()
+    {
+        m_responseHandler.Reset();
+    }
+
+    public override void Init(Action<object> onResponseRecievedCallback)
+    {
+        base.Init(onResponseRecievedCallback);
+
+        {
+            m_responseHandler = new ResponseHandler();
+            // The response is parsed as an array, so the server is expected to return a JSON list.
+            m_responseHandler.Init(typeof(FVProductPropertyData[]), OnRequestCompleted);
+        }
+
+        {
+			string url = "https://api.gameserver.example/API-V3/rest.php?methodName=master.product";
+
+
+			m_request = new WWWPostRequest(url, m_mono, m_responseHandler);
+            m_request.AddField("applicationKey", "12345");
+        }
+
+        m_requestHandler = new WWWPostRequestHandler(m_request, 60);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Shared base type for popups.
+/// </summary>
+public class UiPopupBase : MonoBehaviour {
+}
