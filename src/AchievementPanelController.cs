@@ -1,8 +1,6 @@
 using UnityEngine;
-using Q.UtilityClasses;
 using Q.Game;
 using UnityEngine.UI;
-using Q.Controllers;
 
 /// <summary>
 /// Empty class with no members.

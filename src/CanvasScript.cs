@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
-using GooglePlayGames.BasicApi;
 
 
 public class CanvasScript : MonoBehaviour

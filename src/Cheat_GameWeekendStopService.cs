@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using UniWWWKit;
 
 using Model;
-using Services;
 
 public class Cheat_GameWeekendStopService : ServiceCallBase
 {

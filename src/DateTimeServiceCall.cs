@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
-using Timers;
 
 /// <summary>
 /// Service call to get the server time

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Core.Managers;
 
 /// <summary>
 /// Persistent singleton that owns the loading UIs, sessions, per-frame updates and the staged

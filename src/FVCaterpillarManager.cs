@@ -188,7 +188,7 @@ public class FVCaterpillarManager
                             // the spawn point.
                             if (pathToMoveOn == null)
                             {
-                                List<sAstar.Node> path = FVApplication.instance.m_session.PathFinder.FindingPath(spawnPoint.x, spawnPoint.y, destinationPoint.x, destinationPoint.y, sAstar.PathFinder.eAlgorithmType.STRONG_FIND);
+                                List<sAstar.Node> path = FVApplication.instance.m_session.PathFinder.FindingPath(spawnPoint.x, spawnPoint.y, destinationPoint.x, destinationPoint.y, sAstar.PathFinder.eAlgorithmType.STRONG_FIND, false, null);
                                 pathCurrentIndex = 0;
                                 // With no route found, the creature walks straight from where it
                                 // stands to its destination.

@@ -228,7 +228,7 @@ public class FVFarmUnitOnMap : FVUnitOnMap
                 SetCurrentStageProperties(stageData);
                 InitializeChildren();
 
-                MarkAsRefresh(forceSaveToServer: true);
+                MarkAsRefresh(refresh: true);
                 // Next refresh is scheduled for when the next stage begins.
                 m_refreshAfter = QServerTime.GetUTC.AddSeconds(nextStageTime);
             }

@@ -1,5 +1,4 @@
 using Delegates;
-using eMiniGame;
 using Model;
 using Q;
 using Q.Game;
@@ -399,7 +398,7 @@ public class FVGPSession : ISession, QIEventRecv
     {
         return m_FVUiManager.ShowCoinsPopupIfNeeded(coins);
     }
-    public void ShowNormalOKPopup(string message,Action response)
+    public void ShowNormalOKPopup(string message,Action response = null)
     {
         FVApplication.instance.m_references.m_popUpManager.ShowNormalPopupWithOkButton(string.Empty, message, (object ojb) => { if (response!=null){ response();} }, null);
     }
@@ -458,7 +457,7 @@ public class FVGPSession : ISession, QIEventRecv
                     });
                 });
             }
-            if (notification.Type == NotificationGetService.NotificationDetail.eType.NOTIFICATION_GROUP_JOIN_REQUEST_EXPIRED || notification.Type == NotificationGetService.NotificationDetail.eType.NOTIFICATION_UNKNOWN)
+            if (notification.Type == NotificationGetService.NotificationDetail.eType.NOTIFICATION_GROUP_JOIN_REQUEST_EXPIRED)
             {
                 m_myPlayerDataAdapter.RefreshUserData(null);
             }

@@ -2,6 +2,7 @@
 
 using System;
 using UnityEngine;
+using Model;
 
 #endregion
 

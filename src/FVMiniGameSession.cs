@@ -1,5 +1,4 @@
 using System;
-using Model.Definition.Data;
 using Q;
 using UnityEngine;
 
@@ -125,7 +124,7 @@ public class FVMiniGameSession : ISession
     /// until the response arrives. When useLevelForCalculations is set, the level is sent in place
     /// of the score, but the popup still shows the score.
     /// </summary>
-    public void ShowMiniGameOverPopup(GameObject popupObj, int score, int level, bool useLevelForCalculations, Action rePlayCallBack)
+    public void ShowMiniGameOverPopup(GameObject popupObj, int score, int level, bool useLevelForCalculations, Action rePlayCallBack = null)
     {
         FVApplication.instance.EnableMiniLoadingScreen(true);
         FVApplication.instance.m_serviceCallManager.MiniGameSetScore((int)currentMiniGameInfo.miniTypeName, useLevelForCalculations ? level : score, (object res) =>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Delegates = Q.Delegates;
-using Model = Q.Data.Model;
 using Utils = Q.Utils;
 
 /// <summary>

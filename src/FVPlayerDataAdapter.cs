@@ -318,7 +318,7 @@ public class FVPlayerDataAdapter
         m_sellingToMyMarket = true;
     }
 
-    public void LoadMyMarket(Action onLoadingCompleted)
+    public void LoadMyMarket(Action onLoadingCompleted = null)
     {
         m_onLoadingMyMarketCompleted = onLoadingCompleted;
         FVApplication.instance.m_serviceCallManager.MarketLoadData(UserID, OnMyMarketLoaded);
@@ -430,7 +430,7 @@ public class FVPlayerDataAdapter
         }
     }
 
-    public void LoadMap(Action onLoadingCompleted)
+    public void LoadMap(Action onLoadingCompleted = null)
     {
         FVApplication.instance.m_serviceCallManager.LoadMap(UserID, OnMapLoaded);
         m_loadingMap = true;
@@ -588,7 +588,7 @@ public class FVPlayerDataAdapter
         });
     }
 
-    public void RefreshCropUpgradeList(System.Action callbackOnComplete)
+    public void RefreshCropUpgradeList(System.Action callbackOnComplete = null)
     {
         m_onCropUpgradeRefreshCallback = callbackOnComplete;
         if (IsThisMe)
@@ -818,7 +818,7 @@ public class FVPlayerDataAdapter
         m_savingMyOrderboard = false;
     }
 
-    public void LoadFullOrderboard(Action onLoadingCompleted)
+    public void LoadFullOrderboard(Action onLoadingCompleted = null)
     {
         QDebug.Assert(!IsBusyWithOrderBoard);
 

@@ -24,7 +24,7 @@ public class FVPopUpManager
         m_headsUpMessage = m;
     }
 
-    public void ShowNormalPopupWithOkButton(string titleTxt, string messageTxt, Action<object> callback, object userdata = null)
+    public void ShowNormalPopupWithOkButton(string titleTxt, string messageTxt, Action<object> callback = null, object userdata = null)
     {
         if (m_normalPopup != null && m_normalPopup.gameObject.activeSelf)
         {
@@ -44,7 +44,7 @@ public class FVPopUpManager
     }
 
 
-    public GameObject ShowNormalPopupWithYesNoButton(string titleTxt, string messageTxt, Action<object> yesCallback, Action<object> noCallback, object userdata = null)
+    public GameObject ShowNormalPopupWithYesNoButton(string titleTxt, string messageTxt, Action<object> yesCallback, Action<object> noCallback = null, object userdata = null)
     {
         if (m_normalPopup != null && m_normalPopup.gameObject.activeSelf)
         {
@@ -64,7 +64,7 @@ public class FVPopUpManager
         return m_normalPopup.gameObject;
     }
 
-    public GameObject ShowNormalPopUpWithOkCancelButton(string titleTxt, string messageTxt, Action<object> yesCallback, Action<object> noCallback, object userdata = null)
+    public GameObject ShowNormalPopUpWithOkCancelButton(string titleTxt, string messageTxt, Action<object> yesCallback, Action<object> noCallback = null, object userdata = null)
     {
         if (m_normalPopup != null && m_normalPopup.gameObject.activeSelf)
         {
@@ -106,7 +106,7 @@ public class FVPopUpManager
         m_unitPlacementPopup.Init(source, yesCallback,noCallback);
     }
 
-    public void ShowHeadsUpText(string message, float time, bool softly = false)
+    public void ShowHeadsUpText(string message, float time = 2f, bool softly = false)
     {
         if (m_headsUpMessage != null)
         {

@@ -4,8 +4,6 @@ using Q.Game;
 using Q.Utils;
 using UnityEngine;
 using View;
-using DG.Tweening;
-using Q.Utilities;
 
 /// <summary>
 /// Drives the delivery truck through a persisted state cycle: waiting for shipment, delivering,

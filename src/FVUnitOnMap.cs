@@ -424,7 +424,7 @@ public class FVUnitOnMap {
 	/// </summary>
 	protected virtual void OnProductCollected() { }
 	protected virtual void OnNewProductCreated() {
-		FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_READY, eSessionTypes: FVApplication.eSessionTypes.Main);
+		FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_READY, forSession: FVApplication.eSessionTypes.Main);
 	}
 
 	/// <summary>
@@ -440,8 +440,8 @@ public class FVUnitOnMap {
 
 	public virtual void OnSelected() {
 		PlaySelectedAnimation();
-		if (m_placableUnitData.sfxOnClick != AudioConstants.SoundName.EMPTY) {
-			FVApplication.instance.m_audioManager.Play(m_placableUnitData.sfxOnClick, eSessionTypes: FVApplication.eSessionTypes.Main);
+		if (m_placableUnitData.sfxOnClick != AudioConstants.SoundName.NONE) {
+			FVApplication.instance.m_audioManager.Play(m_placableUnitData.sfxOnClick, forSession: FVApplication.eSessionTypes.Main);
 		}
 	}
 
@@ -929,7 +929,7 @@ public class FVUnitOnMap {
         {
             m_3dAudioSource.Stop();
         }
-        FVApplication.instance.m_audioManager.Play3DAudio(name, m_3dAudioSource, eSessionTypes: FVApplication.eSessionTypes.Main);
+        FVApplication.instance.m_audioManager.Play3DAudio(name, m_3dAudioSource, forSession: FVApplication.eSessionTypes.Main);
     }
 
     protected void Stop3DAudio()
@@ -944,7 +944,7 @@ public class FVUnitOnMap {
     protected void PlayAudioForEnterState(ePlacableUnitState newState)
     {
         FVPlacableUnitData.StateProperties stateProperties = m_placableUnitData.GetStateProperty(newState);
-        if (stateProperties != null && stateProperties.stateSfx != AudioConstants.SoundName.EMPTY) {
+        if (stateProperties != null && stateProperties.stateSfx != AudioConstants.SoundName.NONE) {
             Play3DAudio(stateProperties.stateSfx);
         }
     }
@@ -1168,10 +1168,10 @@ public class FVUnitOnMap {
         }
 
         protected void PlayProductCollectEffect(eProductType type, int count, Transform target) {
-			FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_COLLECTION, eSessionTypes: FVApplication.eSessionTypes.Main);
+			FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_COLLECTION, forSession: FVApplication.eSessionTypes.Main);
 			FVParticle p = FVApplication.instance.particleManager.GetParticle(ParticleConstants.ParticleNames.COLLECT_ITEM);
 			(p.script as UiProductVFX).Init(target, type, count, () => {
-				FVApplication.instance.EventManager.raiseSync(new QIEvent((int)FVEventTypes.GlobalEvents.InvokeSoftCurrencyAnimationEvent, (int)FVMeta.InventoryItems.WHEAT));
+				FVApplication.instance.EventManager.raiseSync(new QIEvent((int)FVEventTypes.LEVEL_XP_HC_SC_READY_TO_UPDATE, (int)FVMeta.InventoryItems.WHEAT));
 			});
 			p.Spawn();
 		}

@@ -306,7 +306,7 @@ public class FVUserSession
     void OnNewPlacableUnitPlaced(FVUnitOnMap newUnit)
     {
         // The building is recorded with SC if it can be bought with SC, otherwise with SK.
-        var cur = newUnit.m_placableUnitData.CanWeBuyThisWithSC() ? eCurrency.SC : eCurrency.SK;
+        var cur = newUnit.m_placableUnitData.CanWeBuyThisWithSC() ? eCurrency.COINS : eCurrency.SAPPHIRES;
         PlayerData.CreateNewMapBuilding(newUnit.m_placedUnitPlayerData, cur);
     }
 

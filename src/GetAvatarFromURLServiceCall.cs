@@ -5,7 +5,6 @@ using UniWWWKit;
 using System.Collections;
 
 using Model;
-using Services;
 
 public class GetAvatarFromURLServiceCall : ServiceCallBase
 {

@@ -1,4 +1,3 @@
-using Helpers;
 using Model;
 using Newtonsoft.Json;
 using System;

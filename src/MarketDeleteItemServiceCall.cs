@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using UniWWWKit;
 
 using Model;
-using Services;
 
 /// <summary>
 /// Builds one market delete request. Init must run before Reset, because Reset uses the response

@@ -5,7 +5,6 @@ using UniWWWKit;
 
 
 using Model;
-using Services;
 
 public class MarketSellItemServiceCall : ServiceCallBase
 {

@@ -233,7 +233,7 @@ public class SocialController
 
     // INITIALIZE WITH FB
 
-    public void InitializeWithFB (System.Action oncompleteCallback)
+    public void InitializeWithFB (System.Action oncompleteCallback = null)
     {
         Debug.Log("Initialize with FB");
 

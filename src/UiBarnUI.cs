@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using Model;
 using Delegates;
-using Q.Game.Services;
 using UnityEngine.UI;
 using Q.Game;
 

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SubHandlers;
-using FV;
 using Model;
-using BestHTTP;
 
 
 

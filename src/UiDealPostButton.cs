@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Model;
-using FV;
 
 /// <summary>
 /// One offer slot; it shows a market box and reports clicks back to the board.

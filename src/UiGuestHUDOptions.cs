@@ -1,6 +1,5 @@
 using System;
 using Model;
-using ServiceCallNameSpace;
 using UnityEngine;
 using UnityEngine.UI;
 

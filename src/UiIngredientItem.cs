@@ -1,10 +1,8 @@
 using System;
 using Model;
-using FV.InputSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Controller;
 
 /// <summary>
 /// Shows an ingredient's name, icon and have/need count.

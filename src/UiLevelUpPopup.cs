@@ -1,5 +1,3 @@
-using DG.Tweening.Core.Easing;
-using DG.Tweening;
 using Model;
 using UnityEngine;
 using System;

@@ -217,7 +217,7 @@ public class UiNotificationMessage : MonoBehaviour
                             return;
                         }
                         GroupInviteRespondService.ResponseExt response = obj as GroupInviteRespondService.ResponseExt;
-                        if (response.Status == GroupInviteRespondService.ResponseExt.eStatus.OK)
+                        if (response.Status == GroupInviteRespondService.ResponseExt.eStatus.SUCCESS)
                         {
                             // This text is replaced with "Accepted" once the user data refresh
                             // finishes. LoadAllTheGroups is called before the row is reported as
@@ -345,7 +345,7 @@ public class UiNotificationMessage : MonoBehaviour
                 break;
             case NotificationGetService.NotificationDetail.eType.NOTIFICATION_TYPE_GROUP_INVITE:
                 // Declining an invite sends no callback. The row is reported as handled at once.
-                FVApplication.instance.m_serviceCallManager.GroupsUserResponseForJoinRequestFromClan(m_notification.data.userGroupID, false);
+                FVApplication.instance.m_serviceCallManager.GroupsUserResponseForJoinRequestFromClan(m_notification.data.userGroupID, false, null);
                 break;
             case NotificationGetService.NotificationDetail.eType.NOTIFICATION_TYPE_GROUP_JOIN_ACCEPT:
                 QDebug.Assert(false,string.Empty);

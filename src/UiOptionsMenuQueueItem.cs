@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using FV_UIRig;
 /// <summary>
 /// One slot in the production queue menu, shown as a product, a buyable slot or a locked slot
 /// depending on the type passed to Init.

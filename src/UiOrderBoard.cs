@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Model;
-using Q.Events;
 using Q.Utils;
 using UnityEngine;
 using UnityEngine.Analytics;
-using UI;
 
 public class UiOrderBoard : MonoBehaviour, ITouchReciever
 {

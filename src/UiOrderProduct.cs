@@ -1,7 +1,6 @@
 using Model;
 using System;
 using System.Collections.Generic;
-using UI;
 using UnityEngine.UI;
 using UnityEngine;
 

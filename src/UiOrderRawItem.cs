@@ -1,5 +1,4 @@
 using Model;
-using UI;
 using System;
 using UnityEngine.UI;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using Model;
 
 /// <summary>
@@ -188,7 +187,7 @@ public class UiProductCompletedHoverFeedback : iParticle
         }
     }
 
-    public void SetProductSprite(Sprite sprite, int index)
+    public void SetProductSprite(Sprite sprite, int index = 0)
     {
         PushUp();
         // There is no bounds guard here, so an index past the array throws.

@@ -52,7 +52,7 @@ public class UiProductVFX : iParticle
         this.m_onCompletedCallback = onCompleted;
 
         this.feedImg.sprite = product.Icon;
-        if (product.nonAliasType == eProductType.XP)
+        if (product.nonAliasType == eProductType.NONE)
         {
             nameTxt.text = product.Name;
         }
@@ -83,7 +83,7 @@ public class UiProductVFX : iParticle
 
 		// XP popups stay at zero scale and never start the tween, so DoneNDestroy is not reached
 		// for them.
-		if (m_type != eProductType.XP)
+		if (m_type != eProductType.NONE)
 		{
 			LeanTween.scale(this.gameObject, Vector3.one, 0.5f).setOnComplete(DoTransation);
 		}

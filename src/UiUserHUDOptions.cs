@@ -7,10 +7,6 @@ using Facebook.Unity;
 using UnityEngine.Advertisements;
 using Delegates;
 using Model;
-using NetworkV2;
-using Prime31;
-using Prime31.MessageKit;
-using Prime31.ZestKit;
 using Q;
 using Q.Game;
 

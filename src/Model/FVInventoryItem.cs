@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Peltevo.Shared.Domain;
 
 namespace Model
 {

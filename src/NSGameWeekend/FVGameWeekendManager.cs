@@ -153,7 +153,7 @@ namespace NSGameWeekend
         {
         }
 
-        public void LoadAllTheGroups(Action callback)
+        public void LoadAllTheGroups(Action callback = null)
         {
             m_isLoading = true;
             FVApplication.instance.m_serviceCallManager.GroupsGetUserGroupList((object response)=> {

@@ -1,6 +1,4 @@
 using System;
-using Controller;
-using FV.InputSystem;
 using Model;
 using UnityEngine;
 using UnityEngine.UI;

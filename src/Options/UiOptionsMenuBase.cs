@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Model;
 using System.Linq;
-using Prime31;
 using Q.Game;
 using System.Collections.Generic;
 
@@ -245,7 +244,7 @@ namespace Options
 		}
 
 
-		protected void EnableUI(bool enableProductView, bool enableQueueView, bool enableIngredientsView)
+		protected void EnableUI(bool enableProductView, bool enableQueueView, bool enableIngredientsView = false)
 		{
 			productView.SetActive(enableProductView);
 			queuedView.SetActive(enableQueueView);

@@ -1,0 +1,8 @@
+// Stand-in for Google Sign-In's GoogleSignInStatusCode: why a sign-in failed.
+namespace Google
+{
+    public enum GoogleSignInStatusCode
+    {
+        SignInRequired
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity's PointerEventData: what a pointer (touch or mouse) event hands to the handlers.
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData
+    {
+        // The screen point of the pointer.
+        public Vector2 position;
+    }
+}

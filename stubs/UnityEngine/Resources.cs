@@ -1,0 +1,124 @@
+// Stand-in for Unity's Resources: loads <path>.json (a ScriptableObject's serialized fields) or text files from the Resources folder beside the game; a missing prefab loads as a blank placeholder GameObject.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+        static readonly string[] s_textExtensions = { ".txt", ".json", ".xml", ".csv", ".bytes", ".html", ".yaml" };
+
+        /// <summary>Not Unity API: the folder the assets are read from (default: Resources beside the game assembly).</summary>
+        public static string RootPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            Object cached;
+            if (s_cache.TryGetValue(path, out cached) && cached != null)
+            {
+                if (systemTypeInstance.IsInstanceOfType(cached)) return cached;
+                var go = cached as GameObject;
+                if (go != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
+            }
+            var asset = LoadUncached(path, systemTypeInstance);
+            if (asset != null)
+            {
+                var key = asset is Component ? ((Component)asset).gameObject : asset;
+                s_cache[path] = key;
+            }
+            return asset;
+        }
+
+        static Object LoadUncached(string path, Type type)
+        {
+            string file = Path.Combine(RootPath, path);
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                if (!File.Exists(file + ".json")) { Debug.LogWarning("Resources.Load: no data file for " + path); return null; }
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
+                so.name = Path.GetFileName(path);
+                JsonConvert.PopulateObject(File.ReadAllText(file + ".json"), so, Settings);
+                Cloner.FillDefaults(so);
+                Player.CallScriptableMessage(so, "Awake");
+                Player.CallScriptableMessage(so, "OnEnable");
+                return so;
+            }
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                var ext = s_textExtensions.FirstOrDefault(e => File.Exists(file + e));
+                if (ext != null) return new TextAsset(File.ReadAllText(file + ext)) { name = Path.GetFileName(path) };
+                if (type == typeof(TextAsset)) { Debug.LogWarning("Resources.Load: no text file for " + path); return null; }
+            }
+            string name = Path.GetFileName(path);
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                // prefabs are not written: a blank placeholder stands in for one
+                var go = GameObject.CreatePlaceholder(name, false);
+                if (type == typeof(Object) || type == typeof(GameObject)) return go;
+                return type.IsAbstract ? null : go.GetComponent(type);
+            }
+            if (type.IsAbstract) return null;
+            // art is missing: a blank asset of the asked type
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (var key in s_cache.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToList()) s_cache.Remove(key);
+        }
+
+        internal static void ClearCache() { s_cache.Clear(); }
+
+        // ---- JSON: serialized fields by name; an engine-object field is given as its Resources path ----
+        static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new SerializedFieldsResolver(),
+            Converters = { new AssetPathConverter() },
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
+        sealed class SerializedFieldsResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                if (objectType.Assembly == typeof(Object).Assembly) return base.GetSerializableMembers(objectType);
+                return Cloner.SerializedFields(objectType).Cast<MemberInfo>().ToList();
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                if (member is FieldInfo) { p.Readable = true; p.Writable = true; }
+                return p;
+            }
+        }
+
+        sealed class AssetPathConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                if (reader.TokenType != JsonToken.String) throw new JsonSerializationException("An engine object field is given as a Resources path string, at " + reader.Path);
+                var path = (string)reader.Value;
+                return path.Length == 0 ? null : Load(path, objectType);
+            }
+
+            public override bool CanWrite { get { return false; } }
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+        }
+    }
+}
