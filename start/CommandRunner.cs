@@ -42,7 +42,13 @@ namespace Start
         public bool Boot()
         {
             StartupScene.Load();
-            return Player.RunUntil(IsSettled, MaxBootFrames);
+            if (!Player.RunUntil(IsSettled, MaxBootFrames))
+            {
+                return false;
+            }
+            // one more frame, so what has just appeared has started
+            Player.Step();
+            return true;
         }
 
         /// <summary>
