@@ -34,7 +34,7 @@ namespace UnityEngine
         internal static bool IsSerializableType(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return IsSerializableType(t.GetElementType());
+            if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.Assembly == s_engine) return true;
             return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType;
@@ -210,6 +210,8 @@ namespace UnityEngine
             foreach (var f in SerializedFields(type))
             {
                 if (f.DeclaringType.Assembly == s_engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                // the inspector can't wire a [HideInInspector] field: a prefab holds it as the code sets it
+                if (f.IsDefined(typeof(HideInInspector), true)) continue;
                 if (f.GetValue(target) != null || !IsSerializableType(f.FieldType)) continue;
                 var value = Blank(f.FieldType, f.Name, owner, depth);
                 if (value != null) f.SetValue(target, value);

@@ -1,10 +1,11 @@
-// Stand-in for Unity's Resources: loads <path>.json (a ScriptableObject's serialized fields) or text files from the Resources folder beside the game; a missing prefab loads as a blank placeholder GameObject.
+// Stand-in for Unity's Resources: loads <path>.json (a ScriptableObject's serialized fields), <path>.prefab.json (a prefab's object tree) or text files from the Resources folder beside the game; a missing prefab loads as a blank placeholder GameObject.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
@@ -62,8 +63,8 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                // prefabs are not written: a blank placeholder stands in for one
-                var go = GameObject.CreatePlaceholder(name, false);
+                // a prefab with a view file is built from it; any other prefab is not written: a blank placeholder stands in for one
+                var go = File.Exists(file + ".prefab.json") ? LoadPrefab(file + ".prefab.json", name) : GameObject.CreatePlaceholder(name, false);
                 if (type == typeof(Object) || type == typeof(GameObject)) return go;
                 return type.IsAbstract ? null : go.GetComponent(type);
             }
@@ -80,6 +81,66 @@ namespace UnityEngine
         }
 
         internal static void ClearCache() { s_cache.Clear(); }
+
+        // ---- prefab view files: an object tree {name, active, components: [{type, fields}], children: [...]} ----
+        // Every object of the tree stays a placeholder, so what the file leaves out is made blank as for a missing prefab.
+        // A field holding an engine object is given as the path of an object of the same tree (below the root), else as a Resources path.
+        sealed class PrefabNode
+        {
+            public string name = "";
+            public bool active = true;
+            public List<PrefabComponent> components = new List<PrefabComponent>();
+            public List<PrefabNode> children = new List<PrefabNode>();
+        }
+
+        sealed class PrefabComponent
+        {
+            public string type;
+            public JObject fields;
+        }
+
+        static GameObject LoadPrefab(string file, string name)
+        {
+            var built = new List<KeyValuePair<Component, JObject>>();
+            var root = BuildNode(JsonConvert.DeserializeObject<PrefabNode>(File.ReadAllText(file)), null, built);
+            root.name = name;
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings
+            {
+                ContractResolver = Settings.ContractResolver,
+                Converters = { new AssetPathConverter(root) },
+                ObjectCreationHandling = ObjectCreationHandling.Replace,
+            });
+            foreach (var p in built)
+                if (p.Value != null) using (var reader = p.Value.CreateReader()) serializer.Populate(reader, p.Key);
+            foreach (var p in built) Cloner.FillPlaceholderFields(p.Key);
+            return root;
+        }
+
+        static GameObject BuildNode(PrefabNode node, Transform parent, List<KeyValuePair<Component, JObject>> built)
+        {
+            var go = GameObject.CreatePlaceholder(node.name, false);
+            go.m_activeSelf = node.active;
+            if (parent != null) go.m_transform.SetParent(parent, false);
+            foreach (var c in node.components)
+            {
+                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.type, false)).FirstOrDefault(t => t != null);
+                if (type == null) throw new JsonSerializationException("Unknown component type " + c.type + " in prefab " + node.name);
+                // its fields are filled from the file first, the ones it leaves out then get placeholders
+                go.m_placeholder = false;
+                built.Add(new KeyValuePair<Component, JObject>(go.AddComponent(type), c.fields));
+                go.m_placeholder = true;
+            }
+            foreach (var child in node.children) BuildNode(child, go.m_transform, built);
+            return go;
+        }
+
+        static GameObject FindInTree(GameObject root, string path)
+        {
+            var t = root.m_transform;
+            foreach (var part in path.Split('/'))
+                if ((t = t.m_children.FirstOrDefault(c => c.name == part)) == null) return null;
+            return t.m_gameObject;
+        }
 
         // ---- JSON: serialized fields by name; an engine-object field is given as its Resources path ----
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
@@ -107,6 +168,10 @@ namespace UnityEngine
 
         sealed class AssetPathConverter : JsonConverter
         {
+            readonly GameObject m_tree;
+
+            public AssetPathConverter(GameObject tree = null) { m_tree = tree; }
+
             public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
@@ -114,7 +179,11 @@ namespace UnityEngine
                 if (reader.TokenType == JsonToken.Null) return null;
                 if (reader.TokenType != JsonToken.String) throw new JsonSerializationException("An engine object field is given as a Resources path string, at " + reader.Path);
                 var path = (string)reader.Value;
-                return path.Length == 0 ? null : Load(path, objectType);
+                if (path.Length == 0) return null;
+                var go = m_tree == null ? null : FindInTree(m_tree, path);
+                if (go == null) return Load(path, objectType);
+                if (objectType == typeof(GameObject) || objectType == typeof(Object)) return go;
+                return go.GetComponent(objectType);
             }
 
             public override bool CanWrite { get { return false; } }
