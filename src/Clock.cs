@@ -18,11 +18,6 @@ public class Clock : MonoBehaviour
     private float m_timeRemaining;
     private bool m_isRunning = false;
 
-    public float TimeRemaining
-    {
-        get { return m_timeRemaining; }
-    }
-
     public void StartTimer(int seconds)
     {
         m_timeRemaining = seconds;

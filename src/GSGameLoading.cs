@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The first state. Builds the managers of one run, logs in (from the stored USER_ID and TOT, or
 /// through the login screen), loads the master data and the server time, then loads the player's
-/// farm through FVGPSession and hands over to GSGamePlay. Each Update does one step, so the
-/// loading bar can advance.
+/// farm through FVGPSession and hands over to GSGamePlay once the content packs
+/// (BundleVersionManifestManager, started with the master data) are fetched. Each Update does
+/// one step, so the loading bar can advance.
 /// </summary>
 public class GSGameLoading : QGPState
 {
@@ -41,6 +42,7 @@ public class GSGameLoading : QGPState
     private bool m_masterDataFailed;
     private FVGPSession m_session;
     private GSGamePlay m_gamePlayState;
+    private BundleVersionManifestManager m_bundleManager;
 
     public GSGameLoading() : base(STATE_ID)
     {
@@ -61,6 +63,11 @@ public class GSGameLoading : QGPState
 
     public override void Update()
     {
+        if (m_bundleManager != null)
+        {
+            m_bundleManager.Update();
+        }
+
         switch (m_step)
         {
             case eStep.SETUP:
@@ -85,6 +92,8 @@ public class GSGameLoading : QGPState
                 break;
 
             case eStep.LOAD_MASTER_DATA:
+                m_bundleManager = new BundleVersionManifestManager();
+                m_bundleManager.Start(FVApplication.instance);
                 LoadMasterData();
                 m_step = eStep.WAITING_FOR_MASTER_DATA;
                 break;
@@ -105,7 +114,7 @@ public class GSGameLoading : QGPState
                 break;
 
             case eStep.LOADING_SESSION:
-                if (m_session.LoadUpdate())
+                if (m_bundleManager.IsInitialized && m_session.LoadUpdate())
                 {
                     m_step = eStep.DONE;
                     QStateManager.instance.PopImmediate();

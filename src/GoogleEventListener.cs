@@ -155,7 +155,7 @@ public class GoogleEventListener : MonoBehaviour
         Debug.Log("Calling SignIn");
 
         GoogleSignIn.DefaultInstance.SignIn().ContinueWith(
-                               OnAuthenticationFinished);
+                               OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public void SilentLogin(bool onFailDoNormalLogin)
@@ -168,7 +168,7 @@ public class GoogleEventListener : MonoBehaviour
         Debug.Log("Calling SignIn");
 
         GoogleSignIn.DefaultInstance.SignInSilently().ContinueWith(
-                               OnAuthenticationFinished);
+                               OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
     }
     void Callback(bool success)
     {

@@ -24,19 +24,6 @@ public class UiCaterpillarAttackResultUi : UiPopupBase
     {
         m_onClose = onClose;
 
-        if (wasDefended)
-        {
-            messageTxt.text = "Your barn was saved from the caterpillars !";
-        }
-        else if (wasUserAwayWhenAttacked)
-        {
-            messageTxt.text = "The caterpillars attacked your barn while you were away !";
-        }
-        else
-        {
-            messageTxt.text = "The caterpillars damaged your barn !";
-        }
-
         int lostCount = 0;
         FVUtilities.DeleteAllChildren(casualtyParent);
         for (int i = 0; i < result.Casualities.Count; i++)
@@ -50,6 +37,19 @@ public class UiCaterpillarAttackResultUi : UiPopupBase
             item.GetComponentInChildren<Text>().text = casuality.Count.ToString();
 
             lostCount += casuality.Count;
+        }
+
+        if (wasDefended || lostCount == 0)
+        {
+            messageTxt.text = "Your barn was saved from the caterpillars !";
+        }
+        else if (wasUserAwayWhenAttacked)
+        {
+            messageTxt.text = "The caterpillars attacked your barn while you were away !";
+        }
+        else
+        {
+            messageTxt.text = "The caterpillars damaged your barn !";
         }
 
         noCasualtyGO.SetActive(lostCount == 0);

@@ -29,11 +29,6 @@ public abstract class UiTutorialStepBase : MonoBehaviour {
     get { return m_isCompleted; }
   }
 
-  public string StepName
-  {
-    get { return m_stepName; }
-  }
-
   public void Init (UiTutorialManager manager, string stepName, List<TutorialSubStepBase> subSteps, FVPlacedUnitAndMapAdapter placedUnitAndMapAdapter, FreeFlowCamera cam)
   {
     m_manager = manager;

@@ -97,7 +97,7 @@ namespace NSGameWeekend
 				bool flag = (bool)obj;
 				if (flag)
 				{
-					this.GetClubDetails();
+					this.weekendPanel.manager.LoadCurrentGroupDetailsAndWeekendDetails_SetGroup_RefreshUI(this.GetClubDetails);
 				}
 			});
 		}

@@ -391,11 +391,10 @@ namespace NSGameWeekend
                                 if (response != null)
                                 {
                                     int Progress = (response as GetTaskContributionService.GWBasicContributionDetailsForATask).TotalCount;
-                                    // Meant to cap the amount at the remaining need; with 100
-                                    // needed, 90 done and 20 offered, it adds 90 - 100 = -10 and
-                                    // sends 10.
+                                    // Caps the amount at the remaining need; with 100 needed,
+                                    // 90 done and 20 offered, it sends 100 - 90 = 10.
                                     if ((currentQtyToBeSent + Progress) > currentGroup.CurrentTask.TotalContributionNeeded)
-                                        currentQtyToBeSent += (Progress - currentGroup.CurrentTask.TotalContributionNeeded);
+                                        currentQtyToBeSent = (currentGroup.CurrentTask.TotalContributionNeeded - Progress);
                                     //SEND THIS CONTRIBUTION
                                     FVApplication.instance.m_serviceCallManager.GameWeekendContributeProduct(
                                         currentGroup.GroupId,

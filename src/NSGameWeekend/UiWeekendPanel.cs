@@ -122,19 +122,26 @@ namespace NSGameWeekend
         }
 
         /// <summary>
-        /// A player in a club starts on the club list, which selects the club with tryToOpenClubID
-        /// (-1 for none) once loaded. A player without a club starts on the create screen.
+        /// The club list is loaded first, since a club may have been joined or left elsewhere (a
+        /// notification). A player in a club then starts on the club list, which selects the club
+        /// with tryToOpenClubID (-1 for none). A player without a club starts on the create screen.
         /// </summary>
         public void OnUIActivated(int tryToOpenClubID)
         {
-            if (m_manager.IsUserJoinedClub())
+            HideAllPanels();
+            EnableLoadingGear(true);
+            m_manager.LoadAllTheGroups(() =>
             {
-                SetPanelActive(Panels.My_Clubs, true, false, tryToOpenClubID);
-            }
-            else
-            {
-                SetPanelActive(Panels.Create_Club);
-            }
+                EnableLoadingGear(false);
+                if (m_manager.IsUserJoinedClub())
+                {
+                    SetPanelActive(Panels.My_Clubs, true, false, tryToOpenClubID);
+                }
+                else
+                {
+                    SetPanelActive(Panels.Create_Club);
+                }
+            });
         }
 
         /// <summary>

@@ -343,7 +343,7 @@ namespace GameServer
             User holder = HolderOf(fb, google);
             int chosen = c.Int("choose_user_id", 0);
             User target = c.U;
-            if (chosen > 0)
+            if (chosen > 0 && chosen != c.U.Id)
             {
                 if (holder == null || holder.Id != chosen)
                     throw new Fail(Server.NOT_FOUND, "The chosen account does not hold this login");

@@ -22,7 +22,8 @@ namespace GameServer
 
             Add("product.getList", true, c => c.U.ProductLevels.Select(p => new { product_id = p.Key, level = p.Value }).ToList());
             Add("product.upgrade", true, UpgradeProduct);
-            Add("product.purchase", true, c => { JObject p = Product(c); c.U.Coins -= (int)p["purchase_cost"]; S.AddItem(c.U, (int)p["product_id"], 1); return true; });
+            // priced in sapphires, as the client offers it ("... with N Sapphire") and checks the sapphires
+            Add("product.purchase", true, c => { JObject p = Product(c); c.U.Sapphires -= (int)p["purchase_cost"]; S.AddItem(c.U, (int)p["product_id"], 1); return true; });
             Add("product.created", true, ProductCreated);
 
             Add("playerData.get", true, c => c.U.Prefs.Select(p => new { key = p.Key, value = p.Value }).ToList());
@@ -63,8 +64,9 @@ namespace GameServer
             foreach (JObject unit in c.Array(Wparam.MAP).OfType<JObject>())
             {
                 int id = (int?)unit["user_placeable_unit_id"] ?? 0;
+                // what the client sends replaces the stored fields; the ones it never sends (current_level) stay
                 if (c.U.Map.ContainsKey(id))
-                    c.U.Map[id] = (JObject)unit.DeepClone();
+                    c.U.Map[id].Merge(unit, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
             }
             return true;
         }
@@ -158,7 +160,8 @@ namespace GameServer
             JArray costs = (JArray)p["upgrade_cost_per_level"];
             if (level >= costs.Count)
                 throw new Fail(NOT_ALLOWED, "Product is at its highest level");
-            c.U.Coins -= (int)costs[level - 1];
+            // the client prices the step to level + 1 at index level (its "Upgrade level+1" tile)
+            c.U.Coins -= (int)costs[level];
             c.U.ProductLevels[id] = level + 1;
             return true;
         }
@@ -481,8 +484,9 @@ namespace GameServer
             m.Lives = Math.Max(0, m.Lives - 1);
             m.LastScore = score;
             m.BestScore = Math.Max(m.BestScore, score);
-            int coins = score * (int)game["coins_per_point"];
-            int xp = score * (int)game["xp_per_point"];
+            // a round that ends below zero earns nothing (it takes nothing either)
+            int coins = Math.Max(0, score) * (int)game["coins_per_point"];
+            int xp = Math.Max(0, score) * (int)game["xp_per_point"];
             c.U.Coins += coins;
             S.AddXp(c.U, xp);
             return new { xp_rewarded = xp, coin_rewarded = coins };

@@ -17,6 +17,7 @@ namespace GameServer
     ///  - /.../rest.php?methodName=NAME : HTTP 200, {"responseCode":N,"responseInfo":"...","data":...}
     ///  - /.../NAME.php : the plain-text .php endpoints (the client reads www.text directly)
     ///  - /.../avatars/ID.png : the picture a user uploaded (avatar_url points here)
+    ///  - /village-assets/.../BundleVersionManifest.xml and .../Bundles/NAME : the content packs (ContentPacks)
     /// All state lives in State, kept in memory while the server runs.
     /// </summary>
     public class Server
@@ -37,6 +38,7 @@ namespace GameServer
         readonly Handlers m_handlers;
 
         public State State { get; private set; }
+        public ContentPacks ContentPacks { get; private set; }
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port; } }
         /// <summary>The methodNames answered (each has its own handler).</summary>
@@ -50,6 +52,7 @@ namespace GameServer
             if (dataDir == null)
                 dataDir = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "data");
             State = new State(dataDir);
+            ContentPacks = new ContentPacks(dataDir);
             m_handlers = new Handlers(State);
         }
 
@@ -140,6 +143,7 @@ namespace GameServer
                 string path = ctx.Request.Url.AbsolutePath;
                 string file = path.Substring(path.LastIndexOf('/') + 1);
                 string contentType = "application/json";
+                int status = 200;
                 byte[] body;
                 string logLine;
                 lock (State)
@@ -159,6 +163,14 @@ namespace GameServer
                         contentType = "image/png";
                         logLine = path + " -> " + body.Length + " bytes";
                     }
+                    else if (path.StartsWith("/village-assets/"))
+                    {
+                        body = ContentPacks.Get(path);
+                        status = body == null ? 404 : 200;
+                        body = body ?? new byte[0];
+                        contentType = "application/octet-stream";
+                        logLine = path + " -> " + body.Length + " bytes";
+                    }
                     else
                     {
                         string text = m_handlers.Php(file, fields);
@@ -169,7 +181,7 @@ namespace GameServer
                 }
                 if (Log != null)
                     Log(logLine);
-                ctx.Response.StatusCode = 200;
+                ctx.Response.StatusCode = status;
                 ctx.Response.ContentType = contentType;
                 ctx.Response.ContentLength64 = body.Length;
                 ctx.Response.OutputStream.Write(body, 0, body.Length);

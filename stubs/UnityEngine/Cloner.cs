@@ -261,6 +261,9 @@ namespace UnityEngine
 
         static GameObject ChildPlaceholder(string name, GameObject owner)
         {
+            // a child of that name that the prefab's view file gives is the one the field is wired to
+            var given = owner.m_transform.m_children.FirstOrDefault(c => c.name == name);
+            if (given != null) return given.m_gameObject;
             var child = GameObject.CreatePlaceholder(name, false);
             child.m_transform.SetParent(owner.m_transform, false);
             if (owner.m_inScene) child.EnterScene();

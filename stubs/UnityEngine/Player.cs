@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop (not a Unity API): steps deterministic frames (Start, Update, coroutines, Invoke, LateUpdate, end of frame, destroys) and calls the message methods by reflection.
+// Stand-in for the Unity player loop (not a Unity API): steps deterministic frames (Start, Update, animation events, coroutines, Invoke, LateUpdate, end of frame, destroys) and calls the message methods by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +18,8 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
+        static readonly UnitySynchronizationContext s_mainThreadContext = new UnitySynchronizationContext();
+
         /// <summary>Seconds that one frame lasts (Time.deltaTime).</summary>
         public static float DeltaTime = 1f / 30f;
 
@@ -30,9 +32,12 @@ namespace UnityEngine
             Time.Advance(DeltaTime);
             Input.NextFrame();
             WWW.CompletePending();
+            s_mainThreadContext.Install();
+            s_mainThreadContext.RunPosted();
             RunStarts();
             foreach (var mb in s_behaviours.ToArray())
                 if (mb.m_started && mb.m_enableNotified && !mb.m_destroyed) CallMessage(mb, "Update", null);
+            Animator.Advance();
             RunInvokes();
             RunCoroutines(false);
             foreach (var mb in s_behaviours.ToArray())
@@ -78,7 +83,9 @@ namespace UnityEngine
             Errors.Clear();
             Time.Reset();
             Input.Reset();
+            Animator.Reset();
             WWW.ResetPending();
+            s_mainThreadContext.Clear();
             Resources.ClearCache();
             Random.Reset();
             Application.ResetState();

@@ -61,6 +61,8 @@ namespace UnityEngine
                 if (type == typeof(TextAsset)) { Debug.LogWarning("Resources.Load: no text file for " + path); return null; }
             }
             string name = Path.GetFileName(path);
+            // the sounds (art, missing) are asked for as Object under "Audio/": a blank clip stands in for each
+            if (type == typeof(Object) && path.StartsWith("Audio/")) type = typeof(AudioClip);
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 // a prefab with a view file is built from it; any other prefab is not written: a blank placeholder stands in for one
@@ -82,13 +84,15 @@ namespace UnityEngine
 
         internal static void ClearCache() { s_cache.Clear(); }
 
-        // ---- prefab view files: an object tree {name, active, components: [{type, fields}], children: [...]} ----
+        // ---- prefab view files: an object tree {name, active, layer, position (local x,y,z), components: [{type, fields}], children: [...]} ----
         // Every object of the tree stays a placeholder, so what the file leaves out is made blank as for a missing prefab.
-        // A field holding an engine object is given as the path of an object of the same tree (below the root), else as a Resources path.
+        // A field holding an engine object is given as the path of an object of the same tree (below the root; "." is the root), else as a Resources path.
         sealed class PrefabNode
         {
             public string name = "";
             public bool active = true;
+            public string layer;
+            public float[] position;
             public List<PrefabComponent> components = new List<PrefabComponent>();
             public List<PrefabNode> children = new List<PrefabNode>();
         }
@@ -120,7 +124,9 @@ namespace UnityEngine
         {
             var go = GameObject.CreatePlaceholder(node.name, false);
             go.m_activeSelf = node.active;
+            if (node.layer != null) go.layer = LayerMask.NameToLayer(node.layer);
             if (parent != null) go.m_transform.SetParent(parent, false);
+            if (node.position != null) go.m_transform.localPosition = new Vector3(node.position[0], node.position[1], node.position[2]);
             foreach (var c in node.components)
             {
                 var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.type, false)).FirstOrDefault(t => t != null);
@@ -180,7 +186,7 @@ namespace UnityEngine
                 if (reader.TokenType != JsonToken.String) throw new JsonSerializationException("An engine object field is given as a Resources path string, at " + reader.Path);
                 var path = (string)reader.Value;
                 if (path.Length == 0) return null;
-                var go = m_tree == null ? null : FindInTree(m_tree, path);
+                var go = m_tree == null ? null : path == "." ? m_tree : FindInTree(m_tree, path);
                 if (go == null) return Load(path, objectType);
                 if (objectType == typeof(GameObject) || objectType == typeof(Object)) return go;
                 return go.GetComponent(objectType);

@@ -12,10 +12,11 @@ namespace Q.Utils
         /// <summary>
         /// Instantiates a UI prefab under parent (null: at the root), named name.
         /// worldPositionStays keeps the prefab's world placement instead of its local one (as
-        /// Transform.SetParent), active is the instance's active state and setAsFirstSibling puts
+        /// Transform.SetParent), active is the instance's active state (left out: the prefab's own, as
+        /// for the panels that are saved hidden and shown on demand) and setAsFirstSibling puts
         /// it behind the parent's other children instead of in front of them.
         /// </summary>
-        public static GameObject UIInstantiate(Object prefab, string name, GameObject parent, bool worldPositionStays = false, bool active = true, bool setAsFirstSibling = false)
+        public static GameObject UIInstantiate(Object prefab, string name, GameObject parent, bool worldPositionStays = false, bool? active = null, bool setAsFirstSibling = false)
         {
             GameObject instance = Object.Instantiate(prefab) as GameObject;
             instance.name = name;
@@ -30,7 +31,10 @@ namespace Q.Utils
                 instance.transform.SetAsFirstSibling();
             }
 
-            instance.SetActive(active);
+            if (active.HasValue)
+            {
+                instance.SetActive(active.Value);
+            }
             return instance;
         }
 

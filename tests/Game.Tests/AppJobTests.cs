@@ -1,0 +1,411 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Q.Game;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The app jobs (issue 10) as a player runs them: the start (CommandRunner) against the
+    /// in-process server stand-in, then the handler a button would call.
+    /// </summary>
+    public class AppJobTests : IDisposable
+    {
+        readonly GameServer.Server m_server = new GameServer.Server();
+        readonly string m_dataDir;
+        readonly StringWriter m_output = new StringWriter();
+        readonly CommandRunner m_runner;
+
+        public AppJobTests()
+        {
+            m_dataDir = TestEnv.Fresh();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
+            Environment.SetEnvironmentVariable("FB_TEST_TOKEN", null);
+            Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", null);
+            // a fresh device: no Facebook session left from an earlier test
+            Facebook.Unity.FB.LogOut();
+            m_runner = new CommandRunner(m_output);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("FB_TEST_TOKEN", null);
+            Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", null);
+            m_server.Stop();
+        }
+
+        static bool IsFarmLoaded()
+        {
+            return QStateManager.instance.GetCurrentState() is GSGamePlay && FVApplication.instance.m_session != null && !FVApplication.instance.m_session.IsLoading;
+        }
+
+        void Run(string line)
+        {
+            m_runner.Execute(line);
+        }
+
+        void BootToTheFarmAsGuest()
+        {
+            Assert.True(m_runner.Boot());
+            Run("call UiLoginUI OnGuestLoginPressed");
+            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
+        }
+
+        GameServer.User Me
+        {
+            get { return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))]; }
+        }
+
+        // ---------- job 2 (login screen): register and log in by email ----------
+
+        [Fact]
+        public void RegisterThenLoginByEmailOnTheLoginScreenLoadsThatAccountsFarm()
+        {
+            Assert.True(m_runner.Boot());
+            Run("call loginID set_text farmer@mail.example");
+            Run("call UiLoginUI OnRegisterPressed");
+            Assert.True(Player.RunUntil(() => CommandRunner.Screen().Contains("Registration Success"), 100));
+
+            Run("call UiLoginUI OnLoginPressed");
+            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
+
+            Assert.Equal("farmer@mail.example", Me.Email);
+            Assert.Equal(Me.Token, PlayerPrefs.GetString("TOT"));
+        }
+
+        // ---------- job 1: settings ----------
+
+        [Fact]
+        public void SettingsTogglesReachTheAudioManagerAndTheNameEditIsSent()
+        {
+            BootToTheFarmAsGuest();
+            string guestName = Me.Name;
+            // the first tutorial step asks for a name: an empty one is not sent
+            Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiNamePanel>() != null, 200), "the tutorial did not ask for a name");
+            Run("call namefield set_text \"\"");
+            Run("call UiNamePanel OnOkClick");
+            Run("frames 30");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<UiNamePanel>());
+            Assert.Equal(guestName, Me.Name);
+
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnMusicBtnClick");
+            Run("call UiSettingsPanel OnSoundBtnClick");
+            Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
+            Assert.True(FVApplication.instance.m_audioManager.IsSoundOff);
+
+            Run("call UiSettingsPanel OnEditNameBtnClick");
+            Run("call namefield set_text \"Sunny Joe\"");
+            Run("call UiNamePanel OnOkClick");
+            Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiNamePanel>() == null, 100), "the name panel did not close");
+            Assert.Equal("Sunny Joe", Me.Name);
+            Assert.Equal("Sunny Joe", FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Name);
+
+            Run("call UiSettingsPanel OnRateGameBtnClick");
+            Run("frames 5");
+            Run("call UiRateUsPopup RateUsClicked");
+            Assert.Equal((int)UiRateUsPopup.RateUsState.RATED, PlayerPrefs.GetInt("RateUsStatus"));
+        }
+
+        [Fact]
+        public void TheRealFarmingLinkFromTheServerOpensThroughOpenURLForASignedInPlayerOfLevel20()
+        {
+            GameServer.User player = m_server.State.CreateUser();
+            player.DeviceId = SystemInfo.deviceUniqueIdentifier + "_Guest";
+            player.Level = 20;
+            player.Xp = 16650;
+            player.GoogleId = "1234567";
+            player.GoogleNumber = 1234567;
+            BootToTheFarmAsGuest();
+
+            Run("call FVUiManager OnClickRealFarming");
+            Run("frames 30");
+            TextWriter console = Console.Out;
+            StringWriter printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                Run("call UiRealFarmingPanel OnVisitSiteClick");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("OpenURL: " + (string)m_server.State.Settings["real_farming_link"], printed.ToString());
+        }
+
+        // ---------- job 2: account linking ----------
+
+        [Fact]
+        public void GuestLinksFacebookPicksTheOtherAccountAndPlaysOnWithItAfterTheRestart()
+        {
+            GameServer.User other = m_server.State.CreateUser();
+            other.Name = "Barn Owl";
+            other.Level = 3;
+            other.FacebookToken = "fb-test-token";
+            Environment.SetEnvironmentVariable("FB_TEST_TOKEN", "fb-test-token");
+            BootToTheFarmAsGuest();
+
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnFacebookBtnClick");
+            Assert.True(Player.RunUntil(() => CommandRunner.Screen().Contains("user2Name: \"Barn Owl\""), 100), "the account choice was not shown");
+
+            Run("call UiLoginIntoAccountPopup ClickOKUser2");
+            Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("USER_ID") == other.Id.ToString(), 100), "the chosen account was not stored");
+            Assert.Equal(other.Token, PlayerPrefs.GetString("TOT"));
+
+            FVGPSession before = FVApplication.instance.m_session;
+            Run("call UiLoginIntoAccountPopup OnRestartButtonClicked");
+            Assert.True(Player.RunUntil(() => FVApplication.instance.m_session != before && IsFarmLoaded(), 3000), "the game did not come back");
+            Assert.Equal(other.Id.ToString(), FVApplication.instance.m_session.m_myPlayerDataAdapter.UserID);
+            Assert.Equal("Barn Owl", FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Name);
+        }
+
+        [Fact]
+        public void ChoosingTheOwnAccountMovesTheGoogleLoginToTheGuest()
+        {
+            GameServer.User other = m_server.State.CreateUser();
+            other.GoogleId = "7654321";
+            other.GoogleNumber = 7654321;
+            Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", "7654321");
+            BootToTheFarmAsGuest();
+            GameServer.User guest = Me;
+
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnGoogleButtonClick");
+            Assert.True(Player.RunUntil(() => CommandRunner.Screen().Contains("user2Name: \"" + other.Name + "\""), 100), "the account choice was not shown");
+            Assert.Contains("user2AccountType: \"Google Account\"", CommandRunner.Screen());
+            Run("call UiLoginIntoAccountPopup ClickOKUser1");
+            Assert.True(Player.RunUntil(() => guest.GoogleId == "7654321", 100), "the login was not moved to the guest");
+
+            Assert.Null(other.GoogleId);
+            Assert.Equal(guest.Id.ToString(), PlayerPrefs.GetString("USER_ID"));
+            Assert.Equal(guest.Token, PlayerPrefs.GetString("TOT"));
+        }
+
+        // ---------- job 1: the staged restart ----------
+
+        [Fact]
+        public void TheRestartRunsItsStagesOneAFrameAndBringsTheFarmBack()
+        {
+            BootToTheFarmAsGuest();
+            FVApplication app = FVApplication.instance;
+            GameObject canvas = app.m_references.m_uiCanvas.gameObject;
+            FVGPSession before = app.m_session;
+
+            Assert.True(m_runner.Call("FVApplication", "RestartGame"));
+            Player.Step(); // 1: the loading screen, the empty scene
+            Player.Step(); // 2: the old UI canvas goes
+            Assert.True(canvas == null);
+            Player.Step(); // 3: every state popped
+            Assert.Null(QStateManager.instance.GetCurrentState());
+            Player.Step(); // 4: the startup scene and a new loading state
+            Assert.IsType<GSGameLoading>(QStateManager.instance.GetCurrentState());
+            Player.Step(); // 5: the run's managers dropped
+            Assert.Null(app.m_session);
+            Assert.Null(app.m_references);
+            Assert.Null(app.m_serviceCallManager);
+
+            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not come back");
+            Assert.NotSame(before, app.m_session);
+            Assert.Equal(Me.Id.ToString(), app.m_session.m_myPlayerDataAdapter.UserID);
+        }
+
+        // ---------- job 1: settings persistence ----------
+
+        [Fact]
+        public void MusicTurnedOffStaysOffOnTheNextLaunch()
+        {
+            BootToTheFarmAsGuest();
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnMusicBtnClick");
+
+            // the program again, on the same saved data
+            Player.Reset();
+            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            Assert.True(IsFarmLoaded());
+            Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
+            Assert.False(FVApplication.instance.m_audioManager.IsSoundOff);
+        }
+
+        // ---------- job 5: content packs ----------
+
+        List<string> PackDownloads()
+        {
+            List<string> requests = new List<string>();
+            m_server.Log = line => { lock (requests) requests.Add(line); };
+            return requests;
+        }
+
+        static string[] Packs(List<string> requests)
+        {
+            lock (requests)
+                return requests.Where(r => r.Contains("/Bundles/")).Select(r => r.Split(' ')[0].Split('/').Last()).OrderBy(n => n).ToArray();
+        }
+
+        [Fact]
+        public void LoadingFetchesEveryContentPackOnTheFirstLaunchAndSavesTheManifest()
+        {
+            List<string> requests = PackDownloads();
+            BootToTheFarmAsGuest();
+
+            Assert.Equal(new[] { "animals", "crops", "ui" }, Packs(requests));
+            Assert.Contains("<version>1</version>", File.ReadAllText(Path.Combine(m_dataDir, "BundleVersionManifest.xml")));
+        }
+
+        [Fact]
+        public void OnlyThePacksWhoseVersionChangedAreFetchedAndAnUnchangedManifestFetchesNone()
+        {
+            BootToTheFarmAsGuest();
+            m_server.ContentPacks.Publish("crops", 2);
+            m_server.ContentPacks.Publish("trees", 1);
+
+            List<string> requests = PackDownloads();
+            Player.Reset();
+            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            Assert.Equal(new[] { "crops", "trees" }, Packs(requests));
+
+            requests = PackDownloads();
+            Player.Reset();
+            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            Assert.Empty(Packs(requests));
+        }
+
+        // ---------- job 7: cheats ----------
+
+        [Fact]
+        public void CoinsBoughtWithSapphiresAreAwardedThroughTheCoinCheat()
+        {
+            BootToTheFarmAsGuest();
+            int coins = Me.Coins, sapphires = Me.Sapphires;
+
+            Run("call FVUiManager OnClickInApp false");
+            Run("call UiInAppController OnBuyBtnClicked 1 200 5");
+            Run("frames 15"); // the popup takes taps after a quarter second
+            Run("call UiNormalPopup OnYesClicked");
+            Assert.True(Player.RunUntil(() => Me.Sapphires == sapphires - 5, 100), "the sapphires were not paid");
+
+            Assert.Equal(coins + 200, Me.Coins);
+            Assert.True(Player.RunUntil(() => FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 200, 100));
+        }
+
+        // ---------- job 3: localisation ----------
+
+        [Fact]
+        public void LoadingRegistersTheLocalisationWithTheEnglishTextsAndRecordsTheSystemLanguage()
+        {
+            Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
+            try
+            {
+                Assert.True(m_runner.Boot());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
+            }
+
+            LocalisationFramework.LocalisationManager texts = FVApplication.instance.LocalizationManager;
+            Assert.Equal("French", texts.localisedLanagauge);
+            // CreateAndInit loads "en" whatever the system language (as its comment says)
+            Assert.Equal("Login", texts.GetLocalizedText("LOGIN"));
+            Assert.Equal(string.Empty, texts.GetLocalizedText("NO_SUCH_KEY"));
+        }
+
+        // ---------- job 6: sync calls ----------
+
+        [Fact]
+        public void TheNoInternetPanelShowsOnlyWhileTheNetworkIsAway()
+        {
+            Assert.True(m_runner.Boot());
+            Assert.DoesNotContain("m_noInternetPanel", CommandRunner.Screen());
+            try
+            {
+                Application.SimulateReachability(NetworkReachability.NotReachable);
+                Run("frames 2");
+                Assert.Contains("m_noInternetPanel", CommandRunner.Screen());
+            }
+            finally
+            {
+                Application.SimulateReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+            }
+            Run("frames 2");
+            Assert.DoesNotContain("m_noInternetPanel", CommandRunner.Screen());
+        }
+
+        [Fact]
+        public void TheClockFollowsTheServerAndPlayerPrefsSavedToTheServerComeBackOnTheNextLaunch()
+        {
+            DateTime serverNow = new DateTime(2030, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            m_server.State.Clock = () => serverNow;
+            BootToTheFarmAsGuest();
+            Assert.InRange(QServerTime.GetUTC, serverNow, serverNow.AddMinutes(10));
+
+            FVPlayerDataAdapter adapter = FVApplication.instance.m_session.m_myPlayerDataAdapter;
+            adapter.GetPlayerPrefs().SetInt("APP_TEST_KEY", 7);
+            adapter.SavePlayerPrefs();
+            Assert.True(Player.RunUntil(() => !adapter.IsBusyWithPrefs, 100));
+            Assert.True(Me.Prefs.ContainsKey("APP_TEST_KEY"));
+
+            Player.Reset();
+            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            Assert.Equal(7, FVApplication.instance.m_session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
+        }
+
+        // ---------- job 8: the small scripts a scene would carry ----------
+
+        [Fact]
+        public void TheSceneScriptsRunTheirAwakeStartAndUpdateOnTheFarm()
+        {
+            BootToTheFarmAsGuest();
+            int errorsBefore = Player.Errors.Count;
+            Type[] sceneScripts = { typeof(CanvasScript), typeof(GameStartController), typeof(DummyApplication), typeof(EnableDisableTesting),
+                typeof(InstantiationTesting), typeof(TestingAnimations1), typeof(GoogleLoginController), typeof(CraftBuildingController),
+                typeof(achivement), typeof(UiPopUp) };
+            foreach (Type script in sceneScripts)
+            {
+                new GameObject(script.Name).AddComponent(script);
+            }
+            GameObject snapshot = new GameObject("Snapshot");
+            SnapshotController snapshotController = snapshot.AddComponent<SnapshotController>();
+            snapshotController.snap = new GameObject("Snap").AddComponent<UnityEngine.UI.RawImage>();
+            Run("frames 3");
+            Assert.False(snapshotController.snap.gameObject.activeSelf);
+
+            Run("call SnapshotController TakeSnap");
+            Run("frames 1");
+
+            Assert.True(snapshotController.snap.gameObject.activeSelf);
+            Assert.Equal(Screen.width, snapshotController.snap.texture.width);
+            // the testing scripts' own messages are the only errors logged on the way
+            Assert.All(Player.Errors.Skip(errorsBefore), e => Assert.True(e.StartsWith("Instantiated here") || e.StartsWith("Enabled here") || e.StartsWith("ASSERT FAILED"), e));
+        }
+
+        // ---------- job 4: audio ----------
+
+        [Fact]
+        public void TheFarmsMusicPlaysAndTheMusicToggleMutesItWhileSoundsOfAnotherSessionAreDropped()
+        {
+            BootToTheFarmAsGuest();
+            FVAudioManager audio = FVApplication.instance.m_audioManager;
+            AudioSource music = audio.FindAudioChannelWhichIsPlaying(AudioConstants.SoundName.MUSIC_MAIN_BACKGROUND);
+            Assert.NotNull(music);
+            Assert.True(music.isPlaying);
+            Assert.False(music.mute);
+
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnMusicBtnClick");
+            Assert.True(music.mute);
+
+            List<AudioSource> musicChannels = audio.m_audioSourcesSorted[Model.eAudioType.MUSIC];
+            audio.Play(AudioConstants.SoundName.MUSIC_CATERPILLAR_BG, null, FVApplication.eSessionTypes.MiniGames);
+            Assert.Equal(1, musicChannels.Count(s => s.isPlaying));
+            audio.Play(AudioConstants.SoundName.MUSIC_CATERPILLAR_BG);
+            Assert.Equal(2, musicChannels.Count(s => s.isPlaying));
+            Assert.All(musicChannels, s => Assert.True(s.mute));
+        }
+    }
+}

@@ -1,0 +1,722 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Model;
+using Newtonsoft.Json.Linq;
+using Q.Game;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The farm jobs as a player does them, from the start (CommandRunner) against the in-process
+    /// server stand-in: the HUD's and panels' handlers a button would call, touches on the map.
+    /// </summary>
+    public class FarmJobTests : IDisposable
+    {
+        readonly GameServer.Server m_server = new GameServer.Server();
+        readonly CommandRunner m_runner = new CommandRunner(TextWriter.Null);
+
+        public FarmJobTests()
+        {
+            TestEnv.Fresh();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
+        }
+
+        public void Dispose()
+        {
+            m_server.Stop();
+        }
+
+        static FVGPSession Session { get { return FVApplication.instance.m_session; } }
+
+        static bool IsFarmLoaded()
+        {
+            return QStateManager.instance.GetCurrentState() is GSGamePlay && !Session.IsLoading;
+        }
+
+        /// <summary>
+        /// A guest on the farm: a new one, or one that has played the first level's tutorial
+        /// through (its account kept on the server, found by the device).
+        /// </summary>
+        GameServer.User BootToTheFarm(bool tutorialDone = false, Action<GameServer.User> account = null)
+        {
+            // a fresh program: no handlers left on the game's static events by earlier tests' sessions
+            foreach (System.Reflection.FieldInfo handlers in typeof(Delegates.FVDelegatesAndEvents).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+            {
+                if (typeof(Delegate).IsAssignableFrom(handlers.FieldType))
+                {
+                    handlers.SetValue(null, null);
+                }
+            }
+            if (tutorialDone || account != null)
+            {
+                GameServer.User returning = m_server.State.CreateUser();
+                returning.DeviceId = SystemInfo.deviceUniqueIdentifier + "_Guest";
+                returning.Prefs["TutorialCompletedForLevel_1"] = "1";
+                if (account != null)
+                {
+                    account(returning);
+                }
+            }
+            Assert.True(m_runner.Boot());
+            Assert.True(m_runner.Call("UiLoginUI", "OnGuestLoginPressed"));
+            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
+            // the camera glides down onto the farm
+            Player.Run(120);
+            return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))];
+        }
+
+        /// <summary>A returning player is asked the day's quiz first: its close button, and the HUD coming back.</summary>
+        void CloseTheDaysQuiz()
+        {
+            m_runner.Call("UiQuizPanel", "OnCloseClick");
+            Player.Run(30);
+        }
+
+        /// <summary>Lets game time pass in half-second frames (a long wait, run fast), then goes back to the usual frames.</summary>
+        static void Pass(float seconds)
+        {
+            float frame = Player.DeltaTime;
+            Player.DeltaTime = 0.5f;
+            try
+            {
+                Player.Run(Mathf.CeilToInt(seconds / Player.DeltaTime));
+            }
+            finally
+            {
+                Player.DeltaTime = frame;
+            }
+        }
+
+        static List<T> Active<T>() where T : Component
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Player.SceneObjects())
+            {
+                if (go.activeInHierarchy)
+                {
+                    found.AddRange(go.GetComponents<T>());
+                }
+            }
+            return found;
+        }
+
+        /// <summary>Where the grid cell is on the screen now.</summary>
+        static Vector2 ScreenOf(int col, int row)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(Session.GridSettings.GetGridUnit(new IntVector2(col, row)).globalPosition);
+            return new Vector2(p.x, p.y);
+        }
+
+        /// <summary>
+        /// The shop's HUD button, the tab, then a finger held on the item (its pointer-down
+        /// handler) until the shop lets go of it, dragged onto the cell and lifted there: the
+        /// placement popup comes up.
+        /// </summary>
+        UiUnitPlacementConfirmationPopup BuyAndDrag(ePlacableUnitClassificationInStore tab, ePlacableUnitType type, int col, int row)
+        {
+            Assert.True(m_runner.Call("UiUserHUDOptions", "OnShopButtonClicked"));
+            Active<UiShopTabButton>().First(t => t.buttonType == tab).OnTabClick();
+            Player.Step();
+            UiShopItem item = Active<UiShopItem>().First(i => i.IsInited && i.itemType == type);
+
+            HoldAndDragOver(item.OnItemImageClick, new IntVector2(col, row));
+            return UnityEngine.Object.FindObjectOfType<UiUnitPlacementConfirmationPopup>();
+        }
+
+        /// <summary>A tap on the grid cell (finger down and up).</summary>
+        void TapCell(int col, int row)
+        {
+            Vector2 p = ScreenOf(col, row);
+            m_runner.Tap(p.x, p.y);
+            Player.Run(2);
+        }
+
+        /// <summary>
+        /// A finger held on a panel's item (its pointer-down handler runs as the finger goes
+        /// down) until the item lets go, then dragged over the cells in turn and lifted.
+        /// </summary>
+        static void HoldAndDragOver(Action pointerDown, params IntVector2[] cells)
+        {
+            Vector2 from = new Vector2(200, 200);
+            Input.QueueTouch(from, TouchPhase.Began);
+            Player.Step();
+            pointerDown();
+            for (int i = 0; i < 30; i++)
+            {
+                Input.QueueTouch(from, TouchPhase.Stationary);
+            }
+            Player.Run(30);
+            // the camera may glide meanwhile (a tapped unit is centred): each step aims at where the cell is now
+            foreach (IntVector2 cell in cells)
+            {
+                for (int i = 1; i <= 8; i++)
+                {
+                    Input.QueueTouch(Vector2.Lerp(from, ScreenOf(cell.x, cell.y), i / 8f), TouchPhase.Moved);
+                    Player.Step();
+                }
+                from = ScreenOf(cell.x, cell.y);
+            }
+            Input.QueueTouch(from, TouchPhase.Ended);
+            Player.Run(10);
+        }
+
+        static FVPlacedUnitData UnitAt(int col, int row)
+        {
+            return Session.userSession.PlayerData.m_playerData.m_allPlacedUnits.First(u => u.gridPosition == new IntVector2(col, row));
+        }
+
+        /// <summary>The seed's item in the farm menu that a tap on an empty field opens.</summary>
+        void PlantWheat(params IntVector2[] fields)
+        {
+            TapCell(fields[0].x, fields[0].y);
+            UiOptions_SoilDragAndDropItem seed = Active<UiOptions_SoilDragAndDropItem>().First(s => s.name.text == "Wheat");
+            HoldAndDragOver(seed.OnClickDown, fields);
+        }
+
+        /// <summary>A built unit on the account's map (inside the parent unit when one is given); its id.</summary>
+        static int Owns(GameServer.User user, ePlacableUnitType type, int col, int row, int parentId = 0)
+        {
+            int id = 5000 + user.Map.Count;
+            user.Map[id] = new JObject { ["user_placeable_unit_id"] = id, ["parent_placeable_unit_id"] = parentId, ["type"] = (int)type, ["state"] = (int)ePlacableUnitState.IDLE, ["x_position"] = col, ["y_position"] = row, ["current_level"] = 1 };
+            return id;
+        }
+
+        /// <summary>A protected handler of the menu that an EventTrigger entry of its prefab calls.</summary>
+        static Action Trigger(object menu, string handler)
+        {
+            return () => menu.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null);
+        }
+
+        /// <summary>
+        /// A tap on the building opens its menu with its first product picked; the ingredients
+        /// button is dragged onto the building.
+        /// </summary>
+        void QueueFirstProduct(int col, int row)
+        {
+            TapCell(col, row);
+            Options.UiBuildingsOptionsMenu menu = Active<Options.UiBuildingsOptionsMenu>().Single();
+            HoldAndDragOver(menu.OnIngredientsClickDown, new IntVector2(col, row));
+        }
+
+        static JObject SavedUnitAt(GameServer.User user, ePlacableUnitType type, int col, int row)
+        {
+            return user.Map.Values.FirstOrDefault(u => (int)u["type"] == (int)type && (int)u["x_position"] == col && (int)u["y_position"] == row);
+        }
+
+        [Fact]
+        public void ShopBuysAFieldAndPlacesItOnAFreeCell()
+        {
+            GameServer.User user = BootToTheFarm();
+            int coins = user.Coins;
+
+            UiUnitPlacementConfirmationPopup popup = BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, -2, -4);
+            Assert.NotNull(popup);
+            popup.OnClickOk();
+            Player.Run(60);
+
+            Assert.NotNull(SavedUnitAt(user, ePlacableUnitType.SOIL, -2, -4));
+            Assert.True(user.Coins < coins);
+            // the HUD counts the coins down a few seconds after they changed
+            Player.Run(420);
+            Assert.Equal(user.Coins.ToString(), UnityEngine.Object.FindObjectOfType<UiUserHUDOptions>().m_coinCountTxt.text);
+        }
+    
+
+        [Fact]
+        public void CropsGrowThroughTheirStagesAndTheScytheHarvestsThemIntoTheBarn()
+        {
+            GameServer.User user = BootToTheFarm();
+            int wheat = user.Inventory[(int)eProductType.WHEAT];
+
+            PlantWheat(new IntVector2(2, -2), new IntVector2(3, -2));
+            Assert.Equal(ePlacableUnitState.BUSY, UnitAt(2, -2).state);
+            Assert.Equal(ePlacableUnitState.BUSY, UnitAt(3, -2).state);
+            Assert.True(Player.RunUntil(() => user.Inventory[(int)eProductType.WHEAT] == wheat - 2, 300), "the seeds taken were not saved");
+
+            // wheat grows 20 s a stage, three stages
+            Pass(25);
+            Assert.Equal(2, Player.SceneObjects().Count(g => g.activeInHierarchy && g.name == "Stage2"));
+            Pass(40);
+            Assert.Equal(ePlacableUnitState.READY_TO_COLLECT, UnitAt(2, -2).state);
+
+            TapCell(2, -2);
+            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
+            Assert.True(menu.m_scytheBtn.activeInHierarchy);
+            // the scythe's pointer-down (an EventTrigger entry in the prefab) starts its drag
+            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null),
+                new IntVector2(2, -2), new IntVector2(3, -2));
+            Player.Run(60);
+
+            Assert.Equal(ePlacableUnitState.IDLE, UnitAt(2, -2).state);
+            Assert.Equal(ePlacableUnitState.IDLE, UnitAt(3, -2).state);
+            Assert.Equal(wheat - 2 + 2 * 2, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.WHEAT));
+            Assert.True(Player.RunUntil(() => user.Inventory[(int)eProductType.WHEAT] == wheat - 2 + 2 * 2, 600), "the harvest was not saved");
+        }
+
+        [Fact]
+        public void AGrowingCropCompletesInstantlyForItsSapphireCost()
+        {
+            // (the tutorial lets no sapphires be spent)
+            GameServer.User user = BootToTheFarm(true);
+            int sapphires = user.Sapphires;
+            PlantWheat(new IntVector2(2, -2));
+            Player.Run(30 * 30);
+
+            // the field's panel is still open from the planting
+            Assert.Single(Active<Options.UiOptionMenuController>());
+            FVUnitOnMap field = Session.userSession.PlacedUnitManager.FindUnits(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL).First(u => u.GetGridPosition() == new IntVector2(2, -2));
+            int cost = field.GetInstantProductCompletionCost();
+            // half of wheat's 60 s is left: half its sapphire cost, rounded up
+            Assert.Equal(Mathf.CeilToInt((int)m_server.State.ProductById[(int)eProductType.WHEAT]["cost_of_completion_in_sapphires"] * 0.5f), cost);
+            // the progress bar's sapphire button, tapped twice to confirm
+            Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
+            Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
+            Player.Run(60);
+
+            Assert.Equal("", string.Join("\n", Player.Errors.Where(e => !e.StartsWith("ASSERT"))));
+            Assert.Equal(ePlacableUnitState.READY_TO_COLLECT, UnitAt(2, -2).state);
+            Assert.Equal(sapphires - cost, user.Sapphires);
+        }
+    
+
+        [Fact]
+        public void ABuildingProducesFromTheBarnsIngredientsAndTheProductIsCollected()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                Owns(u, ePlacableUnitType.BAKERY, -4, -5);
+                u.Inventory[(int)eProductType.WHEAT_FLOUR] = 2;
+            });
+
+            QueueFirstProduct(-4, -5);
+            FVPlacedUnitData bakery = UnitAt(-4, -5);
+            Assert.Equal(new[] { eProductType.BREAD }, bakery.queueItems.ToArray());
+            Assert.Equal(0, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.WHEAT_FLOUR));
+
+            // bread bakes 60 s
+            Pass(65);
+            Assert.Empty(bakery.queueItems);
+            Assert.Equal(new[] { eProductType.BREAD }, bakery.completedItems.ToArray());
+            // the menu's close button, then a tap on the bakery collects
+            Assert.True(m_runner.Call("UiBuildingsOptionsMenu", "OnCloseBtnClick"));
+            TapCell(-4, -5);
+            Player.Run(90);
+
+            Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.BREAD));
+            Assert.True(Player.RunUntil(() => user.Inventory.ContainsKey((int)eProductType.BREAD) && user.Inventory[(int)eProductType.BREAD] == 1, 600), "the bread was not saved");
+        }
+    
+
+        [Fact]
+        public void ABuildingRefusesAProductWhoseIngredientsAreNotInTheBarn()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                Owns(u, ePlacableUnitType.BAKERY, -4, -5);
+                u.Inventory[(int)eProductType.WHEAT_FLOUR] = 1;
+            });
+
+            QueueFirstProduct(-4, -5);
+
+            Assert.Empty(UnitAt(-4, -5).queueItems);
+            Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.WHEAT_FLOUR));
+            Assert.Equal("Insufficient ingredients", UnityEngine.Object.FindObjectOfType<UiHeadsUpMessage>().messageTxt.text);
+        }
+    
+
+        [Fact]
+        public void TheBarnShowsItsStockAndUpgradesToMoreRoomForCoins()
+        {
+            GameServer.User user = BootToTheFarm(true);
+            int coins = user.Coins;
+            int stored = user.Inventory.Values.Sum();
+
+            TapCell(-5, 2);
+            Player.Run(15);
+            UiBarnUI barn = Active<UiBarnUI>().Single();
+            Assert.Equal(stored.ToString(), barn.m_currentCount.text);
+            Assert.Equal("50", barn.m_maxCount.text);
+            Assert.Equal(user.Inventory.Count(i => i.Value > 0), Active<UiBarnSlotButton>().Count);
+
+            Assert.True(m_runner.Call("UiBarnUI", "OnUpgradeWithGoldButtonClicked"));
+            Player.Run(15);
+            Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
+            Player.Run(60);
+
+            // the barn's level-2 room, for its first upgrade's coin price
+            Assert.Equal(75, Session.userSession.GetBarnCapacity());
+            Assert.Equal(coins - 100, user.Coins);
+            Assert.Equal(2, (int)user.Map.Values.First(u => (int)u["type"] == (int)ePlacableUnitType.BARN)["current_level"]);
+        }
+
+        [Fact]
+        public void AFullBarnKeepsTheCropOnTheFieldAndSaysSo()
+        {
+            GameServer.User user = BootToTheFarm(account: u => u.Inventory[(int)eProductType.WHEAT] = 49);
+            PlantWheat(new IntVector2(2, -2));
+            Pass(65);
+
+            TapCell(2, -2);
+            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
+            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null),
+                new IntVector2(2, -2));
+
+            Assert.Equal(new[] { eProductType.WHEAT }, UnitAt(2, -2).completedItems.ToArray());
+            Assert.Contains("Barn is full", CommandRunner.Screen());
+        }
+    
+
+        /// <summary>The scythe's pointer-down (an EventTrigger entry in the prefab) starts its drag over the fields.</summary>
+        static void Scythe(params IntVector2[] fields)
+        {
+            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
+            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null), fields);
+        }
+
+        /// <summary>The field at the cell with a ripe crop on it.</summary>
+        static void RipeOn(GameServer.User user, eProductType crop, int col, int row)
+        {
+            JObject field = user.Map.Values.First(u => (int)u["x_position"] == col && (int)u["y_position"] == row);
+            field["state"] = (int)ePlacableUnitState.READY_TO_COLLECT;
+            field["completed_item_type"] = new JArray((int)crop);
+        }
+
+        [Fact]
+        public void XpFromAHarvestReachesTheNextLevelAndThePopupShowsWhatItUnlocks()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                u.Xp = 29;
+                RipeOn(u, eProductType.WHEAT, 2, -2);
+            });
+            PlayerPrefs.SetInt("intad", 0);
+            CloseTheDaysQuiz();
+
+            TapCell(2, -2);
+            Scythe(new IntVector2(2, -2));
+            // the HUD shows a new level ten seconds after it came
+            Pass(12);
+
+            Assert.Equal(2, user.Level);
+            Assert.Equal("2", UnityEngine.Object.FindObjectOfType<UiUserHUDOptions>().m_levelNumberTxt.text);
+            UiLevelUpPopup popup = UnityEngine.Object.FindObjectOfType<UiLevelUpPopup>();
+            Assert.NotNull(popup);
+            Assert.Equal("2", popup.levelTxt.text);
+            // level 2's unlocks and rewards, by name
+            Assert.Contains(Session.GetPlacableUnit(ePlacableUnitType.DAIRY).Name, popup.unlockedItemParent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
+            Assert.Equal(2, popup.rewardItemParent.childCount);
+            // the level-up ad rotation moved on to its next network
+            Assert.Equal(1, PlayerPrefs.GetInt("intad"));
+        }
+    
+
+        [Fact]
+        public void ALockedRegionIsBoughtAndAFieldIsPlacedOnIt()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                u.Level = 2;
+                u.Xp = 30;
+                u.Coins = 1000;
+            });
+            CloseTheDaysQuiz();
+
+            // region 2 (the north strip) is for sale from level 2: a tap shows it, a second buys
+            TapCell(0, 7);
+            TapCell(0, 7);
+            Player.Run(15);
+            Assert.Contains("You can purchase this region for 500 coins", CommandRunner.Screen());
+            Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
+            Player.Run(60);
+            Assert.Contains(2, user.Regions);
+            Assert.Equal(500, user.Coins);
+
+            Assert.True(Session.GridSettings.GetGridUnit(new IntVector2(0, 7)).IsAccessible);
+            UiUnitPlacementConfirmationPopup popup = BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, 0, 7);
+            popup.OnClickOk();
+            Player.Run(60);
+            Assert.NotNull(SavedUnitAt(user, ePlacableUnitType.SOIL, 0, 7));
+        }
+
+        [Fact]
+        public void NothingIsPlacedOnAnOccupiedCellOrOnLandNotBought()
+        {
+            GameServer.User user = BootToTheFarm();
+            int units = user.Map.Count;
+            int coins = user.Coins;
+
+            // (4,3) is under the orders board; (0,7) is in region 2, not bought
+            foreach (IntVector2 cell in new[] { new IntVector2(4, 3), new IntVector2(0, 7) })
+            {
+                UiUnitPlacementConfirmationPopup popup = BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, cell.x, cell.y);
+                Assert.True(popup != null, "no placement popup for " + cell);
+                popup.OnClickOk();
+                Player.Run(60);
+                // the shop came back after the placement: a tap beside its panel closes it, and the HUD comes back
+                Assert.True(m_runner.Call("UiShopController", "OnScreenClicked"));
+                Player.Run(30);
+            }
+
+            Assert.Equal(units, user.Map.Count);
+            Assert.Equal(coins, user.Coins);
+            Assert.Null(SavedUnitAt(user, ePlacableUnitType.SOIL, 0, 7));
+        }
+    
+
+        [Fact]
+        public void AnAnimalIsFedProducesAndItsProductIsCollected()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                // cow's milk comes with level 2
+                u.Level = 2;
+                u.Xp = 30;
+                int shed = Owns(u, ePlacableUnitType.COWSHED, -4, -5);
+                // in the shed's bottom-right stall
+                Owns(u, ePlacableUnitType.JERSEY_COW, -2, -5, shed);
+                u.Inventory[(int)eProductType.FEED_1] = 1;
+            });
+            CloseTheDaysQuiz();
+            FVPlacedUnitData cow = Session.userSession.PlayerData.m_playerData.m_allPlacedUnits.Single(u => u.type == ePlacableUnitType.JERSEY_COW);
+
+            TapCell(-2, -5);
+            Options.UiAnimalOptionsMenu menu = Active<Options.UiAnimalOptionsMenu>().Single();
+            HoldAndDragOver(Trigger(menu, "OnIngredientsClickDown"), new IntVector2(-2, -5));
+            Assert.Equal(new[] { eProductType.COW_MILK }, cow.queueItems.ToArray());
+            Assert.Equal(0, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.FEED_1));
+
+            // milk takes 60 s
+            Pass(65);
+            Assert.Equal(new[] { eProductType.COW_MILK }, cow.completedItems.ToArray());
+            HoldAndDragOver(Trigger(Active<Options.UiAnimalOptionsMenu>().Single(), "OnSytheClickDown"), new IntVector2(-2, -5));
+            Player.Run(30);
+
+            Assert.Empty(cow.completedItems);
+            Assert.True(Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.COW_MILK) > 0);
+        }
+    
+
+        [Fact]
+        public void AHorseWalksAPathOverFreeCellsOfTheFarm()
+        {
+            BootToTheFarm(account: u =>
+            {
+                int id = Owns(u, ePlacableUnitType.HORSE, 0, -4);
+                u.Map[id]["x_secondary_position"] = 0;
+                u.Map[id]["y_secondary_position"] = -4;
+            });
+            FVUnitOnMap horse = Session.userSession.PlacedUnitManager.FindUnits(ePlacableUnitClassificationInStore.ANIMAL, ePlacableUnitType.HORSE).Single();
+            Vector3 start = horse.GetGlobalPosition();
+            List<Vector3> seen = new List<Vector3>();
+
+            // it stands 15 s, then walks to a random free cell
+            for (int i = 0; i < 30 * 40; i++)
+            {
+                Player.Step();
+                seen.Add(horse.GetGlobalPosition());
+            }
+
+            Assert.Contains(seen, p => Vector3.Distance(p, start) > 1f);
+            IntVector2 now = horse.GetSecondaryGridPosition();
+            Assert.NotEqual(new IntVector2(0, -4), now);
+            Assert.True(Session.GridSettings.GetGridUnit(now).IsAccessible);
+        }
+    
+
+        [Fact]
+        public void ARipeTreeIsHarvestedIntoTheBarn()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                Owns(u, ePlacableUnitType.ORANGE_TREE, 0, -4);
+                RipeOn(u, eProductType.ORANGE, 0, -4);
+            });
+            CloseTheDaysQuiz();
+            Assert.Equal(0, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.ORANGE));
+
+            TapCell(0, -4);
+            Player.Run(30);
+
+            Assert.Empty(UnitAt(0, -4).completedItems);
+            Assert.True(Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.ORANGE) > 0);
+            Assert.True(Player.RunUntil(() => user.Inventory.ContainsKey((int)eProductType.ORANGE), 600), "the oranges were not saved");
+        }
+    
+
+        [Fact]
+        public void TheFarmHouseUpgradesACropForItsCoinPrice()
+        {
+            GameServer.User user = BootToTheFarm(account: u =>
+            {
+                // upgrades open at level 5
+                u.Level = 5;
+                u.Xp = 380;
+            });
+            CloseTheDaysQuiz();
+            int coins = user.Coins;
+
+            TapCell(-1, 2);
+            Player.Run(15);
+            UiCropUpgradeLevels next = Active<UiCropUpgradeLevels>().Single(l => l.Parent.Data.Type == eProductType.WHEAT && l.upgrade.activeSelf);
+            Assert.Equal(1, next.Level);
+            Assert.Equal("20", next.price.text);
+            next.OnUpgradeClick();
+            Player.Run(15);
+            Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
+            Player.Run(60);
+
+            Assert.Equal(2, user.ProductLevels[(int)eProductType.WHEAT]);
+            Assert.Equal(coins - 20, user.Coins);
+            // the next tile is now the one on offer
+            Assert.Equal(2, Active<UiCropUpgradeLevels>().Single(l => l.Parent.Data.Type == eProductType.WHEAT && l.upgrade.activeSelf).Level);
+        }
+
+        [Fact]
+        public void ASeedThatIsNotInTheBarnIsBoughtForSapphires()
+        {
+            GameServer.User user = BootToTheFarm(account: u => u.Inventory.Remove((int)eProductType.TOMATO));
+            CloseTheDaysQuiz();
+            int sapphires = user.Sapphires;
+
+            TapCell(2, -2);
+            UiOptions_SoilDragAndDropItem tomato = Active<UiOptions_SoilDragAndDropItem>().First(s => s.name.text == "Tomato");
+            HoldAndDragOver(tomato.OnClickDown, new IntVector2(2, -2));
+            Player.Run(15);
+            Assert.Contains("Would you like to purchase it from the store with 2 Sapphire?", CommandRunner.Screen());
+            Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
+            Player.Run(90);
+
+            Assert.Equal(sapphires - 2, user.Sapphires);
+            Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.TOMATO));
+        }
+    
+
+        [Fact]
+        public void SeedsDropAndAHarvestFliesToTheBarnWithItsXp()
+        {
+            BootToTheFarm(account: u => RipeOn(u, eProductType.WHEAT, 3, -2));
+            CloseTheDaysQuiz();
+
+            // a seed dropped on a field: its icon falls
+            PlantWheat(new IntVector2(2, -2));
+            Assert.NotEmpty(Active<UiDropIcon>());
+            Assert.True(m_runner.Call("UiFarmOptionsMenu", "OnCloseBtnClick"));
+
+            TapCell(3, -2);
+            Scythe(new IntVector2(3, -2));
+            // (the menu plays the collect effects, and so does the field it collects)
+            Assert.NotEmpty(Active<UiProductVFX>());
+            Assert.All(Active<UiProductVFX>(), product => Assert.Equal("Wheat +2", product.nameTxt.text + " " + product.valueTxt.text));
+            Assert.Contains(Active<UiVisualFeedback>(), v => v.xpIcon.activeSelf && v.valueTxt.text == "+2");
+
+            // the product flies to the barn and goes back to the pool
+            Pass(3);
+            Assert.Empty(Active<UiProductVFX>());
+        }
+    
+
+        [Fact]
+        public void ABoughtBuildingIsBuiltOverItsConstructionTimeAndUnwrappedByATap()
+        {
+            GameServer.User user = BootToTheFarm(true);
+            CloseTheDaysQuiz();
+
+            BuyAndDrag(ePlacableUnitClassificationInStore.BUILDING, ePlacableUnitType.BAKERY, -4, -5).OnClickOk();
+            Player.Run(60);
+            FVPlacedUnitData bakery = UnitAt(-4, -5);
+            Assert.Equal(ePlacableUnitState.CONSTRUCTING, bakery.state);
+            Assert.NotNull(SavedUnitAt(user, ePlacableUnitType.BAKERY, -4, -5));
+
+            // a bakery takes 300 s to build
+            Pass(305);
+            Assert.Equal(ePlacableUnitState.CONSTRUCTION_COMPLETE, bakery.state);
+            // the shop came back after the placement: a tap beside its panel closes it
+            Assert.True(m_runner.Call("UiShopController", "OnScreenClicked"));
+            TapCell(-4, -5);
+            Player.Run(60);
+
+            Assert.False(Session.userSession.PlacedUnitManager.FindUnits(ePlacableUnitClassificationInStore.BUILDING, ePlacableUnitType.BAKERY).Single().IsInConstructionMode());
+        }
+
+        [Fact]
+        public void APlacedUnitIsMovedByHoldingAndDraggingIt()
+        {
+            GameServer.User user = BootToTheFarm(true);
+            CloseTheDaysQuiz();
+            int fieldId = UnitAt(3, -3).objectId;
+
+            // held still on the field for over half a second, then dragged to (3,-5) and let go
+            Vector2 at = ScreenOf(3, -3);
+            Input.QueueTouch(at, TouchPhase.Began);
+            for (int i = 0; i < 25; i++)
+            {
+                Input.QueueTouch(at, TouchPhase.Stationary);
+            }
+            Player.Run(26);
+            for (int i = 1; i <= 8; i++)
+            {
+                Input.QueueTouch(Vector2.Lerp(at, ScreenOf(3, -5), i / 8f), TouchPhase.Moved);
+                Player.Step();
+            }
+            Input.QueueTouch(ScreenOf(3, -5), TouchPhase.Ended);
+            Player.Run(5);
+            UnityEngine.Object.FindObjectOfType<UiUnitPlacementConfirmationPopup>().OnClickOk();
+            Player.Run(60);
+
+            Assert.Equal(new IntVector2(3, -5), Session.userSession.PlayerData.m_playerData.m_allPlacedUnits.Single(u => u.objectId == fieldId).gridPosition);
+            Assert.True(Player.RunUntil(() => (int)user.Map[fieldId]["y_position"] == -5, 600), "the move was not saved");
+        }
+
+        [Fact]
+        public void TheShopRefusesAUnitThePlayerCannotPay()
+        {
+            GameServer.User user = BootToTheFarm(account: u => u.Coins = 5);
+            CloseTheDaysQuiz();
+
+            // a field costs 10 coins
+            Assert.Null(BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, -2, -4));
+            Assert.Null(Session.userSession.PlacedUnitManager.UnitToBePlaced);
+            Assert.Equal(5, user.Coins);
+        }
+    
+
+        [Fact]
+        public void TheCameraPansAndPinchZoomsWithinTheMapsBounds()
+        {
+            BootToTheFarm();
+            Transform rig = GameObject.Find("PfCamera/Position").transform;
+            Vector3 start = rig.localPosition;
+
+            // a finger dragged 500 px to the right moves the view west by as much ground
+            Input.QueueDrag(new Vector2(460, 540), new Vector2(960, 540), 20);
+            Player.Run(25 + 90);
+            Assert.InRange(start.x - rig.localPosition.x, 4f, 5f);
+
+            // more drags stop at the map's west edge (its CameraBounds)
+            for (int i = 0; i < 5; i++)
+            {
+                Input.QueueDrag(new Vector2(460, 540), new Vector2(960, 540), 10);
+                Player.Run(15);
+            }
+            Player.Run(90);
+            Assert.Equal(-5f, rig.localPosition.x, 2);
+
+            // two fingers spread apart zoom in, down to the lowest height the bounds allow
+            for (int i = 0; i <= 20; i++)
+            {
+                TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+                Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(900 - i * 20, 540), phase = phase },
+                                 new Touch { fingerId = 1, position = new Vector2(1020 + i * 20, 540), phase = phase });
+            }
+            Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(500, 540), phase = TouchPhase.Ended },
+                             new Touch { fingerId = 1, position = new Vector2(1420, 540), phase = TouchPhase.Ended });
+            Player.Run(22 + 90);
+            Assert.Equal(10f, rig.localPosition.y, 2);
+        }
+    }
+}
