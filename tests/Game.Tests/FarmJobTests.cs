@@ -245,11 +245,8 @@ namespace Game.Tests
             Assert.Equal(ePlacableUnitState.READY_TO_COLLECT, UnitAt(2, -2).state);
 
             TapCell(2, -2);
-            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
-            Assert.True(menu.m_scytheBtn.activeInHierarchy);
-            // the scythe's pointer-down (an EventTrigger entry in the prefab) starts its drag
-            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null),
-                new IntVector2(2, -2), new IntVector2(3, -2));
+            Assert.True(Active<Options.UiFarmOptionsMenu>().Single().m_scytheBtn.activeInHierarchy);
+            Scythe(new IntVector2(2, -2), new IntVector2(3, -2));
             Player.Run(60);
 
             Assert.Equal(ePlacableUnitState.IDLE, UnitAt(2, -2).state);
@@ -362,9 +359,7 @@ namespace Game.Tests
             Pass(65);
 
             TapCell(2, -2);
-            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
-            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null),
-                new IntVector2(2, -2));
+            Scythe(new IntVector2(2, -2));
 
             Assert.Equal(new[] { eProductType.WHEAT }, UnitAt(2, -2).completedItems.ToArray());
             Assert.Contains("Barn is full", CommandRunner.Screen());
@@ -374,8 +369,7 @@ namespace Game.Tests
         /// <summary>The scythe's pointer-down (an EventTrigger entry in the prefab) starts its drag over the fields.</summary>
         static void Scythe(params IntVector2[] fields)
         {
-            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>().Single();
-            HoldAndDragOver(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null), fields);
+            HoldAndDragOver(Trigger(Active<Options.UiFarmOptionsMenu>().Single(), "OnSytheClickDown"), fields);
         }
 
         /// <summary>The field at the cell with a ripe crop on it.</summary>
