@@ -13,6 +13,9 @@ namespace Start
     /// Runs the game's frames and the typed commands that stand for the player's taps, one command
     /// a line:
     ///   tap X Y                 a touch at a screen point (finger down, then up), then the frames it takes
+    ///   down X Y                the finger goes down at a screen point and stays down (held) until up
+    ///   move X Y [N]            the held finger moves to a screen point over N frames (8 when not given)
+    ///   up                      the held finger is lifted where it is
     ///   call OBJECT METHOD ...  calls a public method on the active object of that name (or path), or on the
     ///                           active component of that type name; arguments are converted to the
     ///                           parameter types ("quoted text" keeps spaces), then one frame runs
@@ -84,6 +87,22 @@ namespace Start
                     case "tap":
                         Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
+                    case "down":
+                        m_fingerAt = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        Touch(m_fingerAt, TouchPhase.Began);
+                        break;
+                    case "move":
+                        Vector2 from = m_fingerAt;
+                        m_fingerAt = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        int steps = words.Count > 3 ? int.Parse(words[3], CultureInfo.InvariantCulture) : 8;
+                        for (int i = 1; i <= steps; i++)
+                        {
+                            Touch(Vector2.Lerp(from, m_fingerAt, i / (float)steps), TouchPhase.Moved);
+                        }
+                        break;
+                    case "up":
+                        Touch(m_fingerAt, TouchPhase.Ended);
+                        break;
                     case "call":
                         Call(words[1], words[2], words.Skip(3).ToArray());
                         Player.Step();
@@ -97,7 +116,7 @@ namespace Start
                     case "quit":
                         return false;
                     default:
-                        m_output.WriteLine("unknown command: " + words[0] + " (tap X Y | call OBJECT METHOD [ARGS] | frames N | screen | quit)");
+                        m_output.WriteLine("unknown command: " + words[0] + " (tap X Y | down X Y | move X Y [N] | up | call OBJECT METHOD [ARGS] | frames N | screen | quit)");
                         break;
                 }
             }
@@ -106,6 +125,20 @@ namespace Start
                 m_output.WriteLine("bad command: " + line);
             }
             return !Application.QuitRequested;
+        }
+
+        /// <summary>
+        /// Where the held finger of down/move/up is.
+        /// </summary>
+        Vector2 m_fingerAt;
+
+        /// <summary>
+        /// One frame with the finger in that phase.
+        /// </summary>
+        static void Touch(Vector2 position, TouchPhase phase)
+        {
+            Input.QueueTouch(position, phase);
+            Player.Step();
         }
 
         /// <summary>
