@@ -13,51 +13,26 @@ namespace Game.Tests
     /// The app jobs (issue 10) as a player runs them: the start (CommandRunner) against the
     /// in-process server stand-in, then the handler a button would call.
     /// </summary>
-    public class AppJobTests : IDisposable
+    public class AppJobTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
-        readonly string m_dataDir;
-        readonly StringWriter m_output = new StringWriter();
-        readonly CommandRunner m_runner;
-
         public AppJobTests()
         {
-            m_dataDir = TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
             Environment.SetEnvironmentVariable("FB_TEST_TOKEN", null);
             Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", null);
             // a fresh device: no Facebook session left from an earlier test
             Facebook.Unity.FB.LogOut();
-            m_runner = new CommandRunner(m_output);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Environment.SetEnvironmentVariable("FB_TEST_TOKEN", null);
             Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", null);
-            m_server.Stop();
-        }
-
-        static bool IsFarmLoaded()
-        {
-            return QStateManager.instance.GetCurrentState() is GSGamePlay && FVApplication.instance.m_session != null && !FVApplication.instance.m_session.IsLoading;
+            base.Dispose();
         }
 
         void Run(string line)
         {
             m_runner.Execute(line);
-        }
-
-        void BootToTheFarmAsGuest()
-        {
-            Assert.True(m_runner.Boot());
-            Run("call UiLoginUI OnGuestLoginPressed");
-            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
-        }
-
-        GameServer.User Me
-        {
-            get { return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))]; }
         }
 
         // ---------- job 2 (login screen): register and log in by email ----------
@@ -82,14 +57,14 @@ namespace Game.Tests
         [Fact]
         public void SettingsTogglesReachTheAudioManagerAndTheNameEditIsSent()
         {
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             string guestName = Me.Name;
             // the first tutorial step asks for a name: an empty one is not sent
-            Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiNamePanel>() != null, 200), "the tutorial did not ask for a name");
+            Assert.True(Player.RunUntil(() => Find<UiNamePanel>() != null, 200), "the tutorial did not ask for a name");
             Run("call namefield set_text \"\"");
             Run("call UiNamePanel OnOkClick");
             Run("frames 30");
-            Assert.Null(UnityEngine.Object.FindObjectOfType<UiNamePanel>());
+            Assert.Null(Find<UiNamePanel>());
             Assert.Equal(guestName, Me.Name);
 
             Run("call FVUiManager OnClickSetting");
@@ -101,9 +76,9 @@ namespace Game.Tests
             Run("call UiSettingsPanel OnEditNameBtnClick");
             Run("call namefield set_text \"Sunny Joe\"");
             Run("call UiNamePanel OnOkClick");
-            Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiNamePanel>() == null, 100), "the name panel did not close");
+            Assert.True(Player.RunUntil(() => Find<UiNamePanel>() == null, 100), "the name panel did not close");
             Assert.Equal("Sunny Joe", Me.Name);
-            Assert.Equal("Sunny Joe", FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Name);
+            Assert.Equal("Sunny Joe", Session.m_myPlayerDataAdapter.m_userData.Name);
 
             Run("call UiSettingsPanel OnRateGameBtnClick");
             Run("frames 5");
@@ -114,13 +89,12 @@ namespace Game.Tests
         [Fact]
         public void TheRealFarmingLinkFromTheServerOpensThroughOpenURLForASignedInPlayerOfLevel20()
         {
-            GameServer.User player = m_server.State.CreateUser();
-            player.DeviceId = SystemInfo.deviceUniqueIdentifier + "_Guest";
+            GameServer.User player = GuestAccount();
             player.Level = 20;
             player.Xp = 16650;
             player.GoogleId = "1234567";
             player.GoogleNumber = 1234567;
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
 
             Run("call FVUiManager OnClickRealFarming");
             Run("frames 30");
@@ -148,7 +122,7 @@ namespace Game.Tests
             other.Level = 3;
             other.FacebookToken = "fb-test-token";
             Environment.SetEnvironmentVariable("FB_TEST_TOKEN", "fb-test-token");
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
 
             Run("call FVUiManager OnClickSetting");
             Run("call UiSettingsPanel OnFacebookBtnClick");
@@ -158,11 +132,13 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("USER_ID") == other.Id.ToString(), 100), "the chosen account was not stored");
             Assert.Equal(other.Token, PlayerPrefs.GetString("TOT"));
 
-            FVGPSession before = FVApplication.instance.m_session;
+            FVGPSession before = Session;
+            // the restart drops the session's user session without its DeInit
+            TestEnv.NotFinalized(before.userSession);
             Run("call UiLoginIntoAccountPopup OnRestartButtonClicked");
-            Assert.True(Player.RunUntil(() => FVApplication.instance.m_session != before && IsFarmLoaded(), 3000), "the game did not come back");
-            Assert.Equal(other.Id.ToString(), FVApplication.instance.m_session.m_myPlayerDataAdapter.UserID);
-            Assert.Equal("Barn Owl", FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Name);
+            Assert.True(Player.RunUntil(() => Session != before && IsFarmLoaded(), 3000), "the game did not come back");
+            Assert.Equal(other.Id.ToString(), Session.m_myPlayerDataAdapter.UserID);
+            Assert.Equal("Barn Owl", Session.m_myPlayerDataAdapter.m_userData.Name);
         }
 
         [Fact]
@@ -172,7 +148,7 @@ namespace Game.Tests
             other.GoogleId = "7654321";
             other.GoogleNumber = 7654321;
             Environment.SetEnvironmentVariable("GOOGLE_TEST_ID", "7654321");
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             GameServer.User guest = Me;
 
             Run("call FVUiManager OnClickSetting");
@@ -192,10 +168,12 @@ namespace Game.Tests
         [Fact]
         public void TheRestartRunsItsStagesOneAFrameAndBringsTheFarmBack()
         {
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             FVApplication app = FVApplication.instance;
             GameObject canvas = app.m_references.m_uiCanvas.gameObject;
             FVGPSession before = app.m_session;
+            // the restart drops the session's user session without its DeInit
+            TestEnv.NotFinalized(before.userSession);
 
             Assert.True(m_runner.Call("FVApplication", "RestartGame"));
             Player.Step(); // 1: the loading screen, the empty scene
@@ -215,23 +193,6 @@ namespace Game.Tests
             Assert.Equal(Me.Id.ToString(), app.m_session.m_myPlayerDataAdapter.UserID);
         }
 
-        // ---------- job 1: settings persistence ----------
-
-        [Fact]
-        public void MusicTurnedOffStaysOffOnTheNextLaunch()
-        {
-            BootToTheFarmAsGuest();
-            Run("call FVUiManager OnClickSetting");
-            Run("call UiSettingsPanel OnMusicBtnClick");
-
-            // the program again, on the same saved data
-            Player.Reset();
-            Assert.True(new CommandRunner(TextWriter.Null).Boot());
-            Assert.True(IsFarmLoaded());
-            Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
-            Assert.False(FVApplication.instance.m_audioManager.IsSoundOff);
-        }
-
         // ---------- job 5: content packs ----------
 
         List<string> PackDownloads()
@@ -248,30 +209,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LoadingFetchesEveryContentPackOnTheFirstLaunchAndSavesTheManifest()
+        public void TheFirstLaunchFetchesEveryContentPackAndALaterOneOnlyThoseWhoseVersionChanged()
         {
             List<string> requests = PackDownloads();
-            BootToTheFarmAsGuest();
-
+            BootAndLogInAsGuest();
             Assert.Equal(new[] { "animals", "crops", "ui" }, Packs(requests));
             Assert.Contains("<version>1</version>", File.ReadAllText(Path.Combine(m_dataDir, "BundleVersionManifest.xml")));
-        }
 
-        [Fact]
-        public void OnlyThePacksWhoseVersionChangedAreFetchedAndAnUnchangedManifestFetchesNone()
-        {
-            BootToTheFarmAsGuest();
             m_server.ContentPacks.Publish("crops", 2);
             m_server.ContentPacks.Publish("trees", 1);
-
-            List<string> requests = PackDownloads();
-            Player.Reset();
-            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            requests = PackDownloads();
+            Restart();
             Assert.Equal(new[] { "crops", "trees" }, Packs(requests));
 
             requests = PackDownloads();
-            Player.Reset();
-            Assert.True(new CommandRunner(TextWriter.Null).Boot());
+            Restart();
             Assert.Empty(Packs(requests));
         }
 
@@ -280,7 +232,7 @@ namespace Game.Tests
         [Fact]
         public void CoinsBoughtWithSapphiresAreAwardedThroughTheCoinCheat()
         {
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             int coins = Me.Coins, sapphires = Me.Sapphires;
 
             Run("call FVUiManager OnClickInApp false");
@@ -290,7 +242,7 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => Me.Sapphires == sapphires - 5, 100), "the sapphires were not paid");
 
             Assert.Equal(coins + 200, Me.Coins);
-            Assert.True(Player.RunUntil(() => FVApplication.instance.m_session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 200, 100));
+            Assert.True(Player.RunUntil(() => Session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 200, 100));
         }
 
         // ---------- job 3: localisation ----------
@@ -341,18 +293,17 @@ namespace Game.Tests
         {
             DateTime serverNow = new DateTime(2030, 5, 1, 12, 0, 0, DateTimeKind.Utc);
             m_server.State.Clock = () => serverNow;
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             Assert.InRange(QServerTime.GetUTC, serverNow, serverNow.AddMinutes(10));
 
-            FVPlayerDataAdapter adapter = FVApplication.instance.m_session.m_myPlayerDataAdapter;
+            FVPlayerDataAdapter adapter = Session.m_myPlayerDataAdapter;
             adapter.GetPlayerPrefs().SetInt("APP_TEST_KEY", 7);
             adapter.SavePlayerPrefs();
             Assert.True(Player.RunUntil(() => !adapter.IsBusyWithPrefs, 100));
             Assert.True(Me.Prefs.ContainsKey("APP_TEST_KEY"));
 
-            Player.Reset();
-            Assert.True(new CommandRunner(TextWriter.Null).Boot());
-            Assert.Equal(7, FVApplication.instance.m_session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
+            Restart();
+            Assert.Equal(7, Session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
         }
 
         // ---------- job 8: the small scripts a scene would carry ----------
@@ -360,7 +311,7 @@ namespace Game.Tests
         [Fact]
         public void TheSceneScriptsRunTheirAwakeStartAndUpdateOnTheFarm()
         {
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             int errorsBefore = Player.Errors.Count;
             Type[] sceneScripts = { typeof(CanvasScript), typeof(GameStartController), typeof(DummyApplication), typeof(EnableDisableTesting),
                 typeof(InstantiationTesting), typeof(TestingAnimations1), typeof(GoogleLoginController), typeof(CraftBuildingController),
@@ -387,9 +338,9 @@ namespace Game.Tests
         // ---------- job 4: audio ----------
 
         [Fact]
-        public void TheFarmsMusicPlaysAndTheMusicToggleMutesItWhileSoundsOfAnotherSessionAreDropped()
+        public void TheFarmsMusicPlaysAndTheMusicToggleMutesItUntilTheNextLaunchWhileSoundsOfAnotherSessionAreDropped()
         {
-            BootToTheFarmAsGuest();
+            BootAndLogInAsGuest();
             FVAudioManager audio = FVApplication.instance.m_audioManager;
             AudioSource music = audio.FindAudioChannelWhichIsPlaying(AudioConstants.SoundName.MUSIC_MAIN_BACKGROUND);
             Assert.NotNull(music);
@@ -406,6 +357,12 @@ namespace Game.Tests
             audio.Play(AudioConstants.SoundName.MUSIC_CATERPILLAR_BG);
             Assert.Equal(2, musicChannels.Count(s => s.isPlaying));
             Assert.All(musicChannels, s => Assert.True(s.mute));
+
+            // the music stays off on the next launch
+            Restart();
+            Assert.True(IsFarmLoaded());
+            Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
+            Assert.False(FVApplication.instance.m_audioManager.IsSoundOff);
         }
     }
 }

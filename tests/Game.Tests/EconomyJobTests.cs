@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Model;
-using Newtonsoft.Json.Linq;
-using Q.Game;
 using Start;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -17,99 +14,18 @@ namespace Game.Tests
     /// server stand-in: taps on the map's buildings, the handlers the panels' buttons would call. A
     /// second player, where a job needs one, acts through the server stand-in's own calls.
     /// </summary>
-    public class EconomyJobTests : IDisposable
+    public class EconomyJobTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
-        readonly CommandRunner m_runner = new CommandRunner(TextWriter.Null);
-
-        public EconomyJobTests()
-        {
-            TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
-        }
-
-        public void Dispose()
-        {
-            m_server.Stop();
-        }
-
-        static FVGPSession Session { get { return FVApplication.instance.m_session; } }
-
-        static bool IsFarmLoaded()
-        {
-            return QStateManager.instance.GetCurrentState() is GSGamePlay && !Session.IsLoading;
-        }
-
-        /// <summary>A new guest, on the farm.</summary>
-        GameServer.User BootToTheFarm()
-        {
-            Assert.True(m_runner.Boot());
-            Assert.True(m_runner.Call("UiLoginUI", "OnGuestLoginPressed"));
-            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
-            return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))];
-        }
-
         /// <summary>Frames until the condition holds (the server's answers come back over HTTP), at most 600.</summary>
         static void Until(Func<bool> condition)
         {
             Assert.True(Player.RunUntil(condition, 600), "the game did not get there");
         }
 
-        static List<T> Active<T>() where T : Component
-        {
-            List<T> found = new List<T>();
-            foreach (GameObject go in Player.SceneObjects())
-            {
-                if (go.activeInHierarchy)
-                {
-                    found.AddRange(go.GetComponents<T>());
-                }
-            }
-            return found;
-        }
-
-        static T ActiveOne<T>() where T : Component
-        {
-            return Active<T>().FirstOrDefault();
-        }
-
-        /// <summary>A finger on the grid cell (a cell a building of the new farm stands on), then the frames the UI takes to open.</summary>
-        void TapCell(int col, int row)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(Session.GridSettings.GetGridUnit(new IntVector2(col, row)).globalPosition);
-            m_runner.Tap(p.x, p.y);
-            Player.Run(20);
-        }
-
         // the new farm's buildings (stubs/GameServer/data/new_user.json), a cell inside each
-        void TapMarketStall() { TapCell(-4, -1); }
-        void TapDealsBoard() { TapCell(-1, -2); }
-        void TapOrdersBoard() { TapCell(4, 3); }
-
-        /// <summary>Another player, through the server stand-in: logs in as a guest on its own device.</summary>
-        Dictionary<string, string> OtherPlayer(string deviceID)
-        {
-            JToken data = Serve("user.login", new Dictionary<string, string> { { "type", "2" }, { "device_id", deviceID } });
-            return new Dictionary<string, string> { { "userId", (string)data["user_id"] }, { "accessToken", (string)data["access_token"] } };
-        }
-
-        JToken Serve(string method, Dictionary<string, string> fields)
-        {
-            Dictionary<string, string> form = new Dictionary<string, string>(fields) { { "applicationKey", "12345" } };
-            JObject reply = JObject.Parse(m_server.Call(method, form));
-            Assert.Equal(1, (int)reply["responseCode"]);
-            return reply["data"];
-        }
-
-        Dictionary<string, string> With(Dictionary<string, string> player, params string[] keysAndValues)
-        {
-            Dictionary<string, string> form = new Dictionary<string, string>(player);
-            for (int i = 0; i < keysAndValues.Length; i += 2)
-            {
-                form[keysAndValues[i]] = keysAndValues[i + 1];
-            }
-            return form;
-        }
+        void TapMarketStall() { TapCell(-4, -1, 20); }
+        void TapDealsBoard() { TapCell(-1, -2, 20); }
+        void TapOrdersBoard() { TapCell(4, 3, 20); }
 
         /// <summary>The market: its first box opened, the raw items tab, the first barn item chosen (the sell panel's values then).</summary>
         UiMarketSellItemInfo OpenSellScreenOnFirstBox()
@@ -134,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void MyMarketSellsABarnItemAndClaimsTheCoinsWhenAnotherPlayerBoughtIt()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             int wheat = user.Inventory[(int)eProductType.WHEAT];
 
             UiMarketSellItemInfo sell = OpenSellScreenOnFirstBox();
@@ -158,7 +74,7 @@ namespace Game.Tests
             Assert.True(Box(0).IsDeleteEnabled);
 
             // another player buys it; the market, opened again, shows it sold and claims the coins
-            Serve("market.itemPurchase", With(OtherPlayer("buyer"), "user_market_id", box.MarketId.ToString()));
+            As(OtherPlayer("Buyer"), "market.itemPurchase", "user_market_id", box.MarketId.ToString());
             ActiveOne<UiMyMarket>().OnBackButtonClicked();
             Until(() => !Session.m_myPlayerDataAdapter.IsBusy);
             TapMarketStall();
@@ -178,10 +94,9 @@ namespace Game.Tests
         [Fact]
         public void DealsBoardListsAnAdvertisedItemAndBuysItOnTheSellersFarm()
         {
-            Dictionary<string, string> seller = OtherPlayer("seller");
-            Serve("market.itemSale", With(seller, "product_id", ((int)eProductType.TOMATO).ToString(), "box_id", "0", "cost", "4", "count", "2", "advertise", "1"));
-            GameServer.User sellerUser = m_server.State.Users[int.Parse(seller["userId"])];
-            GameServer.User user = BootToTheFarm();
+            GameServer.User sellerUser = OtherPlayer("Seller");
+            As(sellerUser, "market.itemSale", "product_id", ((int)eProductType.TOMATO).ToString(), "box_id", "0", "cost", "4", "count", "2", "advertise", "1");
+            GameServer.User user = BootAndLogInAsGuest();
             int coins = user.Coins;
             int tomatoes = user.Inventory[(int)eProductType.TOMATO];
 
@@ -194,8 +109,11 @@ namespace Game.Tests
             Assert.Equal("1 / 1", board.pagesText.text);
 
             // the post visits the seller's farm, with the seller's market open; its box is bought there
+            // the sessions of this farm and the seller's are left behind on the way
+            TestEnv.NotFinalized(Session.userSession);
             post.OnBtnClick();
             Assert.True(Player.RunUntil(() => IsFarmLoaded() && !Session.IsThisMe() && ActiveOne<UiMyMarket>() != null, 3000));
+            TestEnv.NotFinalized(Session.userSession);
             Assert.NotNull(ActiveOne<UiGuestHUDOptions>());
             Assert.True(Box(0).IsEnablePurchase);
             ActiveOne<UiMyMarket>().OnMarketBoxClicked(0);
@@ -217,7 +135,7 @@ namespace Game.Tests
         public void OrderBoardShipsAnOrderAndTheTruckBringsBackTheRewards()
         {
             m_server.State.Constants["TRUCK_DELIVERY_TIME"] = 5;
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             FVTruck truck = Session.userSession.truck;
 
             TapOrdersBoard();
@@ -261,7 +179,7 @@ namespace Game.Tests
         [Fact]
         public void GreedyAdsTruckDrivesByStopsToHonkAndWaitsAgain()
         {
-            BootToTheFarm();
+            BootAndLogInAsGuest();
             Assert.Equal((int)FVGreedyAdsTruck.eState.WAITING, PlayerPrefs.GetInt("AdTruckState"));
 
             // it sets off after its random wait of 60 to 120 seconds
@@ -274,15 +192,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InAppPurchaseListsThePacksAndGrantsAPaidOne()
+        public void InAppPurchaseListsThePacksAndGrantsOnlyAPaidOne()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             int sapphires = user.Sapphires;
 
             Assert.True(m_runner.Call("UiUserHUDOptions", "OnInAppButtonClicked", "true"));
             List<UiInAppGemButton> packs = Active<UiInAppGemButton>();
             Assert.Equal(new[] { "10", "55", "120", "260" }, packs.Select(p => p.count.text));
             Assert.Equal("Pouch of sapphires", packs[1].title.text);
+            Player.Run(3);
+
+            // a purchase the test has not approved answers unpaid
+            bool failed = false;
+            packs[0].iapButton.onPurchaseFailed.AddListener((product, reason) => failed = true);
+            packs[0].iapButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Player.Run(60);
+            Assert.True(failed);
+            Assert.Equal(sapphires, user.Sapphires);
+            Assert.Equal(sapphires.ToString(), ActiveOne<UiUserHUDOptions>().m_saphiresCountTxt.text);
 
             IAPButton.IAPButtonStoreManager.ApproveNextPurchaseForTest(packs[1].iapButton.productId);
             Player.Run(3);
@@ -296,7 +224,7 @@ namespace Game.Tests
         [Fact]
         public void RewardedVideoIsWatchedAndPaysThenWaitsOutItsCooldown()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             int sapphires = user.Sapphires;
 
             Assert.True(m_runner.Call("UiUserHUDOptions", "OnrewardedButtonClicked"));
@@ -325,7 +253,7 @@ namespace Game.Tests
         [Fact]
         public void MarketBoxesFollowTheMarketLevelAndTheSellCountStopsAtTheBarns()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             int wheat = user.Inventory[(int)eProductType.WHEAT];
 
             UiMarketSellItemInfo sell = OpenSellScreenOnFirstBox();
@@ -352,7 +280,7 @@ namespace Game.Tests
         [Fact]
         public void AnUnsoldMarketItemIsDeletedBackIntoTheBarn()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             int wheat = user.Inventory[(int)eProductType.WHEAT];
             OpenSellScreenOnFirstBox().OnSellButtonClicked();
             Until(() => user.Boxes[0].MarketId > 0 && !Session.m_myPlayerDataAdapter.IsBusy);
@@ -376,7 +304,7 @@ namespace Game.Tests
         [Fact]
         public void AnOrderTheBarnLacksIsNotLoadedAndAnEmptyTruckIsNotSent()
         {
-            GameServer.User user = BootToTheFarm();
+            GameServer.User user = BootAndLogInAsGuest();
             TapOrdersBoard();
             List<GameServer.Order> orders = user.Orders.Where(o => o.Type == 1).OrderBy(o => o.Box).ToList();
             int lacking = orders.FindIndex(o => o.Products.Any(p => !user.Inventory.ContainsKey(p[0]) || user.Inventory[p[0]] < p[1]));
@@ -397,13 +325,13 @@ namespace Game.Tests
         [Fact]
         public void DealsBoardKeepsItsListUntilTheRefreshTimeRunsOut()
         {
-            BootToTheFarm();
+            BootAndLogInAsGuest();
             TapDealsBoard();
             UiDealBoard board = ActiveOne<UiDealBoard>();
             Assert.Empty(Active<UiDealPostButton>());
             Assert.Equal("0 / 0", board.pagesText.text);
 
-            Serve("market.itemSale", With(OtherPlayer("seller"), "product_id", ((int)eProductType.WHEAT).ToString(), "box_id", "0", "cost", "2", "count", "1", "advertise", "1"));
+            As(OtherPlayer("Seller"), "market.itemSale", "product_id", ((int)eProductType.WHEAT).ToString(), "box_id", "0", "cost", "2", "count", "1", "advertise", "1");
             // opened again within the refresh time: the saved list, no new one
             board.OnBackButtonClicked();
             Player.Step();
@@ -414,25 +342,6 @@ namespace Game.Tests
             Player.Run((FVConstants.DEALS_REFRESH_TIME + 3) * 30);
             Assert.Single(Active<UiDealPostButton>());
             Assert.Equal("1 / 1", board.pagesText.text);
-        }
-
-        [Fact]
-        public void AnUnpaidInAppPurchaseGrantsNothing()
-        {
-            GameServer.User user = BootToTheFarm();
-            int sapphires = user.Sapphires;
-            Assert.True(m_runner.Call("UiUserHUDOptions", "OnInAppButtonClicked", "true"));
-            Player.Run(3);
-            IAPButton pack = Active<UiInAppGemButton>()[0].iapButton;
-            bool failed = false;
-            pack.onPurchaseFailed.AddListener((product, reason) => failed = true);
-
-            pack.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Player.Run(60);
-
-            Assert.True(failed);
-            Assert.Equal(sapphires, user.Sapphires);
-            Assert.Equal(sapphires.ToString(), ActiveOne<UiUserHUDOptions>().m_saphiresCountTxt.text);
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Model;
-using Q.Game;
-using Start;
 using UnityEngine;
 using Xunit;
 
@@ -14,52 +12,15 @@ namespace Game.Tests
     /// Caterpillar attacks, the daily quiz, the mini games and the first level's tutorial, played
     /// from the start (CommandRunner) against the in-process server stand-in.
     /// </summary>
-    public class EventJobTests : IDisposable
+    public class EventJobTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
-        CommandRunner m_runner = new CommandRunner(TextWriter.Null);
-
-        public EventJobTests()
-        {
-            TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
-        }
-
-        public void Dispose()
-        {
-            m_server.Stop();
-        }
-
-        static FVGPSession Session { get { return FVApplication.instance.m_session; } }
-
-        static bool IsFarmLoaded()
-        {
-            return QStateManager.instance.GetCurrentState() is GSGamePlay && !FVApplication.instance.m_session.IsLoading;
-        }
-
-        static T Find<T>() where T : UnityEngine.Object
-        {
-            return UnityEngine.Object.FindObjectOfType<T>();
-        }
-
-        /// <summary>A new player: boot, the login screen's guest button, until the farm has loaded.</summary>
-        GameServer.User LogInAsGuest()
-        {
-            Assert.True(m_runner.Boot());
-            Assert.True(m_runner.Call("UiLoginUI", "OnGuestLoginPressed"));
-            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
-            return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))];
-        }
-
         /// <summary>A player who has done the first level's tutorial comes back: the program starts again on the saved data.</summary>
         GameServer.User ReturningPlayer(Action<GameServer.User> before)
         {
-            GameServer.User user = LogInAsGuest();
+            GameServer.User user = BootAndLogInAsGuest();
             user.Prefs["TutorialCompletedForLevel_1"] = "1";
             before(user);
-            Player.Reset();
-            m_runner = new CommandRunner(TextWriter.Null);
-            Assert.True(m_runner.Boot());
+            Restart();
             Assert.True(IsFarmLoaded());
             return user;
         }
@@ -242,13 +203,11 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("CaterpillarMiniAttack", 0));
         }
 
-        /// <summary>Returns the index of the button with the server's right answer and one with a wrong one.</summary>
-        int[] AnswerButtons(GameServer.User user)
+        /// <summary>The index of the button with the server's right answer.</summary>
+        int RightAnswerButton(GameServer.User user)
         {
             Newtonsoft.Json.Linq.JToken question = m_server.State.Questions[user.QuestionIndex];
-            List<int> ids = question["answer"].Select(a => (int)a["answer_id"]).ToList();
-            int right = ids.IndexOf((int)question["correct_answer_id"]);
-            return new[] { right, (right + 1) % ids.Count };
+            return question["answer"].Select(a => (int)a["answer_id"]).ToList().IndexOf((int)question["correct_answer_id"]);
         }
 
         [Fact]
@@ -275,7 +234,7 @@ namespace Game.Tests
             Assert.Contains(question, spoken.ToString());
 
             int coins = user.Coins;
-            Assert.True(m_runner.Call("UiQuizPanel", "OnAnswerClick", AnswerButtons(user)[0].ToString()));
+            Assert.True(m_runner.Call("UiQuizPanel", "OnAnswerClick", RightAnswerButton(user).ToString()));
             Assert.True(Player.RunUntil(() => quiz.correctResultPanel.activeSelf, 300));
             Assert.False(quiz.wrongResultPanel.activeSelf);
             Assert.Equal(coins + int.Parse(quiz.rewardCoinTxt.text), user.Coins);
@@ -293,7 +252,7 @@ namespace Game.Tests
             UiQuizPanel quiz = Find<UiQuizPanel>();
             int coins = user.Coins;
 
-            Assert.True(m_runner.Call("UiQuizPanel", "OnAnswerClick", AnswerButtons(user)[1].ToString()));
+            Assert.True(m_runner.Call("UiQuizPanel", "OnAnswerClick", ((RightAnswerButton(user) + 1) % 4).ToString()));
             Assert.True(Player.RunUntil(() => quiz.wrongResultPanel.activeSelf, 300));
             Assert.False(quiz.correctResultPanel.activeSelf);
             Assert.Equal(coins, user.Coins);
@@ -380,41 +339,10 @@ namespace Game.Tests
             Assert.Equal("Hatch Hatch", Find<MiniGameStartController>().titleText.text);
         }
 
-        /// <summary>A tap on a grid cell of the farm.</summary>
-        void TapCell(IntVector2 cell)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(Session.GridSettings.GetGridUnit(cell).globalPosition);
-            m_runner.Tap(p.x, p.y);
-            Player.Run(2);
-        }
-
-        /// <summary>A finger goes down on a menu item (its pointer-down handler), is held, dragged onto the cell and lifted.</summary>
-        static void HoldAndDragOnto(Action pointerDown, IntVector2 cell)
-        {
-            Vector2 from = new Vector2(200, 200);
-            Input.QueueTouch(from, TouchPhase.Began);
-            Player.Step();
-            pointerDown();
-            Player.Run(30);
-            for (int i = 1; i <= 8; i++)
-            {
-                Vector3 to = Camera.main.WorldToScreenPoint(Session.GridSettings.GetGridUnit(cell).globalPosition);
-                Input.QueueTouch(Vector2.Lerp(from, new Vector2(to.x, to.y), i / 8f), TouchPhase.Moved);
-                Player.Step();
-            }
-            Input.QueueTouch(Input.mousePosition, TouchPhase.Ended);
-            Player.Run(10);
-        }
-
-        static T Active<T>() where T : Component
-        {
-            return Player.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).FirstOrDefault();
-        }
-
         [Fact]
         public void ANewPlayersTutorialRunsItsStepsInOrderAndIsNotShownAgainOnceDone()
         {
-            GameServer.User user = LogInAsGuest();
+            GameServer.User user = BootAndLogInAsGuest();
             Player.Run(120);
             TutorialProperties props = Session.tutorialProperties;
             Assert.True(props.IsTutorialEnabled());
@@ -434,13 +362,13 @@ namespace Game.Tests
             Assert.False(props.IsFreeSapphiresEnabled());
 
             IntVector2 field = new IntVector2(2, -2);
-            TapCell(field);
-            HoldAndDragOnto(Active<UiOptions_SoilDragAndDropItem>().OnClickDown, field);
+            TapCell(field.x, field.y);
+            HoldAndDragOver(ActiveOne<UiOptions_SoilDragAndDropItem>().OnClickDown, field);
             Assert.True(Player.RunUntil(props.IsFreeSapphiresEnabled, 60), "planting did not complete the step");
 
             // while it grows, finishing it now costs the player no sapphires
             int sapphires = user.Sapphires;
-            TapCell(field);
+            TapCell(field.x, field.y);
             Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
             Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
             Assert.True(Player.RunUntil(() => !props.IsFarmHarvestingDisabled(), 120), "the crop did not get ready");
@@ -451,10 +379,10 @@ namespace Game.Tests
             // and opened again; now it offers the scythe, which is dragged over the field
             Assert.True(m_runner.Call("UiFarmOptionsMenu", "OnCloseBtnClick"));
             Player.Run(30);
-            TapCell(field);
-            Options.UiFarmOptionsMenu menu = Active<Options.UiFarmOptionsMenu>();
+            TapCell(field.x, field.y);
+            Options.UiFarmOptionsMenu menu = ActiveOne<Options.UiFarmOptionsMenu>();
             Assert.True(menu.m_scytheBtn.activeInHierarchy);
-            HoldAndDragOnto(() => typeof(Options.UiFarmOptionsMenu).GetMethod("OnSytheClickDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null), field);
+            HoldAndDragOver(Trigger(menu, "OnSytheClickDown"), field);
 
             // Shop: only the fields of the farm tab can be bought while it is shown
             Assert.True(Player.RunUntil(props.IsShopScreenFunctionalityLimited, 120), "harvesting did not complete the step");
@@ -474,9 +402,7 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => user.Prefs.ContainsKey("TutorialCompletedForLevel_1"), 300));
 
             // and is not shown again
-            Player.Reset();
-            m_runner = new CommandRunner(TextWriter.Null);
-            Assert.True(m_runner.Boot());
+            Restart();
             Assert.False(Session.tutorialProperties.IsTutorialEnabled());
             Assert.Null(Find<UiNamePanel>());
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Model;
 using Newtonsoft.Json.Linq;
-using Q.Game;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -15,59 +13,27 @@ namespace Game.Tests
     /// The farm jobs as a player does them, from the start (CommandRunner) against the in-process
     /// server stand-in: the HUD's and panels' handlers a button would call, touches on the map.
     /// </summary>
-    public class FarmJobTests : IDisposable
+    public class FarmJobTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
-        readonly CommandRunner m_runner = new CommandRunner(TextWriter.Null);
-
-        public FarmJobTests()
-        {
-            TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
-        }
-
-        public void Dispose()
-        {
-            m_server.Stop();
-        }
-
-        static FVGPSession Session { get { return FVApplication.instance.m_session; } }
-
-        static bool IsFarmLoaded()
-        {
-            return QStateManager.instance.GetCurrentState() is GSGamePlay && !Session.IsLoading;
-        }
-
         /// <summary>
         /// A guest on the farm: a new one, or one that has played the first level's tutorial
         /// through (its account kept on the server, found by the device).
         /// </summary>
         GameServer.User BootToTheFarm(bool tutorialDone = false, Action<GameServer.User> account = null)
         {
-            // a fresh program: no handlers left on the game's static events by earlier tests' sessions
-            foreach (System.Reflection.FieldInfo handlers in typeof(Delegates.FVDelegatesAndEvents).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
-            {
-                if (typeof(Delegate).IsAssignableFrom(handlers.FieldType))
-                {
-                    handlers.SetValue(null, null);
-                }
-            }
             if (tutorialDone || account != null)
             {
-                GameServer.User returning = m_server.State.CreateUser();
-                returning.DeviceId = SystemInfo.deviceUniqueIdentifier + "_Guest";
+                GameServer.User returning = GuestAccount();
                 returning.Prefs["TutorialCompletedForLevel_1"] = "1";
                 if (account != null)
                 {
                     account(returning);
                 }
             }
-            Assert.True(m_runner.Boot());
-            Assert.True(m_runner.Call("UiLoginUI", "OnGuestLoginPressed"));
-            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
+            GameServer.User user = BootAndLogInAsGuest();
             // the camera glides down onto the farm
             Player.Run(120);
-            return m_server.State.Users[int.Parse(PlayerPrefs.GetString("USER_ID"))];
+            return user;
         }
 
         /// <summary>A returning player is asked the day's quiz first: its close button, and the HUD coming back.</summary>
@@ -92,26 +58,6 @@ namespace Game.Tests
             }
         }
 
-        static List<T> Active<T>() where T : Component
-        {
-            List<T> found = new List<T>();
-            foreach (GameObject go in Player.SceneObjects())
-            {
-                if (go.activeInHierarchy)
-                {
-                    found.AddRange(go.GetComponents<T>());
-                }
-            }
-            return found;
-        }
-
-        /// <summary>Where the grid cell is on the screen now.</summary>
-        static Vector2 ScreenOf(int col, int row)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(Session.GridSettings.GetGridUnit(new IntVector2(col, row)).globalPosition);
-            return new Vector2(p.x, p.y);
-        }
-
         /// <summary>
         /// The shop's HUD button, the tab, then a finger held on the item (its pointer-down
         /// handler) until the shop lets go of it, dragged onto the cell and lifted there: the
@@ -125,44 +71,7 @@ namespace Game.Tests
             UiShopItem item = Active<UiShopItem>().First(i => i.IsInited && i.itemType == type);
 
             HoldAndDragOver(item.OnItemImageClick, new IntVector2(col, row));
-            return UnityEngine.Object.FindObjectOfType<UiUnitPlacementConfirmationPopup>();
-        }
-
-        /// <summary>A tap on the grid cell (finger down and up).</summary>
-        void TapCell(int col, int row)
-        {
-            Vector2 p = ScreenOf(col, row);
-            m_runner.Tap(p.x, p.y);
-            Player.Run(2);
-        }
-
-        /// <summary>
-        /// A finger held on a panel's item (its pointer-down handler runs as the finger goes
-        /// down) until the item lets go, then dragged over the cells in turn and lifted.
-        /// </summary>
-        static void HoldAndDragOver(Action pointerDown, params IntVector2[] cells)
-        {
-            Vector2 from = new Vector2(200, 200);
-            Input.QueueTouch(from, TouchPhase.Began);
-            Player.Step();
-            pointerDown();
-            for (int i = 0; i < 30; i++)
-            {
-                Input.QueueTouch(from, TouchPhase.Stationary);
-            }
-            Player.Run(30);
-            // the camera may glide meanwhile (a tapped unit is centred): each step aims at where the cell is now
-            foreach (IntVector2 cell in cells)
-            {
-                for (int i = 1; i <= 8; i++)
-                {
-                    Input.QueueTouch(Vector2.Lerp(from, ScreenOf(cell.x, cell.y), i / 8f), TouchPhase.Moved);
-                    Player.Step();
-                }
-                from = ScreenOf(cell.x, cell.y);
-            }
-            Input.QueueTouch(from, TouchPhase.Ended);
-            Player.Run(10);
+            return Find<UiUnitPlacementConfirmationPopup>();
         }
 
         static FVPlacedUnitData UnitAt(int col, int row)
@@ -186,12 +95,6 @@ namespace Game.Tests
             return id;
         }
 
-        /// <summary>A protected handler of the menu that an EventTrigger entry of its prefab calls.</summary>
-        static Action Trigger(object menu, string handler)
-        {
-            return () => menu.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null);
-        }
-
         /// <summary>
         /// A tap on the building opens its menu with its first product picked; the ingredients
         /// button is dragged onto the building.
@@ -209,31 +112,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShopBuysAFieldAndPlacesItOnAFreeCell()
-        {
-            GameServer.User user = BootToTheFarm();
-            int coins = user.Coins;
-
-            UiUnitPlacementConfirmationPopup popup = BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, -2, -4);
-            Assert.NotNull(popup);
-            popup.OnClickOk();
-            Player.Run(60);
-
-            Assert.NotNull(SavedUnitAt(user, ePlacableUnitType.SOIL, -2, -4));
-            Assert.True(user.Coins < coins);
-            // the HUD counts the coins down a few seconds after they changed
-            Player.Run(420);
-            Assert.Equal(user.Coins.ToString(), UnityEngine.Object.FindObjectOfType<UiUserHUDOptions>().m_coinCountTxt.text);
-        }
-    
-
-        [Fact]
-        public void CropsGrowThroughTheirStagesAndTheScytheHarvestsThemIntoTheBarn()
+        public void CropsGrowThroughTheirStagesAndTheScytheHarvestsThemIntoTheBarnWithTheirXp()
         {
             GameServer.User user = BootToTheFarm();
             int wheat = user.Inventory[(int)eProductType.WHEAT];
 
             PlantWheat(new IntVector2(2, -2), new IntVector2(3, -2));
+            // a seed dropped on a field: its icon falls
+            Assert.NotEmpty(Active<UiDropIcon>());
             Assert.Equal(ePlacableUnitState.BUSY, UnitAt(2, -2).state);
             Assert.Equal(ePlacableUnitState.BUSY, UnitAt(3, -2).state);
             Assert.True(Player.RunUntil(() => user.Inventory[(int)eProductType.WHEAT] == wheat - 2, 300), "the seeds taken were not saved");
@@ -247,12 +133,18 @@ namespace Game.Tests
             TapCell(2, -2);
             Assert.True(Active<Options.UiFarmOptionsMenu>().Single().m_scytheBtn.activeInHierarchy);
             Scythe(new IntVector2(2, -2), new IntVector2(3, -2));
+            // (the menu plays the collect effects, and so does the field it collects)
+            Assert.NotEmpty(Active<UiProductVFX>());
+            Assert.All(Active<UiProductVFX>(), product => Assert.Equal("Wheat +2", product.nameTxt.text + " " + product.valueTxt.text));
+            Assert.Contains(Active<UiVisualFeedback>(), v => v.xpIcon.activeSelf && v.valueTxt.text == "+2");
             Player.Run(60);
 
             Assert.Equal(ePlacableUnitState.IDLE, UnitAt(2, -2).state);
             Assert.Equal(ePlacableUnitState.IDLE, UnitAt(3, -2).state);
             Assert.Equal(wheat - 2 + 2 * 2, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.WHEAT));
             Assert.True(Player.RunUntil(() => user.Inventory[(int)eProductType.WHEAT] == wheat - 2 + 2 * 2, 600), "the harvest was not saved");
+            // the products flew to the barn and went back to the pool
+            Assert.Empty(Active<UiProductVFX>());
         }
 
         [Fact]
@@ -279,7 +171,6 @@ namespace Game.Tests
             Assert.Equal(ePlacableUnitState.READY_TO_COLLECT, UnitAt(2, -2).state);
             Assert.Equal(sapphires - cost, user.Sapphires);
         }
-    
 
         [Fact]
         public void ABuildingProducesFromTheBarnsIngredientsAndTheProductIsCollected()
@@ -307,7 +198,6 @@ namespace Game.Tests
             Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.BREAD));
             Assert.True(Player.RunUntil(() => user.Inventory.ContainsKey((int)eProductType.BREAD) && user.Inventory[(int)eProductType.BREAD] == 1, 600), "the bread was not saved");
         }
-    
 
         [Fact]
         public void ABuildingRefusesAProductWhoseIngredientsAreNotInTheBarn()
@@ -322,9 +212,8 @@ namespace Game.Tests
 
             Assert.Empty(UnitAt(-4, -5).queueItems);
             Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.WHEAT_FLOUR));
-            Assert.Equal("Insufficient ingredients", UnityEngine.Object.FindObjectOfType<UiHeadsUpMessage>().messageTxt.text);
+            Assert.Equal("Insufficient ingredients", Find<UiHeadsUpMessage>().messageTxt.text);
         }
-    
 
         [Fact]
         public void TheBarnShowsItsStockAndUpgradesToMoreRoomForCoins()
@@ -364,7 +253,6 @@ namespace Game.Tests
             Assert.Equal(new[] { eProductType.WHEAT }, UnitAt(2, -2).completedItems.ToArray());
             Assert.Contains("Barn is full", CommandRunner.Screen());
         }
-    
 
         /// <summary>The scythe's pointer-down (an EventTrigger entry in the prefab) starts its drag over the fields.</summary>
         static void Scythe(params IntVector2[] fields)
@@ -397,8 +285,8 @@ namespace Game.Tests
             Pass(12);
 
             Assert.Equal(2, user.Level);
-            Assert.Equal("2", UnityEngine.Object.FindObjectOfType<UiUserHUDOptions>().m_levelNumberTxt.text);
-            UiLevelUpPopup popup = UnityEngine.Object.FindObjectOfType<UiLevelUpPopup>();
+            Assert.Equal("2", Find<UiUserHUDOptions>().m_levelNumberTxt.text);
+            UiLevelUpPopup popup = Find<UiLevelUpPopup>();
             Assert.NotNull(popup);
             Assert.Equal("2", popup.levelTxt.text);
             // level 2's unlocks and rewards, by name
@@ -407,10 +295,9 @@ namespace Game.Tests
             // the level-up ad rotation moved on to its next network
             Assert.Equal(1, PlayerPrefs.GetInt("intad"));
         }
-    
 
         [Fact]
-        public void ALockedRegionIsBoughtAndAFieldIsPlacedOnIt()
+        public void ALockedRegionIsBoughtAndTheShopsFieldIsPlacedOnIt()
         {
             GameServer.User user = BootToTheFarm(account: u =>
             {
@@ -432,9 +319,14 @@ namespace Game.Tests
 
             Assert.True(Session.GridSettings.GetGridUnit(new IntVector2(0, 7)).IsAccessible);
             UiUnitPlacementConfirmationPopup popup = BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, 0, 7);
+            Assert.NotNull(popup);
             popup.OnClickOk();
             Player.Run(60);
             Assert.NotNull(SavedUnitAt(user, ePlacableUnitType.SOIL, 0, 7));
+            Assert.True(user.Coins < 500);
+            // the HUD counts the coins down a few seconds after they changed
+            Player.Run(420);
+            Assert.Equal(user.Coins.ToString(), Find<UiUserHUDOptions>().m_coinCountTxt.text);
         }
 
         [Fact]
@@ -460,7 +352,6 @@ namespace Game.Tests
             Assert.Equal(coins, user.Coins);
             Assert.Null(SavedUnitAt(user, ePlacableUnitType.SOIL, 0, 7));
         }
-    
 
         [Fact]
         public void AnAnimalIsFedProducesAndItsProductIsCollected()
@@ -493,7 +384,6 @@ namespace Game.Tests
             Assert.Empty(cow.completedItems);
             Assert.True(Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.COW_MILK) > 0);
         }
-    
 
         [Fact]
         public void AHorseWalksAPathOverFreeCellsOfTheFarm()
@@ -520,7 +410,6 @@ namespace Game.Tests
             Assert.NotEqual(new IntVector2(0, -4), now);
             Assert.True(Session.GridSettings.GetGridUnit(now).IsAccessible);
         }
-    
 
         [Fact]
         public void ARipeTreeIsHarvestedIntoTheBarn()
@@ -540,7 +429,6 @@ namespace Game.Tests
             Assert.True(Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.ORANGE) > 0);
             Assert.True(Player.RunUntil(() => user.Inventory.ContainsKey((int)eProductType.ORANGE), 600), "the oranges were not saved");
         }
-    
 
         [Fact]
         public void TheFarmHouseUpgradesACropForItsCoinPrice()
@@ -588,31 +476,6 @@ namespace Game.Tests
             Assert.Equal(sapphires - 2, user.Sapphires);
             Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.TOMATO));
         }
-    
-
-        [Fact]
-        public void SeedsDropAndAHarvestFliesToTheBarnWithItsXp()
-        {
-            BootToTheFarm(account: u => RipeOn(u, eProductType.WHEAT, 3, -2));
-            CloseTheDaysQuiz();
-
-            // a seed dropped on a field: its icon falls
-            PlantWheat(new IntVector2(2, -2));
-            Assert.NotEmpty(Active<UiDropIcon>());
-            Assert.True(m_runner.Call("UiFarmOptionsMenu", "OnCloseBtnClick"));
-
-            TapCell(3, -2);
-            Scythe(new IntVector2(3, -2));
-            // (the menu plays the collect effects, and so does the field it collects)
-            Assert.NotEmpty(Active<UiProductVFX>());
-            Assert.All(Active<UiProductVFX>(), product => Assert.Equal("Wheat +2", product.nameTxt.text + " " + product.valueTxt.text));
-            Assert.Contains(Active<UiVisualFeedback>(), v => v.xpIcon.activeSelf && v.valueTxt.text == "+2");
-
-            // the product flies to the barn and goes back to the pool
-            Pass(3);
-            Assert.Empty(Active<UiProductVFX>());
-        }
-    
 
         [Fact]
         public void ABoughtBuildingIsBuiltOverItsConstructionTimeAndUnwrappedByATap()
@@ -659,7 +522,7 @@ namespace Game.Tests
             }
             Input.QueueTouch(ScreenOf(3, -5), TouchPhase.Ended);
             Player.Run(5);
-            UnityEngine.Object.FindObjectOfType<UiUnitPlacementConfirmationPopup>().OnClickOk();
+            Find<UiUnitPlacementConfirmationPopup>().OnClickOk();
             Player.Run(60);
 
             Assert.Equal(new IntVector2(3, -5), Session.userSession.PlayerData.m_playerData.m_allPlacedUnits.Single(u => u.objectId == fieldId).gridPosition);
@@ -677,7 +540,6 @@ namespace Game.Tests
             Assert.Null(Session.userSession.PlacedUnitManager.UnitToBePlaced);
             Assert.Equal(5, user.Coins);
         }
-    
 
         [Fact]
         public void TheCameraPansAndPinchZoomsWithinTheMapsBounds()

@@ -9,21 +9,13 @@ namespace Game.Tests
     /// The client's own server calls (ServiceCallManager, as GSGameLoading makes it) against the
     /// in-process server stand-in, stepping frames until each callback has fired.
     /// </summary>
-    public class ServerCallTests : IDisposable
+    public class ServerCallTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
         readonly ServiceCallManager m_calls;
 
         public ServerCallTests()
         {
-            TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
             m_calls = new GameObject("ServiceCallManager").AddComponent<ServiceCallManager>();
-        }
-
-        public void Dispose()
-        {
-            m_server.Stop();
         }
 
         /// <summary>Makes one call and steps frames (at most 300) until its callback has fired; returns what it got (no error logged on the way).</summary>

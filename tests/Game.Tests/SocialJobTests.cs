@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Model;
 using NSGameWeekend;
-using Q.Game;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -17,78 +15,28 @@ namespace Game.Tests
     /// server stand-in: friends' farms, clubs, club chat, the game weekend, notifications, the
     /// leaderboard and achievements. The other players act on the server directly.
     /// </summary>
-    public class SocialJobTests : IDisposable
+    public class SocialJobTests : GameTest
     {
-        readonly GameServer.Server m_server = new GameServer.Server();
-        readonly CommandRunner m_runner = new CommandRunner(TextWriter.Null);
-
-        public SocialJobTests()
-        {
-            TestEnv.Fresh();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + m_server.Start(0));
-        }
-
-        public void Dispose()
-        {
-            m_server.Stop();
-        }
-
-        static FVGPSession Session { get { return FVApplication.instance.m_session; } }
-
-        static bool IsFarmLoaded()
-        {
-            return QStateManager.instance.GetCurrentState() is GSGamePlay && !Session.IsLoading;
-        }
-
-        /// <summary>Another player on the server (the clubs open at level 5).</summary>
-        GameServer.User Player2(string name, int level)
-        {
-            lock (m_server.State)
-            {
-                GameServer.User u = m_server.State.CreateUser();
-                u.Name = name;
-                u.Level = level;
-                return u;
-            }
-        }
-
-        /// <summary>A call of another player's client.</summary>
-        void As(GameServer.User u, string method, params string[] fields)
-        {
-            Dictionary<string, string> form = new Dictionary<string, string> { { "userId", u.Id.ToString() }, { "accessToken", u.Token } };
-            for (int i = 0; i < fields.Length; i += 2)
-            {
-                form[fields[i]] = fields[i + 1];
-            }
-            Assert.Contains("\"responseCode\":1,", m_server.Call(method, form));
-        }
-
         /// <summary>A returning guest of level 6 with 25 wheat in the barn who has answered today's quiz, on the farm.</summary>
         GameServer.User BootToTheFarm(Action<GameServer.User> before = null)
         {
-            GameServer.User me = Player2("Me", 6);
-            me.DeviceId = SystemInfo.deviceUniqueIdentifier + "_Guest";
+            GameServer.User me = GuestAccount();
+            me.Name = "Me";
+            me.Level = 6;
             me.Inventory[(int)eProductType.WHEAT] = 25;
             me.AnsweredDay = (int)(m_server.State.Now.Date - new DateTime(2000, 1, 1)).TotalDays;
             if (before != null)
             {
                 before(me);
             }
-            Assert.True(m_runner.Boot());
-            Assert.True(m_runner.Call("UiLoginUI", "OnGuestLoginPressed"));
-            Assert.True(Player.RunUntil(IsFarmLoaded, 3000), "the farm did not finish loading");
+            BootAndLogInAsGuest();
             Player.Run(30);
             return me;
         }
 
-        static List<T> Active<T>() where T : Component
-        {
-            return Player.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToList();
-        }
-
         static void NoExceptions()
         {
-            Assert.Empty(Player.Errors.Where(e => e.Contains("Exception") && !e.StartsWith("ASSERT FAILED")));
+            Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception") && !e.StartsWith("ASSERT FAILED"));
         }
 
         static List<T> Rows<T>(Transform parent) where T : Component
@@ -99,7 +47,7 @@ namespace Game.Tests
         /// <summary>The message of the popup on screen, answered with its OK (or yes) button.</summary>
         static string AnswerPopup()
         {
-            UiNormalPopup popup = Active<UiNormalPopup>().FirstOrDefault();
+            UiNormalPopup popup = ActiveOne<UiNormalPopup>();
             if (popup == null)
             {
                 return null;
@@ -166,13 +114,16 @@ namespace Game.Tests
         [Fact]
         public void AFriendsFarmIsVisitedWithTheGuestHUDAndLeftForHome()
         {
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             GameServer.User me = BootToTheFarm();
             UiUserHUDOptions hud = Active<UiUserHUDOptions>().Single();
 
             hud.m_userID.text = bob.Id.ToString();
+            // the sessions of this farm and the friend's are left behind on the way
+            TestEnv.NotFinalized(Session.userSession);
             Assert.True(m_runner.Call("UiUserHUDOptions", "OnLoadMapButtonClicked"));
             Assert.True(Player.RunUntil(() => IsFarmLoaded() && !Session.userSession.IsThisMe, 3000), "the friend's farm did not load");
+            TestEnv.NotFinalized(Session.userSession);
             Player.Run(30);
 
             Assert.Equal(bob.Id.ToString(), Session.userSession.UserID);
@@ -193,7 +144,7 @@ namespace Game.Tests
         [Fact]
         public void VisitingIsRefusedDuringACaterpillarAttack()
         {
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             BootToTheFarm(me => m_server.StartCaterpillarAttack(me.Id, 2, 1, 0));
             Assert.True(Player.RunUntil(() => Active<UiNormalPopup>().Any(), 600), "the attack was not reported");
             Assert.StartsWith("The farm is under attack from the caterpillars !", AnswerPopup());
@@ -213,8 +164,8 @@ namespace Game.Tests
         [Fact]
         public void AClubIsCreatedJoinedShownRenamedInvitedToTrimmedAndLeft()
         {
-            GameServer.User bob = Player2("Bob", 7);
-            GameServer.User carl = Player2("Carl", 8);
+            GameServer.User bob = OtherPlayer("Bob", 7);
+            GameServer.User carl = OtherPlayer("Carl", 8);
             BootToTheFarm();
             UiWeekendPanel weekend = OpenClubs();
             weekend.createClubPanel.minLevel.value = 1;
@@ -264,10 +215,10 @@ namespace Game.Tests
         [Fact]
         public void JoinRequestsAreAnsweredForLevelMissingClubSentAndPending()
         {
-            GameServer.User olga = Player2("Olga", 9);
+            GameServer.User olga = OtherPlayer("Olga", 9);
             As(olga, "group.create", "group_title", "Oaks", "minimum_level", "5");
-            As(Player2("Pat", 9), "group.create", "group_title", "High", "minimum_level", "20");
-            GameServer.User quin = Player2("Quin", 9);
+            As(OtherPlayer("Pat", 9), "group.create", "group_title", "High", "minimum_level", "20");
+            GameServer.User quin = OtherPlayer("Quin", 9);
             As(quin, "group.create", "group_title", "Gone", "minimum_level", "1");
             BootToTheFarm();
             UiWeekendPanel weekend = OpenClubs();
@@ -311,7 +262,7 @@ namespace Game.Tests
         [Fact]
         public void TheClubChatSendsAndShowsTheNewestMessages()
         {
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             BootToTheFarm();
             UiWeekendPanel weekend = OpenClubs();
             int groupId = CreateAndSelectClub(weekend);
@@ -337,7 +288,7 @@ namespace Game.Tests
         [Fact]
         public void TheWeekendRunsFromItsStartThroughContributionsAndClaimToItsResults()
         {
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             GameServer.User me = BootToTheFarm();
             UiWeekendPanel weekend = OpenClubs();
             int groupId = CreateAndSelectClub(weekend);
@@ -390,7 +341,7 @@ namespace Game.Tests
         [Fact]
         public void AShipmentIsCutToWhatTheTaskStillNeeds()
         {
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             BootToTheFarm();
             UiWeekendPanel weekend = OpenClubs();
             int groupId = CreateAndSelectClub(weekend);
@@ -417,7 +368,7 @@ namespace Game.Tests
         [Fact]
         public void NotificationsArePolledShownActedOnAndDeleted()
         {
-            GameServer.User olga = Player2("Olga", 9);
+            GameServer.User olga = OtherPlayer("Olga", 9);
             GameServer.User me = BootToTheFarm();
             As(olga, "group.create", "group_title", "Oaks", "minimum_level", "5");
             int groupId = m_server.State.Groups.Keys.Single();
@@ -451,8 +402,8 @@ namespace Game.Tests
         [Fact]
         public void EachNotificationTypeGetsItsTextAndButtons()
         {
-            GameServer.User olga = Player2("Olga", 9);
-            GameServer.User bob = Player2("Bob", 7);
+            GameServer.User olga = OtherPlayer("Olga", 9);
+            GameServer.User bob = OtherPlayer("Bob", 7);
             GameServer.User me = BootToTheFarm();
             As(olga, "group.create", "group_title", "Oaks", "minimum_level", "5");
             int oaks = m_server.State.Groups.Keys.Single();
@@ -487,7 +438,7 @@ namespace Game.Tests
         [Fact]
         public void TheLeaderboardAndTheAchievementsShowWhatTheServerKeeps()
         {
-            GameServer.User alice = Player2("Alice", 30);
+            GameServer.User alice = OtherPlayer("Alice", 30);
             alice.Coins = 900;
             alice.Score = 1000;
             GameServer.User me = BootToTheFarm();
