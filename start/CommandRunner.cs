@@ -16,9 +16,11 @@ namespace Start
     ///   down X Y                the finger goes down at a screen point and stays down (held) until up
     ///   move X Y [N]            the held finger moves to a screen point over N frames (8 when not given)
     ///   up                      the held finger is lifted where it is
-    ///   call OBJECT METHOD ...  calls a public method on the active object of that name (or path), or on the
-    ///                           active component of that type name; arguments are converted to the
-    ///                           parameter types ("quoted text" keeps spaces), then one frame runs
+    ///   call OBJECT METHOD ...  calls the method on the active object of that name (or path), or on the
+    ///                           active component of that type name; OBJECT#N takes the N-th such object
+    ///                           (from 1) where several share the name; arguments are converted to the
+    ///                           parameter types ("quoted text" keeps spaces), then one frame runs. The
+    ///                           handler may be non-public: a prefab's pointer events call those too
     ///   frames N                runs N frames
     ///   screen                  prints the active objects and the texts of their Text components
     ///   quit                    ends
@@ -155,8 +157,8 @@ namespace Start
         }
 
         /// <summary>
-        /// Calls the public method on the named object; returns false (and says why) when there is
-        /// no such object or method.
+        /// Calls the method on the named object; returns false (and says why) when there is no such
+        /// object or method.
         /// </summary>
         public bool Call(string objectName, string methodName, params string[] args)
         {
@@ -168,7 +170,7 @@ namespace Start
             }
             foreach (object target in targets)
             {
-                foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+                foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
                 {
                     if (method.Name != methodName || method.IsGenericMethodDefinition)
                     {
@@ -212,17 +214,31 @@ namespace Start
                     return true;
                 }
             }
-            m_output.WriteLine("call: " + objectName + " has no public method " + methodName + " taking " + args.Length + " argument(s)");
+            m_output.WriteLine("call: " + objectName + " has no method " + methodName + " taking " + args.Length + " argument(s)");
             return false;
         }
 
         /// <summary>
         /// The active object of that name or path with its components, then the active components
-        /// whose type is named so.
+        /// whose type is named so; for NAME#N, the N-th active object of that name or with a
+        /// component of that type, with its components.
         /// </summary>
         static List<object> FindTargets(string objectName)
         {
             List<object> targets = new List<object>();
+            int hash = objectName.LastIndexOf('#');
+            if (hash > 0)
+            {
+                string name = objectName.Substring(0, hash);
+                int n = int.Parse(objectName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                GameObject nth = Player.SceneObjects().Where(o => o.activeInHierarchy && (o.name == name || o.GetComponents<Component>().Any(c => c.GetType().Name == name))).Skip(n - 1).FirstOrDefault();
+                if (nth != null)
+                {
+                    targets.AddRange(nth.GetComponents<Component>());
+                    targets.Add(nth);
+                }
+                return targets;
+            }
             GameObject go = GameObject.Find(objectName);
             if (go != null)
             {
