@@ -47,7 +47,6 @@ namespace NSGameWeekend
         /// </summary>
         public Action<string> loadOtherUserFarmPageCallback;
 
-        private FVPlayerDataAdapter m_playerData;
         private Action m_onCloseCallback;
         private FVGameWeekendManager m_manager;
         private Panels m_currentPanel = Panels.My_Clubs;
@@ -63,11 +62,6 @@ namespace NSGameWeekend
             get { return m_manager; }
         }
 
-        public FVPlayerDataAdapter playerData
-        {
-            get { return m_playerData; }
-        }
-
         public Panels CurrentPanel
         {
             get { return m_currentPanel; }
@@ -77,7 +71,6 @@ namespace NSGameWeekend
         {
             QDebug.Assert(!IsInited, string.Empty);
 
-            m_playerData = playerData;
             loadOtherUserFarmPageCallback = onLoadOtherUserFarm;
             m_onCloseCallback = onClose;
 

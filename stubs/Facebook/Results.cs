@@ -7,13 +7,11 @@ namespace Facebook.Unity
     public interface ILoginResult
     {
         string Error { get; }
-        bool Cancelled { get; }
         AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult
     {
-        string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
         Texture2D Texture { get; }
     }

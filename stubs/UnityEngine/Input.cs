@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: touches, mouse and keys read from a queue of frames that the start program or a test fills (QueueTap, QueueTouch, QueueDrag, QueueFrame, QueueKey); touch 0 also drives the mouse, as on a phone.
+// Stand-in for Unity's Input: touches and the mouse read from a queue of frames that the start program or a test fills (QueueTap, QueueTouch, QueueDrag, QueueFrame); touch 0 also drives the mouse, and no key is down, as on a phone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,8 +63,6 @@ namespace UnityEngine
             QueueTouch(to, TouchPhase.Ended);
         }
 
-        /// <summary>Queues one frame in which these keys go down (they are up again the frame after).</summary>
-        public static void QueueKey(params KeyCode[] keys) { s_queue.Enqueue(new Frame { keys = keys }); }
 
         /// <summary>Frames of input still waiting in the queue.</summary>
         public static int QueuedFrames { get { return s_queue.Count; } }

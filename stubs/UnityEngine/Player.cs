@@ -63,13 +63,6 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Runs frames until the given game seconds have passed.</summary>
-        public static void RunSeconds(float seconds)
-        {
-            float end = Time.time + seconds;
-            while (Time.time + 1e-4f < end) Step();
-        }
-
         /// <summary>Empties the scene (every object, DontDestroyOnLoad too) and resets time, input, timers and loaded assets.</summary>
         public static void Reset()
         {
@@ -90,9 +83,6 @@ namespace UnityEngine
             Random.Reset();
             Application.ResetState();
         }
-
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app goes to background.</summary>
-        public static void ApplicationPause(bool paused) { Broadcast("OnApplicationPause", paused); }
 
         internal static void ApplicationQuit() { Broadcast("OnApplicationQuit", null); }
 

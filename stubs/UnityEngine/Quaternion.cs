@@ -72,8 +72,6 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
-
         public Vector3 eulerAngles
         {
             get
@@ -101,7 +99,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(float deg)

@@ -65,8 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
-
         public Vector2 sizeDelta
         {
             get { return CoversScreen ? new Vector2(Screen.width, Screen.height) : m_sizeDelta; }

@@ -6,7 +6,7 @@ namespace UnityEngine
         Material m_shared;
         Material m_instance;
 
-        public Material sharedMaterial { get { return m_shared; } set { m_shared = value; m_instance = null; } }
+        public Material sharedMaterial { get { return m_shared; } }
 
         /// The first use makes the renderer its own copy of the shared material, as the engine does.
         public Material material

@@ -3,7 +3,5 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        // The screen point of the pointer.
-        public Vector2 position;
     }
 }

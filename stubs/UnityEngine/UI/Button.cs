@@ -1,10 +1,9 @@
-// Stand-in for Unity's Button: a click (OnPointerClick) on an active, interactable button invokes onClick.
+// Stand-in for Unity's Button: a control holding the onClick event that its listeners are added to.
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -15,16 +14,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            m_OnClick.Invoke();
         }
     }
 }

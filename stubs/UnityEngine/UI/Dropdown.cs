@@ -31,13 +31,11 @@ namespace UnityEngine.UI
                 }
                 return m_CaptionText;
             }
-            set { m_CaptionText = value; }
         }
 
         public List<OptionData> options
         {
             get { return m_Options; }
-            set { m_Options = value; }
         }
 
         // The index of the chosen option, kept within the options.

@@ -11,14 +11,11 @@ namespace UnityEngine.UI
         public Vector2 cellSize
         {
             get { return m_CellSize; }
-            set { m_CellSize = value; }
         }
 
-        // At least 1.
         public int constraintCount
         {
             get { return m_ConstraintCount; }
-            set { m_ConstraintCount = Mathf.Max(1, value); }
         }
     }
 }

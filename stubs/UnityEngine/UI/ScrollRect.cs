@@ -19,7 +19,6 @@ namespace UnityEngine.UI
                 }
                 return m_Content;
             }
-            set { m_Content = value; }
         }
 
         public Scrollbar horizontalScrollbar
@@ -32,7 +31,6 @@ namespace UnityEngine.UI
                 }
                 return m_HorizontalScrollbar;
             }
-            set { m_HorizontalScrollbar = value; }
         }
 
         // 0 is the left edge of the content, 1 the right edge.

@@ -26,7 +26,6 @@ namespace UnityEngine.UI
                 }
                 return m_TargetGraphic as Image;
             }
-            set { m_TargetGraphic = value; }
         }
 
         public SpriteState spriteState

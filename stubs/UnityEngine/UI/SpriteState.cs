@@ -9,7 +9,6 @@ namespace UnityEngine.UI
         public Sprite pressedSprite
         {
             get { return m_PressedSprite; }
-            set { m_PressedSprite = value; }
         }
     }
 }
