@@ -89,25 +89,7 @@ public static class FVUtilities
     /// </summary>
     public static string GetFullTimeString(int seconds)
     {
-        seconds = Mathf.Max(0, seconds);
-        int days = seconds / 86400;
-        int hours = (seconds / 3600) % 24;
-        int minutes = (seconds / 60) % 60;
-        int secs = seconds % 60;
-
-        if (days > 0)
-        {
-            return days + "d " + hours + "h " + minutes + "m " + secs + "s";
-        }
-        if (hours > 0)
-        {
-            return hours + "h " + minutes + "m " + secs + "s";
-        }
-        if (minutes > 0)
-        {
-            return minutes + "m " + secs + "s";
-        }
-        return secs + "s";
+        return GetTimeString(seconds, 4);
     }
 
     /// <summary>
@@ -115,25 +97,30 @@ public static class FVUtilities
     /// </summary>
     public static string GetFullTimeStringForProduction(int seconds)
     {
-        seconds = Mathf.Max(0, seconds);
-        int days = seconds / 86400;
-        int hours = (seconds / 3600) % 24;
-        int minutes = (seconds / 60) % 60;
-        int secs = seconds % 60;
+        return GetTimeString(seconds, 2);
+    }
 
-        if (days > 0)
+    /// <summary>
+    /// At most unitsShown units, from the largest non-zero one down (seconds when all are zero).
+    /// </summary>
+    private static string GetTimeString(int seconds, int unitsShown)
+    {
+        seconds = Mathf.Max(0, seconds);
+        int[] values = { seconds / 86400, (seconds / 3600) % 24, (seconds / 60) % 60, seconds % 60 };
+        string[] units = { "d", "h", "m", "s" };
+
+        int first = 0;
+        while (first < values.Length - 1 && values[first] == 0)
         {
-            return days + "d " + hours + "h";
+            first++;
         }
-        if (hours > 0)
+
+        string text = values[first] + units[first];
+        for (int i = first + 1; i < values.Length && i < first + unitsShown; i++)
         {
-            return hours + "h " + minutes + "m";
+            text += " " + values[i] + units[i];
         }
-        if (minutes > 0)
-        {
-            return minutes + "m " + secs + "s";
-        }
-        return secs + "s";
+        return text;
     }
 
     /// <summary>
