@@ -62,10 +62,9 @@ namespace LocalisationFramework
         {
             var localisationManager = new LocalisationManager();
 
-			// The system language is recorded, but SetLanguage is given "en", so English text is
-			// loaded.
+			// The system language is recorded; French loads "fr", any other language "en".
 			localisationManager.localisedLanagauge = Application.systemLanguage.ToString();
-            localisationManager .SetLanguage("en");
+            localisationManager .SetLanguage(Application.systemLanguage == SystemLanguage.French ? "fr" : "en");
 
             return localisationManager;
         }

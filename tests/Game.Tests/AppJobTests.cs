@@ -245,10 +245,21 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => Session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 200, 100));
         }
 
+        [Fact]
+        public void TheLevelCheatSetsTheLevelThatTheNextLaunchLoads()
+        {
+            BootAndLogInAsGuest();
+            Session.m_myPlayerDataAdapter.SetUserDataLevel(4);
+            Assert.True(Player.RunUntil(() => Me.Level == 4, 100), "the server did not take the level");
+
+            Restart();
+            Assert.Equal(4, Session.m_myPlayerDataAdapter.m_userData.Level);
+        }
+
         // ---------- job 3: localisation ----------
 
         [Fact]
-        public void LoadingRegistersTheLocalisationWithTheEnglishTextsAndRecordsTheSystemLanguage()
+        public void LoadingRegistersTheLocalisationWithTheSystemLanguagesTexts()
         {
             Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
             try
@@ -262,8 +273,7 @@ namespace Game.Tests
 
             LocalisationFramework.LocalisationManager texts = FVApplication.instance.LocalizationManager;
             Assert.Equal("French", texts.localisedLanagauge);
-            // CreateAndInit loads "en" whatever the system language (as its comment says)
-            Assert.Equal("Login", texts.GetLocalizedText("LOGIN"));
+            Assert.Equal("Connexion", texts.GetLocalizedText("LOGIN"));
             Assert.Equal(string.Empty, texts.GetLocalizedText("NO_SUCH_KEY"));
         }
 
@@ -304,6 +314,14 @@ namespace Game.Tests
 
             Restart();
             Assert.Equal(7, Session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
+        }
+
+        [Fact]
+        public void APushTokenAttachedToTheProfileReachesTheServer()
+        {
+            BootAndLogInAsGuest();
+            Run("call ServiceCallManager AttachPushTokenToProfile device-token-1 null");
+            Assert.True(Player.RunUntil(() => Me.PushToken == "device-token-1", 100));
         }
 
         // ---------- job 8: the small scripts a scene would carry ----------
