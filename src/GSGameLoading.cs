@@ -187,95 +187,37 @@ public class GSGameLoading : QGPState
         FVApplication.instance.loadingScreenScript.SetProgressAndMessage("Loading game data", 0f);
 
         ServiceCallManager serviceCallManager = FVApplication.instance.m_serviceCallManager;
-        serviceCallManager.LoadLevelProperties(OnLevelPropertiesLoaded);
-        serviceCallManager.LoadProductProperties(OnProductPropertiesLoaded);
-        serviceCallManager.LoadBuildingProperties(OnBuildingPropertiesLoaded);
-        serviceCallManager.LoadMapRegionProperties(OnMapRegionPropertiesLoaded);
-        serviceCallManager.LoadGameConstantsData(OnGameConstantsLoaded);
-        serviceCallManager.GetServerTime(new QServerTime(), OnServerTimeLoaded);
-    }
-
-    private FVServerData serverData
-    {
-        get { return FVApplication.instance.m_references.m_serverData; }
-    }
-
-    private void OnLevelPropertiesLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is FVLevelPropertyData[]))
-        {
-            return;
-        }
-        serverData.OnLevelPropertiesLoaded(obj as FVLevelPropertyData[]);
-        OnMasterDataLoaded();
-    }
-
-    private void OnProductPropertiesLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is FVProductPropertyData[]))
-        {
-            return;
-        }
-        serverData.OnProductPropertiesLoaded(obj as FVProductPropertyData[]);
-        OnMasterDataLoaded();
-    }
-
-    private void OnBuildingPropertiesLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is FVPlacableUnitPropertyData[]))
-        {
-            return;
-        }
-        serverData.OnBuildingPropertiesLoaded(obj as FVPlacableUnitPropertyData[]);
-        OnMasterDataLoaded();
-    }
-
-    private void OnMapRegionPropertiesLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is FVMapRegionData[]))
-        {
-            return;
-        }
-        serverData.OnMapRegionPropertiesLoaded(obj as FVMapRegionData[]);
-        OnMasterDataLoaded();
-    }
-
-    private void OnGameConstantsLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is FVServerConstantsData))
-        {
-            return;
-        }
-        serverData.OnGameConstantsLoaded(obj as FVServerConstantsData);
-        OnMasterDataLoaded();
-    }
-
-    private void OnServerTimeLoaded(object obj)
-    {
-        if (IsMasterDataMissing(obj is DateTimeServiceCall.Time))
-        {
-            return;
-        }
-        FVApplication.instance.m_serviceCallManager.serverTime.SetServerTime((obj as DateTimeServiceCall.Time).dateTime);
-        OnMasterDataLoaded();
+        FVServerData serverData = FVApplication.instance.m_references.m_serverData;
+        serviceCallManager.LoadLevelProperties(MasterDataCallback<FVLevelPropertyData[]>(serverData.OnLevelPropertiesLoaded));
+        serviceCallManager.LoadProductProperties(MasterDataCallback<FVProductPropertyData[]>(serverData.OnProductPropertiesLoaded));
+        serviceCallManager.LoadBuildingProperties(MasterDataCallback<FVPlacableUnitPropertyData[]>(serverData.OnBuildingPropertiesLoaded));
+        serviceCallManager.LoadMapRegionProperties(MasterDataCallback<FVMapRegionData[]>(serverData.OnMapRegionPropertiesLoaded));
+        serviceCallManager.LoadGameConstantsData(MasterDataCallback<FVServerConstantsData>(serverData.OnGameConstantsLoaded));
+        serviceCallManager.GetServerTime(new QServerTime(), MasterDataCallback<DateTimeServiceCall.Time>(time => serviceCallManager.serverTime.SetServerTime(time.dateTime)));
     }
 
     /// <summary>
-    /// A failed call leaves loading waiting with a message on the loading screen; the first failure
-    /// is the one reported.
+    /// The callback for one piece of master data: what arrives is stored and counted. A failed call
+    /// leaves loading waiting with a message on the loading screen; the first failure is the one
+    /// reported.
     /// </summary>
-    private bool IsMasterDataMissing(bool received)
+    private System.Action<object> MasterDataCallback<T>(System.Action<T> store) where T : class
     {
-        if (received)
+        return obj =>
         {
-            return false;
-        }
-        if (!m_masterDataFailed)
-        {
-            m_masterDataFailed = true;
-            FVApplication.instance.loadingScreenScript.ShowPopupOnLoadingScreen("Could not load the game data. Please check your internet connection and restart the game.");
-        }
-        return true;
+            T data = obj as T;
+            if (data == null)
+            {
+                if (!m_masterDataFailed)
+                {
+                    m_masterDataFailed = true;
+                    FVApplication.instance.loadingScreenScript.ShowPopupOnLoadingScreen("Could not load the game data. Please check your internet connection and restart the game.");
+                }
+                return;
+            }
+            store(data);
+            OnMasterDataLoaded();
+        };
     }
 
     private void OnMasterDataLoaded()
