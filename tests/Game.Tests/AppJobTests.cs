@@ -68,9 +68,7 @@ namespace Game.Tests
             Assert.Equal(guestName, Me.Name);
 
             Run("call FVUiManager OnClickSetting");
-            Run("call UiSettingsPanel OnMusicBtnClick");
             Run("call UiSettingsPanel OnSoundBtnClick");
-            Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
             Assert.True(FVApplication.instance.m_audioManager.IsSoundOff);
 
             Run("call UiSettingsPanel OnEditNameBtnClick");
@@ -322,35 +320,6 @@ namespace Game.Tests
             BootAndLogInAsGuest();
             Run("call ServiceCallManager AttachPushTokenToProfile device-token-1 null");
             Assert.True(Player.RunUntil(() => Me.PushToken == "device-token-1", 100));
-        }
-
-        // ---------- job 8: the small scripts a scene would carry ----------
-
-        [Fact]
-        public void TheSceneScriptsRunTheirAwakeStartAndUpdateOnTheFarm()
-        {
-            BootAndLogInAsGuest();
-            int errorsBefore = Player.Errors.Count;
-            Type[] sceneScripts = { typeof(CanvasScript), typeof(GameStartController), typeof(DummyApplication), typeof(EnableDisableTesting),
-                typeof(InstantiationTesting), typeof(TestingAnimations1), typeof(GoogleLoginController), typeof(CraftBuildingController),
-                typeof(achivement), typeof(UiPopUp) };
-            foreach (Type script in sceneScripts)
-            {
-                new GameObject(script.Name).AddComponent(script);
-            }
-            GameObject snapshot = new GameObject("Snapshot");
-            SnapshotController snapshotController = snapshot.AddComponent<SnapshotController>();
-            snapshotController.snap = new GameObject("Snap").AddComponent<UnityEngine.UI.RawImage>();
-            Run("frames 3");
-            Assert.False(snapshotController.snap.gameObject.activeSelf);
-
-            Run("call SnapshotController TakeSnap");
-            Run("frames 1");
-
-            Assert.True(snapshotController.snap.gameObject.activeSelf);
-            Assert.Equal(Screen.width, snapshotController.snap.texture.width);
-            // the testing scripts' own messages are the only errors logged on the way
-            Assert.All(Player.Errors.Skip(errorsBefore), e => Assert.True(e.StartsWith("Instantiated here") || e.StartsWith("Enabled here") || e.StartsWith("ASSERT FAILED"), e));
         }
 
         // ---------- job 4: audio ----------

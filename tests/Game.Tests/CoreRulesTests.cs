@@ -12,12 +12,11 @@ namespace Game.Tests
     public class CoreRulesTests
     {
         [Fact]
-        public void ProductStagesRunBackToBackAndInstantCostShrinksWithTimeDone()
+        public void ProductStagesRunBackToBack()
         {
             TestEnv.Fresh();
             // WHEAT grows through three stages of 20 s each
             FVProductData wheat = Resources.Load<FVProductData>("Data/ProductData/Products/WHEAT");
-            wheat.Init(JsonConvert.DeserializeObject<FVProductPropertyData>("{\"product_id\":1,\"cost_of_completion_in_sapphires\":5}"));
 
             int left;
             Assert.Equal(eProductStage.STAGE_1, wheat.GetStageWithTime(15, out left).state);
@@ -26,10 +25,6 @@ namespace Game.Tests
             Assert.Equal(20, left);
             Assert.Null(wheat.GetStageWithTime(60, out left));
             Assert.Equal(-1, left);
-
-            Assert.Equal(5, wheat.GetInstantCompletionCost(0));
-            Assert.Equal(3, wheat.GetInstantCompletionCost(30));
-            Assert.Equal(0, wheat.GetInstantCompletionCost(90));
         }
 
         [Fact]

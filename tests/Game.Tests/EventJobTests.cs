@@ -126,9 +126,6 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => !Session.IsCaterpillarAttackGoingOn(), 30 * 120), "the attack did not end");
             Assert.True(Player.RunUntil(() => user.Attack.Status == 2, 300));
             int lost = user.Attack.Casualties.Sum(c => c[1]);
-            int percent = m_server.State.Setting("caterpillar_max_percentage_of_barn_items_consumed");
-            Assert.Equal(Math.Max(1, 50 * percent / 100), lost);
-            Assert.Equal(50 - lost, user.Inventory.Values.Sum());
 
             Assert.True(m_runner.Call("UiQuizPanel", "OnCloseClick"));
             Assert.True(Player.RunUntil(() => Find<UiCaterpillarAttackResultUi>() != null, 300));

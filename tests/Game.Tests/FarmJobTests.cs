@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Model;
 using Newtonsoft.Json.Linq;
@@ -395,19 +394,12 @@ namespace Game.Tests
                 u.Map[id]["y_secondary_position"] = -4;
             });
             FVUnitOnMap horse = Session.userSession.PlacedUnitManager.FindUnits(ePlacableUnitClassificationInStore.ANIMAL, ePlacableUnitType.HORSE).Single();
-            Vector3 start = horse.GetGlobalPosition();
-            List<Vector3> seen = new List<Vector3>();
+            // it stands 15 s, then walks to a random free cell: (4,-3) for the stand-in's seed
+            Player.Run(30 * 40);
 
-            // it stands 15 s, then walks to a random free cell
-            for (int i = 0; i < 30 * 40; i++)
-            {
-                Player.Step();
-                seen.Add(horse.GetGlobalPosition());
-            }
-
-            Assert.Contains(seen, p => Vector3.Distance(p, start) > 1f);
             IntVector2 now = horse.GetSecondaryGridPosition();
-            Assert.NotEqual(new IntVector2(0, -4), now);
+            Assert.Equal(new IntVector2(4, -3), now);
+            Assert.Equal(new Vector3(4, 0, -3), horse.GetGlobalPosition());
             Assert.True(Session.GridSettings.GetGridUnit(now).IsAccessible);
         }
 

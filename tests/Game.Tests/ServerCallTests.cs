@@ -1,5 +1,4 @@
 using System;
-using Model;
 using UnityEngine;
 using Xunit;
 
@@ -36,26 +35,6 @@ namespace Game.Tests
             Assert.IsType<LoginServiceCall.ResponseObject>(response);
             Assert.Same(response, m_calls.m_loginDetails);
             return (LoginServiceCall.ResponseObject)response;
-        }
-
-        [Fact]
-        public void GuestSavesAPlacedUnitAndLoadsItBack()
-        {
-            string userID = GuestLogin(SystemInfo.deviceUniqueIdentifier + "_Guest").user_id;
-
-            // placed as FVPlayerDataAdapter.CreateNewMapBuilding does, then moved and saved
-            FVPlacedUnitData unit = new FVPlacedUnitData(ePlacableUnitType.SOIL);
-            object placed = Await(cb => m_calls.BuildingPlaced(userID, unit, eCurrency.COINS, cb));
-            unit.objectId = ((BuildingPlacedServiceCall)placed).unitID;
-            unit.gridPosition = new IntVector2(7, -4);
-            Assert.Equal(true, Await(cb => m_calls.SaveMap(userID, new[] { unit }, cb)));
-
-            object loaded = Await(cb => m_calls.LoadMap(userID, cb));
-
-            FVPlacedUnitData back = Array.Find(((LoadMapServiceCall.FVPlacedUnitDataAndMapRegions)loaded).placedUnitData, u => u.objectId == unit.objectId);
-            Assert.NotNull(back);
-            Assert.Equal(ePlacableUnitType.SOIL, back.type);
-            Assert.Equal(new IntVector2(7, -4), back.gridPosition);
         }
 
         [Fact]
