@@ -41,7 +41,6 @@ namespace Facebook.Unity
             LoginResult result = new LoginResult();
             if (string.IsNullOrEmpty(token))
             {
-                result.Cancelled = true;
                 Debug.Log("[Facebook] login cancelled (FB_TEST_TOKEN unset)");
             }
             else
@@ -98,7 +97,6 @@ namespace Facebook.Unity
         class LoginResult : ILoginResult
         {
             public string Error { get; set; }
-            public bool Cancelled { get; set; }
             public AccessToken AccessToken { get; set; }
         }
 

@@ -38,7 +38,7 @@ namespace UnityEngine
             }
         }
 
-        public static int targetFrameRate { get; set; } = -1;
+        public static int targetFrameRate { set { } }
 
         /// <summary>env GAME_LANGUAGE (a SystemLanguage name), English when unset.</summary>
         public static SystemLanguage systemLanguage
@@ -78,7 +78,6 @@ namespace UnityEngine
         {
             QuitRequested = false;
             s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            targetFrameRate = -1;
         }
     }
 }
