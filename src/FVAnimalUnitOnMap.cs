@@ -109,8 +109,8 @@ public class FVAnimalUnitOnMap : FVUnitOnMap
     protected override Model.ePlacableUnitState GetNextState()
     {
         QDebug.Assert(!(m_placedUnitPlayerData.completedItems.Count > 0 && m_placedUnitPlayerData.queueItems.Count > 0), string.Empty);
-        // Queued items win. A queue of 1 gives READY; a queue of 0 with 2 completed gives
-        // COMPLETED; both at 0 gives IDLE.
+        // Queued items win. A queue of 1 gives BUSY; a queue of 0 with 2 completed gives
+        // READY_TO_COLLECT; both at 0 gives IDLE.
         return m_placedUnitPlayerData.queueItems.Count  > 0  ? Model.ePlacableUnitState.BUSY : 
             m_placedUnitPlayerData.completedItems.Count > 0 ? Model.ePlacableUnitState.READY_TO_COLLECT : Model.ePlacableUnitState.IDLE;
     }

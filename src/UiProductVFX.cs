@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Model;
 
 /// <summary>
-/// Popup showing a product and count over a target; non-XP popups then fly to the barn.
+/// Popup showing a product and count over a target; popups of a type other than NONE then fly to the barn.
 /// </summary>
 public class UiProductVFX : iParticle
 {
@@ -81,7 +81,7 @@ public class UiProductVFX : iParticle
         targetWorld.y = (targetWorld.y * rTrans.sizeDelta.y) - rTrans.sizeDelta.y * offsetY;
         this.gameObject.transform.localPosition = targetWorld;
 
-		// XP popups stay at zero scale and never start the tween, so DoneNDestroy is not reached
+		// NONE popups stay at zero scale and never start the tween, so DoneNDestroy is not reached
 		// for them.
 		if (m_type != eProductType.NONE)
 		{
