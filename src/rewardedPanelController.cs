@@ -224,6 +224,7 @@ public class rewardedPanelController : MonoBehaviour
         AppLovin.InitializeSdk();
         AppLovin.PreloadInterstitial(null);
         ChartboostSDK.Chartboost.didCloseRewardedVideo += didCloseRewardedVideo;
+        RegisterForAdsCallbacks();
     }
 
 

@@ -248,6 +248,21 @@ namespace Game.Tests
             Assert.True(panel.watch_ad_button.interactable);
         }
 
+        [Fact]
+        public void TheRewardedPanelsAdColonyTurnPays()
+        {
+            GameServer.User user = BootAndLogInAsGuest();
+            int sapphires = user.Sapphires;
+            // the rotation's fifth turn
+            PlayerPrefs.SetInt("advcnt", 4);
+
+            Assert.True(m_runner.Call("UiUserHUDOptions", "OnrewardedButtonClicked"));
+            Player.Run(2);
+            Assert.True(m_runner.Call("rewardedPanelController", "showad"));
+            Until(() => user.Sapphires == sapphires + 2 && !Session.m_myPlayerDataAdapter.IsBusy);
+            Assert.Equal(0, PlayerPrefs.GetInt("advcnt"));
+        }
+
         // ---------------------------------------------------------------- the rules they rest on
 
         [Fact]
