@@ -967,13 +967,15 @@ public class FVPlayerDataAdapter
 
     void OnPurchaseCompleted(object obj)
     {
+        Action goldCallback = m_purchasingGoldCallback, sapphiresCallback = m_purchasingSapphiresCallback;
+        m_purchasingGoldCallback = m_purchasingSapphiresCallback = null;
         RefreshUserData(() => 
         {
-            if(m_purchasingGoldCallback != null)
-                m_purchasingGoldCallback();
+            if(goldCallback != null)
+                goldCallback();
 
-            if(m_purchasingSapphiresCallback != null)
-                m_purchasingSapphiresCallback();
+            if(sapphiresCallback != null)
+                sapphiresCallback();
         });
     }
     #endregion

@@ -263,6 +263,29 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("advcnt"));
         }
 
+        [Fact]
+        public void ARewardedViewAfterACoinPackKeepsItsSapphires()
+        {
+            GameServer.User user = BootAndLogInAsGuest();
+            int sapphires = user.Sapphires;
+            // the first listed pack: 100 coins for 2 sapphires
+            Assert.True(m_runner.Call("UiUserHUDOptions", "OnInAppButtonClicked", "false"));
+            Assert.True(m_runner.Call("UiInAppCoinButton", "OnClickBuy"));
+            Player.Run(15); // the popup takes taps after a quarter second
+            Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
+            Until(() => user.Sapphires == sapphires - 2 && !Session.m_myPlayerDataAdapter.IsBusy);
+
+            Assert.True(m_runner.Call("UiInAppController", "OnBackButtonClicked"));
+            Player.Run(30);
+            Assert.True(m_runner.Call("UiUserHUDOptions", "OnrewardedButtonClicked"));
+            Player.Run(2);
+            Assert.True(m_runner.Call("rewardedPanelController", "showad"));
+            Until(() => user.Sapphires == sapphires && !Session.m_myPlayerDataAdapter.IsBusy);
+            Player.Run(60);
+            Assert.Equal(sapphires, user.Sapphires);
+            Assert.Equal(sapphires.ToString(), ActiveOne<UiUserHUDOptions>().m_saphiresCountTxt.text);
+        }
+
         // ---------------------------------------------------------------- the rules they rest on
 
         [Fact]
