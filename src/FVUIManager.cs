@@ -283,7 +283,7 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 		{
 			m_userHUDOptionsController.Init(m_playerdata.m_playerData.m_userData,
 				null, OnClickShop,
-				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming,OnAcheivementUIClicked, OnLeaderBoardUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
+				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming,OnLeaderBoardUIClicked, OnAcheivementUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
 
 
 		}
@@ -291,7 +291,7 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 		{
 			m_userHUDOptionsController.ReInit(m_playerdata.m_playerData.m_userData,
 				null, OnClickShop,
-				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming, OnAcheivementUIClicked, OnLeaderBoardUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
+				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming, OnLeaderBoardUIClicked, OnAcheivementUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
 
 		}
 

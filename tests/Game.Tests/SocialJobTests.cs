@@ -464,7 +464,9 @@ namespace Game.Tests
             alice.Score = 1000;
             GameServer.User me = BootToTheFarm();
 
-            Do(() => Session.Uimanager.OnLeaderBoardUIClicked());
+            // the HUD's own buttons
+            Do(() => Assert.True(m_runner.Call("UiUserHUDOptions", "OnLeaderBoardButtonClicked")));
+            Assert.Empty(Active<AcheivementUserBioScript>());
             List<UserInfoBarScript> bars = Active<UserInfoBarScript>();
             Assert.Equal("1 Alice 900 1000", bars[0].RankText.text + " " + bars[0].NameText.text + " " + bars[0].CoinsText.text + " " + bars[0].ScoreText.text);
             Assert.Equal("2 Me", bars[1].RankText.text + " " + bars[1].NameText.text);
@@ -472,7 +474,7 @@ namespace Game.Tests
             Assert.Equal((30 * me.Level + 30 * me.Coins + 30 * me.Sapphires) / 100, me.Score);
             Do(() => Session.Uimanager.CloseLeaderBoard());
 
-            Do(() => Session.Uimanager.OnAcheivementUIClicked());
+            Do(() => Assert.True(m_runner.Call("UiUserHUDOptions", "OnAchievementsButtonClicked")));
             AcheivementUserBioScript bio = Active<AcheivementUserBioScript>().Single();
             Assert.Equal("Me 6 " + me.Coins, bio.NameText.text + " " + bio.LevelText.text + " " + bio.CoinsText.text);
             Assert.Equal(new[] { "Upgrade to Level 10 6/30", "Upgrade to Level 50 6/100", "Have 5 Members in your Club 0/20", "Upgrade Barn to level 3 1/10", "Upgrade any 5 Crops to level 6 0/20" },
