@@ -1042,7 +1042,7 @@ public class FVGPSession : ISession, QIEventRecv
         // if the scarecrow is there then just start the close attack API
         FVUnitOnMap scarecrow = userSession.PlacedUnitManager.GetScareCrow();
         // With a scarecrow on the map, the attack is reported to the server as 0 damage, and it is
-        // closed once the defended popup is dismissed.
+        // closed once the defended message is shown.
         if (scarecrow != null)
         {
             //  assume 0 damage to the farm 

@@ -778,6 +778,8 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 	public void ShowCaterpillarAttackDefendedByScareCrow(System.Action<int> onClose, int attackID)
 	{
 		FVApplication.instance.m_references.m_popUpManager.ShowHeadsUpText("Barn was successfully saved by the scarecrow !", 3);
+		if (onClose != null)
+			onClose(attackID);
 	}
 
 	public UiCaterpillarHUDOptions CreateCaterpillarHUD()

@@ -166,20 +166,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AScarecrowOnTheFarmDefendsTheBarnWithNoDamage()
+        public void AScarecrowOnTheFarmDefendsTheBarnWithNoDamageAndClosesTheAttack()
         {
+            GameServer.Attack attack = null;
             GameServer.User user = ReturningPlayer(u =>
             {
                 int id = m_server.State.NextId();
                 u.Map[id] = new Newtonsoft.Json.Linq.JObject { ["user_placeable_unit_id"] = id, ["type"] = (int)ePlacableUnitType.SCARE_CROW, ["state"] = 2, ["x_position"] = 0, ["y_position"] = -5, ["current_level"] = 1 };
                 m_server.StartCaterpillarAttack(u.Id, 2, 1, 0);
+                attack = u.Attack;
             });
 
-            // no caterpillar comes: the attack is reported as 0 damage and the barn is kept
-            Assert.True(Player.RunUntil(() => user.Attack.Status == 2, 300));
+            // no caterpillar comes: the attack is reported as 0 damage, the barn is kept and the attack is closed at once
+            Assert.True(Player.RunUntil(() => user.Attack == null, 300), "the attack was not closed");
+            Assert.Equal(2, attack.Status);
             Assert.False(Session.IsCaterpillarAttackGoingOn(true));
             Assert.DoesNotContain(Player.SceneObjects(), go => go.name == "caterpillar");
-            Assert.Empty(user.Attack.Casualties);
+            Assert.Empty(attack.Casualties);
         }
 
         [Fact]
