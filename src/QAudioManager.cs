@@ -134,17 +134,8 @@ public class QAudioManager
             source.loop = audioData.loop;
             source.priority = audioData.Priority;
 
-            // Mute is only ever set here, never cleared, so a reused muted source stays muted
-            // until OnSettingsChanged reaches it while it plays.
-            if (audioData.type == eAudioType.MUSIC && m_isMusicOff)
-            {
-                source.mute = true;
-            }
-
-            if (audioData.type != eAudioType.MUSIC && m_isSoundOff)
-            {
-                source.mute = true;
-            }
+            // A reused source's mute follows the music or sound setting each time it plays.
+            source.mute = audioData.type == eAudioType.MUSIC ? m_isMusicOff : m_isSoundOff;
 
             source.Play();
         }

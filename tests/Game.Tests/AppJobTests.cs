@@ -382,5 +382,24 @@ namespace Game.Tests
             Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
             Assert.False(FVApplication.instance.m_audioManager.IsSoundOff);
         }
+
+        [Fact]
+        public void ATapsSoundAfterTheSoundIsTurnedBackOnIsNotMuted()
+        {
+            BootAndLogInAsGuest();
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            Run("call UiSettingsPanel OnSoundBtnClick");
+            Run("call UiSettingsPanel OnCloseBtnClick");
+            Run("frames 30");
+            // a tap's effect while the sound is off, then the sound on again
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            Run("call UiSettingsPanel OnSoundBtnClick");
+            Run("call UiSettingsPanel OnCloseBtnClick");
+            Run("frames 30");
+
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            AudioSource tap = FVApplication.instance.m_audioManager.FindAudioChannelWhichIsPlaying(AudioConstants.SoundName.SFX_UI_BUTTON_TAP);
+            Assert.False(tap.mute);
+        }
     }
 }
