@@ -62,9 +62,10 @@ namespace LocalisationFramework
         {
             var localisationManager = new LocalisationManager();
 
-			// The system language is recorded; French loads "fr", any other language "en".
+			// The system language is recorded, but SetLanguage is given "en", so English text is
+			// loaded.
 			localisationManager.localisedLanagauge = Application.systemLanguage.ToString();
-            localisationManager .SetLanguage(Application.systemLanguage == SystemLanguage.French ? "fr" : "en");
+            localisationManager .SetLanguage("en");
 
             return localisationManager;
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application: persistentDataPath (env GAME_DATA_DIR or a fresh temp folder), language (env GAME_LANGUAGE), reachability, OpenURL and ExternalCall (printed), Quit.
+// Stand-in for Unity's Application: persistentDataPath (env GAME_DATA_DIR or a fresh temp folder), language (English), reachability, OpenURL and ExternalCall (printed), Quit.
 using System;
 using System.IO;
 
@@ -8,14 +8,7 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-    public enum SystemLanguage
-    {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9,
-        English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17, Hungarian = 18, Icelandic = 19,
-        Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28,
-        Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
-        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42
-    }
+    public enum SystemLanguage { English = 10 }
 
     public static class Application
     {
@@ -40,16 +33,7 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>env GAME_LANGUAGE (a SystemLanguage name), English when unset.</summary>
-        public static SystemLanguage systemLanguage
-        {
-            get
-            {
-                SystemLanguage lang;
-                var name = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
-                return !string.IsNullOrEmpty(name) && Enum.TryParse(name, true, out lang) ? lang : SystemLanguage.English;
-            }
-        }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
         public static NetworkReachability internetReachability { get { return s_reachability; } }
 

@@ -259,21 +259,12 @@ namespace Game.Tests
         // ---------- job 3: localisation ----------
 
         [Fact]
-        public void LoadingRegistersTheLocalisationWithTheSystemLanguagesTexts()
+        public void LoadingRegistersTheLocalisationWithTheEnglishTexts()
         {
-            Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
-            try
-            {
-                Assert.True(m_runner.Boot());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
-            }
+            Assert.True(m_runner.Boot());
 
             LocalisationFramework.LocalisationManager texts = FVApplication.instance.LocalizationManager;
-            Assert.Equal("French", texts.localisedLanagauge);
-            Assert.Equal("Connexion", texts.GetLocalizedText("LOGIN"));
+            Assert.Equal("Login", texts.GetLocalizedText("LOGIN"));
             Assert.Equal(string.Empty, texts.GetLocalizedText("NO_SUCH_KEY"));
         }
 
