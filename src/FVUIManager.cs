@@ -283,7 +283,7 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 		{
 			m_userHUDOptionsController.Init(m_playerdata.m_playerData.m_userData,
 				null, OnClickShop,
-				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming,OnAcheivementUIClicked, OnLeaderBoardUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
+				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming,OnLeaderBoardUIClicked, OnAcheivementUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
 
 
 		}
@@ -291,7 +291,7 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 		{
 			m_userHUDOptionsController.ReInit(m_playerdata.m_playerData.m_userData,
 				null, OnClickShop,
-				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming, OnAcheivementUIClicked, OnLeaderBoardUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
+				OnClickHelp, OnClickInApp, OnLoadMarketButtonClicked, OnOrderboardButtonClicked, OnDealsButtonClicked, OnLoadOtherUserFarmButtonClicked, OnClickSetting, ShowNotificationsUI, OnClickRealFarming, OnClickMiniGames, FVApplication.instance.m_session.NotificationRoutine.GetNotificationCount, Zooming, OnLeaderBoardUIClicked, OnAcheivementUIClicked,OnrewardedvideoUIClicked,OnsplashvideoClicked);
 
 		}
 
@@ -778,6 +778,8 @@ public class FVUiManager : MonoBehaviour, ITouchReciever
 	public void ShowCaterpillarAttackDefendedByScareCrow(System.Action<int> onClose, int attackID)
 	{
 		FVApplication.instance.m_references.m_popUpManager.ShowHeadsUpText("Barn was successfully saved by the scarecrow !", 3);
+		if (onClose != null)
+			onClose(attackID);
 	}
 
 	public UiCaterpillarHUDOptions CreateCaterpillarHUD()

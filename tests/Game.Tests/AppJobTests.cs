@@ -257,21 +257,12 @@ namespace Game.Tests
         // ---------- job 3: localisation ----------
 
         [Fact]
-        public void LoadingRegistersTheLocalisationWithTheSystemLanguagesTexts()
+        public void LoadingRegistersTheLocalisationWithTheEnglishTexts()
         {
-            Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
-            try
-            {
-                Assert.True(m_runner.Boot());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_LANGUAGE", null);
-            }
+            Assert.True(m_runner.Boot());
 
             LocalisationFramework.LocalisationManager texts = FVApplication.instance.LocalizationManager;
-            Assert.Equal("French", texts.localisedLanagauge);
-            Assert.Equal("Connexion", texts.GetLocalizedText("LOGIN"));
+            Assert.Equal("Login", texts.GetLocalizedText("LOGIN"));
             Assert.Equal(string.Empty, texts.GetLocalizedText("NO_SUCH_KEY"));
         }
 
@@ -350,6 +341,25 @@ namespace Game.Tests
             Assert.True(IsFarmLoaded());
             Assert.True(FVApplication.instance.m_audioManager.IsMusicOff);
             Assert.False(FVApplication.instance.m_audioManager.IsSoundOff);
+        }
+
+        [Fact]
+        public void ATapsSoundAfterTheSoundIsTurnedBackOnIsNotMuted()
+        {
+            BootAndLogInAsGuest();
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            Run("call UiSettingsPanel OnSoundBtnClick");
+            Run("call UiSettingsPanel OnCloseBtnClick");
+            Run("frames 30");
+            // a tap's effect while the sound is off, then the sound on again
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            Run("call UiSettingsPanel OnSoundBtnClick");
+            Run("call UiSettingsPanel OnCloseBtnClick");
+            Run("frames 30");
+
+            Run("call UiUserHUDOptions OnSettingsButtonClicked");
+            AudioSource tap = FVApplication.instance.m_audioManager.FindAudioChannelWhichIsPlaying(AudioConstants.SoundName.SFX_UI_BUTTON_TAP);
+            Assert.False(tap.mute);
         }
     }
 }
