@@ -212,6 +212,8 @@ namespace UnityEngine
                 if (f.DeclaringType.Assembly == s_engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                 // the inspector can't wire a [HideInInspector] field: a prefab holds it as the code sets it
                 if (f.IsDefined(typeof(HideInInspector), true)) continue;
+                // a Toggle has a group only where the code or a view file gives it one
+                if (target is UI.Toggle && f.FieldType == typeof(UI.ToggleGroup)) continue;
                 if (f.GetValue(target) != null || !IsSerializableType(f.FieldType)) continue;
                 var value = Blank(f.FieldType, f.Name, owner, depth);
                 if (value != null) f.SetValue(target, value);

@@ -92,6 +92,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MyMarketListsABarnItemWithThePaidAdvertisementForItsSapphires()
+        {
+            GameServer.User user = BootAndLogInAsGuest();
+            int sapphires = user.Sapphires;
+            UiMarketSellItemInfo sell = OpenSellScreenOnFirstBox();
+            Assert.True(sell.IsFreeAdvertizementEnabled);
+
+            // the paid toggle switched on; its handler switches the free one off
+            Assert.True(m_runner.Call("m_paidAdvertizeToggleButton", "set_isOn", "true"));
+            Assert.True(m_runner.Call("UiMarketSellItemInfo", "OnPaidAdvertizementClicked"));
+            Assert.False(sell.IsFreeAdvertizementEnabled);
+            Assert.True(m_runner.Call("UiMarketSellItemInfo", "OnSellButtonClicked"));
+            Until(() => user.Boxes[0].MarketId > 0 && !Session.m_myPlayerDataAdapter.IsBusy);
+
+            // listed with the paid advertisement (2), for its 2 sapphires
+            Assert.Equal(2, user.Boxes[0].Advertise);
+            Assert.Equal(sapphires - 2, user.Sapphires);
+        }
+
+        [Fact]
         public void DealsBoardListsAnAdvertisedItemAndBuysItOnTheSellersFarm()
         {
             GameServer.User sellerUser = OtherPlayer("Seller");
