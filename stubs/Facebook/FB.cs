@@ -61,7 +61,7 @@ namespace Facebook.Unity
         }
 
         // Graph API over the test account: "me" (with "?fields=a,b") is the account (its friends list is empty),
-        // "app/products" lists no products; anything else, pictures included, answers an error.
+        // "me/picture" its picture, "app/products" lists no products; anything else answers an error.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
             GraphResult result = new GraphResult();
@@ -78,6 +78,12 @@ namespace Facebook.Unity
                         if (field == "friends")
                             me["friends"] = new Dictionary<string, object> { { "data", new List<object>() } };
                 result.ResultDictionary = me;
+            }
+            else if (method == HttpMethod.GET && path == "me/picture")
+            {
+                // the account's picture: a blank 1x1 PNG
+                result.Texture = new Texture2D(1, 1, TextureFormat.RGBA32, false);
+                result.Texture.LoadImage(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGP4DwABAQEAsTj2FAAAAABJRU5ErkJggg=="));
             }
             else if (method == HttpMethod.GET && path == "app/products")
                 result.ResultDictionary = new Dictionary<string, object> { { "data", new List<object>() } };

@@ -122,11 +122,13 @@ namespace Game.Tests
             other.Level = 3;
             other.FacebookToken = "fb-test-token";
             Environment.SetEnvironmentVariable("FB_TEST_TOKEN", "fb-test-token");
-            BootAndLogInAsGuest();
+            GameServer.User guest = BootAndLogInAsGuest();
 
             Run("call FVUiManager OnClickSetting");
             Run("call UiSettingsPanel OnFacebookBtnClick");
             Assert.True(Player.RunUntil(() => CommandRunner.Screen().Contains("user2Name: \"Barn Owl\""), 100), "the account choice was not shown");
+            // the signed-in player's Facebook picture is uploaded
+            Assert.True(Player.RunUntil(() => guest.Avatar != null, 100), "the picture was not uploaded");
 
             Run("call UiLoginIntoAccountPopup ClickOKUser2");
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("USER_ID") == other.Id.ToString(), 100), "the chosen account was not stored");
