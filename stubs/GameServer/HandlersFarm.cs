@@ -105,7 +105,8 @@ namespace GameServer
             int level = (int?)placed["current_level"] ?? 1;
             int[] coins = JArray.Parse((string)unit["cost_per_level_in_coins"]).ToObject<int[]>();
             int[] sapphires = JArray.Parse((string)unit["cost_per_level_in_sapphires"]).ToObject<int[]>();
-            Pay(c.U, c.Int(Wparam.CURRENCY_TYPE), coins[Math.Min(level - 1, coins.Length - 1)], sapphires[Math.Min(level - 1, sapphires.Length - 1)]);
+            // the next level's price, as the client's GetCostOfUpgrade(level + 1) reads it
+            Pay(c.U, c.Int(Wparam.CURRENCY_TYPE), coins[Math.Min(level, coins.Length - 1)], sapphires[Math.Min(level, sapphires.Length - 1)]);
             placed["current_level"] = level + 1;
             return true;
         }

@@ -170,7 +170,10 @@ namespace GameServer
                 throw new Fail(LEVEL_NOT_SUFFICIENT, "Level not sufficient");
             g.Invites.Remove(invite);
             if (accept && MemberOf(g, c.U.Id) == null)
+            {
+                c.U.Sapphires -= Math.Max(0, ClubCost(c.U));
                 g.Members.Add(new Membership { UserGroupId = invite.UserGroupId, UserId = c.U.Id, Role = State.ROLE_MEMBER });
+            }
             S.Notify(S.FindUser(invite.InviterId), accept ? "NOTIFICATION_TYPE_ADMIN_INVITE_REQUEST_ACCEPT" : "NOTIFICATION_TYPE_ADMIN_INVITE_REQUEST_REJECT",
                 c.U.Name + (accept ? " joined " : " declined to join ") + g.Title + ".", GroupData(g, c.U));
             return new Reply(0, "Success", new JObject());

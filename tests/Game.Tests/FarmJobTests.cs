@@ -228,15 +228,16 @@ namespace Game.Tests
             Assert.Equal(stored.ToString(), barn.m_currentCount.text);
             Assert.Equal("50", barn.m_maxCount.text);
             Assert.Equal(user.Inventory.Count(i => i.Value > 0), Active<UiBarnSlotButton>().Count);
+            int shown = int.Parse(barn.transform.Find("UpgradeForCoins/Cost").GetComponent<UnityEngine.UI.Text>().text);
 
             Assert.True(m_runner.Call("UiBarnUI", "OnUpgradeWithGoldButtonClicked"));
             Player.Run(15);
             Assert.True(m_runner.Call("UiNormalPopup", "OnYesClicked"));
             Player.Run(60);
 
-            // the barn's level-2 room, for its first upgrade's coin price
+            // the barn's level-2 room, for the coin price the panel showed
             Assert.Equal(75, Session.userSession.GetBarnCapacity());
-            Assert.Equal(coins - 100, user.Coins);
+            Assert.Equal(coins - shown, user.Coins);
             Assert.Equal(2, (int)user.Map.Values.First(u => (int)u["type"] == (int)ePlacableUnitType.BARN)["current_level"]);
         }
 
