@@ -155,6 +155,12 @@ namespace Game.Tests
         public void OrderBoardShipsAnOrderAndTheTruckBringsBackTheRewards()
         {
             m_server.State.Constants["TRUCK_DELIVERY_TIME"] = 5;
+            // a barn that can fill any raw-items order of the first level
+            GameServer.User account = GuestAccount();
+            foreach (int product in new[] { 1, 2, 3, 50, 51, 251, 252 })
+            {
+                account.Inventory[product] = 3;
+            }
             GameServer.User user = BootAndLogInAsGuest();
             FVTruck truck = Session.userSession.truck;
 

@@ -162,6 +162,15 @@ namespace Game.Tests
         // ---------- 2. clubs ----------
 
         [Fact]
+        public void ATapOnTheCarnivalOpensTheClubs()
+        {
+            BootToTheFarm();
+            // the new farm's carnival (stubs/GameServer/data/new_user.json), a cell inside it
+            TapCell(4, 0, 60);
+            Assert.Equal(UiWeekendPanel.Panels.Create_Club, Active<UiWeekendPanel>().Single().CurrentPanel);
+        }
+
+        [Fact]
         public void AClubIsCreatedJoinedShownRenamedInvitedToTrimmedAndLeft()
         {
             GameServer.User bob = OtherPlayer("Bob", 7);
