@@ -43,7 +43,13 @@ namespace GameServer
             Add(Wparam.order_complete, true, CompleteOrders);
             Add(Wparam.order_collectReward, true, CollectOrderRewards);
 
-            Add("caterpillar.getAttack", true, c => AttackJson(c.U));
+            Add("caterpillar.getAttack", true, c =>
+            {
+                // the attack the server's command line has set for this user's next farm load comes now
+                if (S.AttackAtNextLoad.Remove(c.U.Id))
+                    S.StartCaterpillarAttack(c.U.Id, 2, 1, 0);
+                return AttackJson(c.U);
+            });
             Add("caterpillar.updateAttack", true, UpdateAttack);
             Add("caterpillar.closeAttack", true, c => { FindAttack(c); c.U.Attack = null; return true; });
 

@@ -110,6 +110,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAttackGivenOnTheServersCommandLineComesAtTheNextFarmLoad()
+        {
+            GameServer.User user = ReturningPlayer(u => GameServer.Program.ReadOptions(m_server, new[] { "--caterpillar-attack", u.Id.ToString() }));
+            // the first attack's explanation; once read, the caterpillars come
+            Player.Run(30);
+            Assert.True(m_runner.Call("UiNormalPopup", "OnOkClicked"));
+            Assert.True(Player.RunUntil(() => Session.IsCaterpillarAttackGoingOn(), 60), "no attack came");
+            Assert.Equal(1, user.Attack.Status);
+        }
+
+        [Fact]
         public void AnUndefendedAttackReportsFullDamageAndTheServerTakesBarnItems()
         {
             GameServer.User user = ReturningPlayer(u =>
