@@ -92,6 +92,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MyMarketListsABarnItemWithThePaidAdvertisementForItsSapphires()
+        {
+            GameServer.User user = BootAndLogInAsGuest();
+            int sapphires = user.Sapphires;
+            UiMarketSellItemInfo sell = OpenSellScreenOnFirstBox();
+            Assert.True(sell.IsFreeAdvertizementEnabled);
+
+            // the paid toggle switched on; its handler switches the free one off
+            Assert.True(m_runner.Call("m_paidAdvertizeToggleButton", "set_isOn", "true"));
+            Assert.True(m_runner.Call("UiMarketSellItemInfo", "OnPaidAdvertizementClicked"));
+            Assert.False(sell.IsFreeAdvertizementEnabled);
+            Assert.True(m_runner.Call("UiMarketSellItemInfo", "OnSellButtonClicked"));
+            Until(() => user.Boxes[0].MarketId > 0 && !Session.m_myPlayerDataAdapter.IsBusy);
+
+            // listed with the paid advertisement (2), for its 2 sapphires
+            Assert.Equal(2, user.Boxes[0].Advertise);
+            Assert.Equal(sapphires - 2, user.Sapphires);
+        }
+
+        [Fact]
         public void DealsBoardListsAnAdvertisedItemAndBuysItOnTheSellersFarm()
         {
             GameServer.User sellerUser = OtherPlayer("Seller");
@@ -135,6 +155,12 @@ namespace Game.Tests
         public void OrderBoardShipsAnOrderAndTheTruckBringsBackTheRewards()
         {
             m_server.State.Constants["TRUCK_DELIVERY_TIME"] = 5;
+            // a barn that can fill any raw-items order of the first level
+            GameServer.User account = GuestAccount();
+            foreach (int product in new[] { 1, 2, 3, 50, 51, 251, 252 })
+            {
+                account.Inventory[product] = 3;
+            }
             GameServer.User user = BootAndLogInAsGuest();
             FVTruck truck = Session.userSession.truck;
 
