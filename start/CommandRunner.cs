@@ -16,14 +16,17 @@ namespace Start
     ///   down X Y                the finger goes down at a screen point and stays down (held) until up
     ///   move X Y [N]            the held finger moves to a screen point over N frames (8 when not given)
     ///   up                      the held finger is lifted where it is
-    ///   call OBJECT METHOD ...  calls the method on the active object of that name (or path), or on the
-    ///                           active component of that type name; OBJECT#N takes the N-th such object
-    ///                           (from 1) where several share the name; arguments are converted to the
-    ///                           parameter types ("quoted text" keeps spaces), then one frame runs. The
-    ///                           handler may be non-public: a prefab's pointer events call those too
+    ///   call OBJECT METHOD [ARG] the press of a UI element: calls the handler on the active object of that
+    ///                           name (or path), or on the active component of that type name; OBJECT#N
+    ///                           takes the N-th such object (from 1) where several share the name; at most
+    ///                           one argument, as a UI event passes one, converted to the parameter's type
+    ///                           ("quoted text" keeps spaces; for an engine object, the object of the scene
+    ///                           so named); then one frame runs. The handler may be non-public: a prefab's
+    ///                           pointer events call those too. What runs only once a purchase is paid is
+    ///                           refused
     ///   frames N                runs N frames
     ///   screen                  prints the active objects and the texts of their Text components
-    ///   quit                    ends
+    ///   quit                    quits the application as the engine does (PlayerPrefs are written) and ends
     /// Tests can drive it the same way through Execute.
     /// </summary>
     public class CommandRunner
@@ -116,9 +119,10 @@ namespace Start
                         m_output.Write(Screen());
                         break;
                     case "quit":
+                        Application.Quit();
                         return false;
                     default:
-                        m_output.WriteLine("unknown command: " + words[0] + " (tap X Y | down X Y | move X Y [N] | up | call OBJECT METHOD [ARGS] | frames N | screen | quit)");
+                        m_output.WriteLine("unknown command: " + words[0] + " (tap X Y | down X Y | move X Y [N] | up | call OBJECT METHOD [ARG] | frames N | screen | quit)");
                         break;
                 }
             }
@@ -157,11 +161,23 @@ namespace Start
         }
 
         /// <summary>
-        /// Calls the method on the named object; returns false (and says why) when there is no such
-        /// object or method.
+        /// What the game runs only once a purchase has been paid (the listener of IAPButton.onPurchaseComplete
+        /// and what grants the sapphires): a purchase starts at the pack's IAPButton and ends at the billing
+        /// stand-in's answer, never at a typed call.
+        /// </summary>
+        static readonly string[] s_paidOnly = { "UiInAppGemButton.OnClickBuy", "UiInAppController.OnPurchaseSapphiresClicked" };
+
+        /// <summary>
+        /// Calls the method on the named object as a UI element's press does (at most one argument);
+        /// returns false (and says why) when there is no such object or method, or it is refused.
         /// </summary>
         public bool Call(string objectName, string methodName, params string[] args)
         {
+            if (args.Length > 1)
+            {
+                m_output.WriteLine("call: a UI element passes at most one argument");
+                return false;
+            }
             List<object> targets = FindTargets(objectName);
             if (targets.Count == 0)
             {
@@ -178,9 +194,14 @@ namespace Start
                     }
                     ParameterInfo[] parameters = method.GetParameters();
                     int required = parameters.Count(p => !p.IsOptional);
-                    if (args.Length < required || args.Length > parameters.Length)
+                    if (args.Length < required || args.Length > parameters.Length || parameters.Length > 1)
                     {
                         continue;
+                    }
+                    if (s_paidOnly.Contains(method.DeclaringType.Name + "." + methodName))
+                    {
+                        m_output.WriteLine("call: " + method.DeclaringType.Name + "." + methodName + " runs only once a purchase is paid; the pack's IAPButton starts one");
+                        return false;
                     }
                     object[] values = new object[parameters.Length];
                     bool converted = true;
@@ -287,6 +308,12 @@ namespace Start
                 else if (underlying.IsPrimitive || underlying == typeof(decimal))
                 {
                     value = Convert.ChangeType(text, underlying, CultureInfo.InvariantCulture);
+                }
+                else if (underlying == typeof(GameObject) || typeof(Component).IsAssignableFrom(underlying))
+                {
+                    // as a button passes its own component: the scene's object of that name (NAME#N)
+                    value = FindTargets(text).FirstOrDefault(underlying.IsInstanceOfType);
+                    return value != null;
                 }
                 else
                 {

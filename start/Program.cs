@@ -5,7 +5,7 @@ namespace Start
     /// <summary>
     /// Starts the game: builds the startup scene, runs frames until the game waits at the login
     /// screen or the farm, then reads commands from standard input (see CommandRunner). At the end
-    /// of the input it prints the screen and exits.
+    /// of the input it prints the screen and quits the application as the engine does.
     /// The game server's address comes from env GAME_SERVER_URL, the saved data's folder from env
     /// GAME_DATA_DIR.
     /// </summary>
@@ -28,6 +28,7 @@ namespace Start
                 }
             }
             runner.Execute("screen");
+            runner.Execute("quit");
             return 0;
         }
     }

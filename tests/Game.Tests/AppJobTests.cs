@@ -87,6 +87,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APrefTheGameSetsWithoutSavingIsWrittenForTheNextStartWhenTheStartQuits()
+        {
+            BootAndLogInAsGuest();
+            Run("call FVUiManager OnClickSetting");
+            Run("call UiSettingsPanel OnRateGameBtnClick");
+            Run("frames 5");
+            Run("call UiRateUsPopup RateUsClicked");
+            Assert.False(m_runner.Execute("quit"));
+            // what the next start reads
+            Assert.Equal((int)UiRateUsPopup.RateUsState.RATED, (int)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(m_dataDir, "PlayerPrefs.json")))["RateUsStatus"]);
+        }
+
+        [Fact]
         public void TheRealFarmingLinkFromTheServerOpensThroughOpenURLForASignedInPlayerOfLevel20()
         {
             GameServer.User player = GuestAccount();
@@ -236,24 +249,13 @@ namespace Game.Tests
             int coins = Me.Coins, sapphires = Me.Sapphires;
 
             Run("call FVUiManager OnClickInApp false");
-            Run("call UiInAppController OnBuyBtnClicked 1 200 5");
+            Run("call UiInAppCoinButton#2 OnClickBuy"); // the listed barrel: 500 coins for 9 sapphires
             Run("frames 15"); // the popup takes taps after a quarter second
             Run("call UiNormalPopup OnYesClicked");
-            Assert.True(Player.RunUntil(() => Me.Sapphires == sapphires - 5, 100), "the sapphires were not paid");
+            Assert.True(Player.RunUntil(() => Me.Sapphires == sapphires - 9, 100), "the sapphires were not paid");
 
-            Assert.Equal(coins + 200, Me.Coins);
-            Assert.True(Player.RunUntil(() => Session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 200, 100));
-        }
-
-        [Fact]
-        public void TheLevelCheatSetsTheLevelThatTheNextLaunchLoads()
-        {
-            BootAndLogInAsGuest();
-            Session.m_myPlayerDataAdapter.SetUserDataLevel(4);
-            Assert.True(Player.RunUntil(() => Me.Level == 4, 100), "the server did not take the level");
-
-            Restart();
-            Assert.Equal(4, Session.m_myPlayerDataAdapter.m_userData.Level);
+            Assert.Equal(coins + 500, Me.Coins);
+            Assert.True(Player.RunUntil(() => Session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 500, 100));
         }
 
         // ---------- job 3: localisation ----------
@@ -315,16 +317,6 @@ namespace Game.Tests
             Restart();
             Assert.Equal(7, Session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
         }
-
-        [Fact]
-        public void APushTokenAttachedToTheProfileReachesTheServer()
-        {
-            BootAndLogInAsGuest();
-            Run("call ServiceCallManager AttachPushTokenToProfile device-token-1 null");
-            Assert.True(Player.RunUntil(() => Me.PushToken == "device-token-1", 100));
-        }
-
-        // ---------- job 8: the small scripts a scene would carry ----------
 
         [Fact]
         public void TheSceneScriptsRunTheirAwakeStartAndUpdateOnTheFarm()

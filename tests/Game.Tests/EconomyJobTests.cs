@@ -209,6 +209,10 @@ namespace Game.Tests
             packs[0].iapButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Player.Run(60);
             Assert.True(failed);
+            // what runs once a purchase is paid is no press of its own
+            Assert.False(m_runner.Call(packs[0].name, "OnClickBuy"));
+            Assert.False(m_runner.Call("UiInAppController", "OnPurchaseSapphiresClicked", "null"));
+            Player.Run(60);
             Assert.Equal(sapphires, user.Sapphires);
             Assert.Equal(sapphires.ToString(), ActiveOne<UiUserHUDOptions>().m_saphiresCountTxt.text);
 

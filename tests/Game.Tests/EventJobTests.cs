@@ -291,7 +291,7 @@ namespace Game.Tests
             {
                 Assert.True(Player.RunUntil(() => game.status == Farming.Maths.GameController.Status.QuestionDisplayed, 600));
                 Farming.Maths.MoleController mole = game.molesList.First(m => (m.numberText.text == game.answerText.text) == right);
-                game.OnClickMole(mole);   // the mole button's handler
+                Assert.True(m_runner.Call("GameController", "OnClickMole", mole.name));   // the mole button passes its mole
             }
             Assert.True(Player.RunUntil(() => Find<MiniGameOverController>() != null, 600));
             Assert.Equal("20", game.pointsText.text);

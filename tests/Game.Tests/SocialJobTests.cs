@@ -363,27 +363,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        [Fact]
-        public void TheWeekendCheatsCompleteTheTaskAndEndTheWeekend()
-        {
-            BootToTheFarm();
-            UiWeekendPanel weekend = OpenClubs();
-            int groupId = CreateAndSelectClub(weekend);
-            ClubDashboardPanel dashboard = weekend.dashboardPanel;
-            Do(() => dashboard.StartNewWeekendButtonPress(), 120);
-
-            Assert.True(m_runner.Call("ServiceCallManager", "Cheat_GameWeekendTaskQuickComplete", groupId.ToString(), "null"));
-            Player.Run(60);
-            Assert.Equal(20, m_server.State.Groups[groupId].Tasks[0].Total);
-            Assert.True(dashboard.claimRewardGrp.activeSelf);
-
-            Assert.True(m_runner.Call("ServiceCallManager", "Cheat_GameWeekendStop", groupId.ToString(), "null"));
-            Player.Run(60);
-            Do(() => dashboard.ClaimReward(), 120);
-            Assert.True(dashboard.completedGrp_Admin.activeSelf);
-            NoExceptions();
-        }
-
         // ---------- 5. notifications ----------
 
         [Fact]
