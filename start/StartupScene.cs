@@ -47,24 +47,23 @@ namespace Start
                 new GameObject("FVApplication").AddComponent<FVApplication>();
             }
 
+            // The camera rig as FreeFlowCamera reads it: Position untilted, moved by the camera code (it starts at
+            // the map's CameraBounds/Start), the 50 degree tilt on the perspective camera under it; the map's
+            // reference camera beside it, onto which the camera code copies the main camera's pose and field of view.
             GameObject rig = new GameObject("PfCamera");
             GameObject position = new GameObject("Position");
             position.transform.SetParent(rig.transform, false);
-            position.transform.localPosition = new Vector3(23.86645f, 20f, -9.674033f);
-            position.transform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+            position.transform.localPosition = new Vector3(0f, 20f, -16.78f);
 
             GameObject orthographic = new GameObject("OrthographicCamera");
             orthographic.tag = "MainCamera";
             orthographic.transform.SetParent(position.transform, false);
-            Camera camera = orthographic.AddComponent<Camera>();
-            camera.orthographic = true;
+            orthographic.transform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+            orthographic.AddComponent<Camera>();
 
             GameObject mapCamera = new GameObject("OrthographicCamera(Map)");
             mapCamera.transform.SetParent(rig.transform, false);
-            mapCamera.transform.localPosition = position.transform.localPosition;
-            mapCamera.transform.localRotation = position.transform.localRotation;
             Camera reference = mapCamera.AddComponent<Camera>();
-            reference.orthographic = true;
             reference.enabled = false;
 
             new GameObject("GoogleEventListener").AddComponent<GoogleEventListener>();

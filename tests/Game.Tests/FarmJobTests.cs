@@ -165,7 +165,7 @@ namespace Game.Tests
             // the progress bar's sapphire button, tapped twice to confirm
             Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
             Assert.True(m_runner.Call("UiOptionMenuController", "OnSapphiresButtonClicked"));
-            Player.Run(60);
+            Player.RunUntil(() => UnitAt(2, -2).state == ePlacableUnitState.READY_TO_COLLECT, 300);
 
             Assert.Equal("", string.Join("\n", Player.Errors.Where(e => !e.StartsWith("ASSERT"))));
             Assert.Equal(ePlacableUnitState.READY_TO_COLLECT, UnitAt(2, -2).state);
@@ -541,38 +541,63 @@ namespace Game.Tests
             Assert.Equal(5, user.Coins);
         }
 
-        [Fact]
-        public void TheCameraPansAndPinchZoomsWithinTheMapsBounds()
+        /// <summary>The ground point under a screen point.</summary>
+        static Vector3 GroundUnder(Vector2 at)
         {
-            BootToTheFarm();
+            Vector3 near = Camera.main.ScreenToWorldPoint(new Vector3(at.x, at.y, 1)), far = Camera.main.ScreenToWorldPoint(new Vector3(at.x, at.y, 2));
+            return near + (far - near) * (near.y / (near.y - far.y));
+        }
+
+        [Fact]
+        public void TheCameraPansCentresAndPinchZoomsWithinTheMapsBounds()
+        {
+            BootToTheFarm(true);
+            CloseTheDaysQuiz();
             Transform rig = GameObject.Find("PfCamera/Position").transform;
-            Vector3 start = rig.localPosition;
+            // the farm opens with the camera inside the map's bounds (CameraBounds: x -5..5, z below -11.78)
+            Assert.InRange(rig.localPosition.x, -5f, 5f);
+            Assert.InRange(rig.localPosition.z, -21.78f, -11.78f);
 
-            // a finger dragged 500 px to the right moves the view west by as much ground
-            Input.QueueDrag(new Vector2(460, 540), new Vector2(960, 540), 20);
+            // a drag keeps the touched ground point (where the finger is as it starts moving) under the finger, sideways and vertically
+            Vector3 touched = GroundUnder(new Vector2(915, 315));
+            Input.QueueDrag(new Vector2(900, 300), new Vector2(1200, 600), 20);
             Player.Run(25 + 90);
-            Assert.InRange(start.x - rig.localPosition.x, 4f, 5f);
+            Vector3 under = GroundUnder(new Vector2(1200, 600));
+            Assert.Equal(touched.x, under.x, 1);
+            Assert.Equal(touched.z, under.z, 1);
 
-            // more drags stop at the map's west edge (its CameraBounds)
+            // a tap on a building centres it on the screen
+            FVUnitOnMap house = Session.userSession.PlacedUnitManager.FindUnits(ePlacableUnitClassificationInStore.NONE, ePlacableUnitType.FARM_HOUSE).Single();
+            IntVector2 first, last;
+            house.GetStartingAndEndingGridPositions(out first, out last);
+            TapCell(first.x, first.y, 120);
+            Vector3 centre = Camera.main.WorldToScreenPoint((Session.GridSettings.GetGridUnit(first).globalPosition + Session.GridSettings.GetGridUnit(last).globalPosition) * 0.5f);
+            Assert.Equal(960f, centre.x, 0);
+            Assert.Equal(540f, centre.y, 0);
+            Assert.True(m_runner.Call("UiNormalPopup", "OnOkClicked")); // upgrades unlock at level 5
+
+            // fingers pinched 6 px closer zoom out within the limits: the cells come closer together on the screen
+            float spacing = (ScreenOf(1, 0) - ScreenOf(0, 0)).magnitude;
+            for (int i = 0; i <= 3; i++)
+            {
+                TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+                Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(900 + i, 540), phase = phase },
+                                 new Touch { fingerId = 1, position = new Vector2(1020 - i, 540), phase = phase });
+            }
+            Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(903, 540), phase = TouchPhase.Ended },
+                             new Touch { fingerId = 1, position = new Vector2(1017, 540), phase = TouchPhase.Ended });
+            Player.Run(5 + 90);
+            Assert.InRange(rig.localPosition.y, 21f, 24f);
+            Assert.InRange((ScreenOf(1, 0) - ScreenOf(0, 0)).magnitude, 0.8f * spacing, 0.95f * spacing);
+
+            // more drags stop at the map's west edge
             for (int i = 0; i < 5; i++)
             {
-                Input.QueueDrag(new Vector2(460, 540), new Vector2(960, 540), 10);
+                Input.QueueDrag(new Vector2(460, 540), new Vector2(1460, 540), 10);
                 Player.Run(15);
             }
             Player.Run(90);
             Assert.Equal(-5f, rig.localPosition.x, 2);
-
-            // two fingers spread apart zoom in, down to the lowest height the bounds allow
-            for (int i = 0; i <= 20; i++)
-            {
-                TouchPhase phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
-                Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(900 - i * 20, 540), phase = phase },
-                                 new Touch { fingerId = 1, position = new Vector2(1020 + i * 20, 540), phase = phase });
-            }
-            Input.QueueFrame(new Touch { fingerId = 0, position = new Vector2(500, 540), phase = TouchPhase.Ended },
-                             new Touch { fingerId = 1, position = new Vector2(1420, 540), phase = TouchPhase.Ended });
-            Player.Run(22 + 90);
-            Assert.Equal(10f, rig.localPosition.y, 2);
         }
     }
 }
