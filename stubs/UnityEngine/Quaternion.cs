@@ -97,7 +97,7 @@ namespace UnityEngine
                     ey = (float)Math.Atan2(-m20, m00);
                     ez = 0f;
                 }
-                return new Vector3(Wrap(ex * (180f / Mathf.PI)), Wrap(ey * (180f / Mathf.PI)), Wrap(ez * (180f / Mathf.PI)));
+                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
         }
 
