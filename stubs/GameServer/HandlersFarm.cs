@@ -45,8 +45,8 @@ namespace GameServer
 
             Add("caterpillar.getAttack", true, c =>
             {
-                // the attack the server's command line has set for this user's next farm load comes now
-                if (S.AttackAtNextLoad.Remove(c.U.Id))
+                // an attack the server's command line has set for this user comes now, unless one is still open
+                if (c.U.Attack == null && S.AttackAtNextLoad.Remove(c.U.Id))
                     S.StartCaterpillarAttack(c.U.Id, 2, 1, 0);
                 return AttackJson(c.U);
             });

@@ -23,7 +23,7 @@ namespace GameServer
 
         /// <summary>
         /// The options: --port N (8085 when not given); --caterpillar-attack USER_ID (may be repeated): a caterpillar
-        /// attack comes at that user's next farm load, as the real server decides one. Returns the port.
+        /// attack comes at each of that user's next farm loads with no attack open, once per time named, as the real server decides one. Returns the port.
         /// </summary>
         public static int ReadOptions(Server server, string[] args)
         {

@@ -118,8 +118,8 @@ namespace GameServer
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         public readonly Dictionary<int, Group> Groups = new Dictionary<int, Group>();
         public readonly Dictionary<int, User> MarketSeller = new Dictionary<int, User>();
-        /// <summary>The users whose next farm load meets a caterpillar attack (the command line's --caterpillar-attack).</summary>
-        public readonly HashSet<int> AttackAtNextLoad = new HashSet<int>();
+        /// <summary>The users whose next farm loads meet a caterpillar attack, once per time named (the command line's --caterpillar-attack).</summary>
+        public readonly List<int> AttackAtNextLoad = new List<int>();
 
         /// <summary>The clock every handler reads (tests may replace it).</summary>
         public Func<DateTime> Clock = () => DateTime.UtcNow;

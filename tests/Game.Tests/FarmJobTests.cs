@@ -402,6 +402,7 @@ namespace Game.Tests
             Assert.Equal(new IntVector2(4, -3), now);
             Assert.Equal(new Vector3(4, 0, -3), horse.GetGlobalPosition());
             Assert.True(Session.GridSettings.GetGridUnit(now).IsAccessible);
+            Assert.Equal("SFX_HORSE_WALKING", horse.GetGameObject().GetComponentInChildren<AudioSource>().clip.name);
         }
 
         [Fact]
