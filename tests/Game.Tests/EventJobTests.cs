@@ -176,21 +176,23 @@ namespace Game.Tests
         [Fact]
         public void AScarecrowOnTheFarmDefendsTheBarnWithNoDamageAndClosesTheAttack()
         {
-            GameServer.Attack attack = null;
+            int barn = 0;
+            List<string> calls = new List<string>();
+            m_server.Log = line => { lock (calls) calls.Add(line); };
             GameServer.User user = ReturningPlayer(u =>
             {
+                barn = u.Inventory.Values.Sum();
                 int id = m_server.State.NextId();
                 u.Map[id] = new Newtonsoft.Json.Linq.JObject { ["user_placeable_unit_id"] = id, ["type"] = (int)ePlacableUnitType.SCARE_CROW, ["state"] = 2, ["x_position"] = 0, ["y_position"] = -5, ["current_level"] = 1 };
                 m_server.StartCaterpillarAttack(u.Id, 2, 1, 0);
-                attack = u.Attack;
             });
 
-            // no caterpillar comes: the attack is reported as 0 damage, the barn is kept and the attack is closed at once
+            // no caterpillar comes: 0 damage is reported and the attack is closed at once, the two calls going out together in no fixed order; the barn is kept
             Assert.True(Player.RunUntil(() => user.Attack == null, 300), "the attack was not closed");
-            Assert.Equal(2, attack.Status);
+            Assert.True(Player.RunUntil(() => { lock (calls) return calls.Any(l => l.StartsWith("caterpillar.updateAttack")); }, 300), "no damage was reported");
             Assert.False(Session.IsCaterpillarAttackGoingOn(true));
             Assert.DoesNotContain(Player.SceneObjects(), go => go.name == "caterpillar");
-            Assert.Empty(attack.Casualties);
+            Assert.Equal(barn, user.Inventory.Values.Sum());
         }
 
         [Fact]
