@@ -208,7 +208,7 @@ public class AchievementController : MonoBehaviour {
             star = 2;
             colorindex = 2;
         }
-        else if (noOfCrops >= 6 && noOfCrops < 10)
+        else if (noOfCrops >= 5 && noOfCrops < 10)
         {
             star = 1;
             colorindex = 1;
