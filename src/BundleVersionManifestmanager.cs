@@ -162,10 +162,18 @@ public class BundleVersionManifestManager
                 if (string.IsNullOrEmpty(www.error))
                 {
                     Debug.Log("Download Success\n" + www.text);
-                    using (TextReader reader = new StringReader(www.text))
+                    try
                     {
-                        XmlSerializer serializer = new XmlSerializer(typeof(BundleVersionManifest));
-                        remoteManifest = (BundleVersionManifest)serializer.Deserialize(reader);
+                        using (TextReader reader = new StringReader(www.text))
+                        {
+                            XmlSerializer serializer = new XmlSerializer(typeof(BundleVersionManifest));
+                            remoteManifest = (BundleVersionManifest)serializer.Deserialize(reader);
+                        }
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogWarning("Deserialize Error:" + e.Message);
+                        remoteManifest = null;
                     }
 
                     if (remoteManifest != null && remoteManifest.Version > 0)
@@ -174,6 +182,10 @@ public class BundleVersionManifestManager
                         // The raw server text is kept so it can be written to disk unchanged.
                         remoteManifestData = www.text;
                         remoteManifest.Init();
+                    }
+                    else
+                    {
+                        remoteManifest = null;
                     }
                 }
                 else
