@@ -501,6 +501,9 @@ public class FVPlacedUnitManager
         }
 
         m_mapUnits.Clear();
+        m_animalMapUnits.Clear();
+        m_barn = null;
+        m_market = null;
     }
     public FVUnitOnMap CreateNewUnitToBePlaced(Model.ePlacableUnitType type)
     {
