@@ -613,6 +613,8 @@ public class FVPlayerDataAdapter
 
         if (obj == null)
         {
+            if(m_onCropUpgradeRefreshCallback != null)
+                m_onCropUpgradeRefreshCallback();
             return;
         }
 
@@ -787,6 +789,13 @@ public class FVPlayerDataAdapter
         else
         {
             QDebug.Assert(false, "we are supposed to get array here");
+
+            if (m_onLoadingInventoryCompleted != null)
+                m_onLoadingInventoryCompleted();
+
+            m_onLoadingInventoryCompleted = null;
+
+            m_loadingInventory = false;
         }
     }
     #endregion
@@ -833,7 +842,8 @@ public class FVPlayerDataAdapter
 
         var responseObject = response as Model.FVOrderBoardBox[];
 
-        m_playerData.OnOrderboardLoaded(responseObject);
+        if (responseObject != null)
+            m_playerData.OnOrderboardLoaded(responseObject);
         m_playerData.OnLoaded();
 
         if (m_onLoadingMyOrderboardCompleted != null)
@@ -944,6 +954,13 @@ public class FVPlayerDataAdapter
         else
         {
             QDebug.Assert(false, "Why did we get wrong response");
+
+            if (m_onUserDataLoadedCallback != null)
+                m_onUserDataLoadedCallback();
+
+            m_onUserDataLoadedCallback = null;
+
+            m_loadingUserData = false;
         }
     }
     #endregion
