@@ -394,8 +394,9 @@ public class FVTruck
             QDebug.Assert(false, "Previous order board reward call response was null");
         }
 
-        // The state only advances after the reply, even when rewards were null.
-        if (nextState != eState.UNKNOWN)
+        // A failed collection keeps the truck waiting so a tap can retry; a shipment already
+        // handed over still leaves.
+        if (nextState != eState.UNKNOWN && (rewards != null || nextState == eState.DELIVERING_SHIPMENT))
         {
             SetState(nextState);
         }
