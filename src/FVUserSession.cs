@@ -132,20 +132,20 @@ public class FVUserSession
         Delegates.FVDelegatesAndEvents.eventOnPlacedUnitClicked_Event -= OnPlacableUnitClicked;
         Delegates.FVDelegatesAndEvents.eventOnPlacedUnitClicked_Event -= OnMouseClickAction;
 
-        m_placedUnitManger.Clear();
-        m_unitOnMapPlacer.DeInit();
-        m_clickableObjectListener.DeInit();
-        m_placedUnitAndMapAdapter.DeInit();
+        isDeInited = true;
 
-        m_truck.DeInit();
+        if (m_placedUnitManger != null) m_placedUnitManger.Clear();
+        if (m_unitOnMapPlacer != null) m_unitOnMapPlacer.DeInit();
+        if (m_clickableObjectListener != null) m_clickableObjectListener.DeInit();
+        if (m_placedUnitAndMapAdapter != null) m_placedUnitAndMapAdapter.DeInit();
+
+        if (m_truck != null) m_truck.DeInit();
         m_truck = null;
 
-        m_AdTruck.DeInit();
+        if (m_AdTruck != null) m_AdTruck.DeInit();
         m_AdTruck = null;
 
         m_mainSession.GridSettings.Clear();
-
-        isDeInited = true;
     }
 
     public void LoadSelf()
