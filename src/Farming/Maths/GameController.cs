@@ -730,6 +730,7 @@ namespace Farming.Maths
             if(status != GameController.Status.GameOver)
             {
                 CancelInvoke();
+                StopAllCoroutines();
                 status = GameController.Status.GameOver;
                 ResetTween();
                 session.ShowMiniGameOverPopup(endPopup, hitCount, 0, false);
