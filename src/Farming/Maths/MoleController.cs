@@ -49,7 +49,6 @@ namespace Farming.Maths
         /// </summary>
         public void StartPoppingOut()
         {   
-            shuffleStatus = ShuffleStatus.NotInProgress;
             if (gameController.moleListAnsOff.Count < 1)
             {
                 if (!gameController.moleListAnsOn.Contains(option))
