@@ -20,7 +20,7 @@ public class GameWeekendGetDetailsService : ServiceCallBase {
     m_responseHandler.SetMultipleResponseCodesExpected ();
     m_responseHandler.Init (typeof(GameWeekendDetails), OnRequestCompleted);
 
-    m_request = new WWWPostRequest("http://api.gameserver.example/API-V3/rest.php?methodName=groupTask.getList", m_mono, m_responseHandler);
+    m_request = new WWWPostRequest("https://api.gameserver.example/API-V3/rest.php?methodName=groupTask.getList", m_mono, m_responseHandler);
     m_request.AddField("applicationKey", APP_KEY);
     m_request.AddField("userId", userID);
     m_request.AddField("accessToken", accessKey);
