@@ -19,7 +19,7 @@ public class GameWeekendGetTaskInfoCreateService : ServiceCallBase {
     m_responseHandler = new ResponseHandler ();
     m_responseHandler.Init (typeof(GameWeekendTask), OnRequestCompleted);
 
-    m_request = new WWWPostRequest("http://api.gameserver.example/API-V3/rest.php?methodName=groupTask.getDetail", m_mono, m_responseHandler);
+    m_request = new WWWPostRequest("https://api.gameserver.example/API-V3/rest.php?methodName=groupTask.getDetail", m_mono, m_responseHandler);
     m_request.AddField("applicationKey", APP_KEY);
     m_request.AddField("userId", userID);
     m_request.AddField("accessToken", accessKey);
