@@ -29,7 +29,7 @@ public class GetMyUserDataServiceCall : ServiceCallBase {
       m_responseHandler.MarkThisLowPriority (true);
     }
 
-   	m_request = new WWWPostRequest("http://api.gameserver.example/API-V3/rest.php?methodName=user.get", m_mono, m_responseHandler);
+   	m_request = new WWWPostRequest("https://api.gameserver.example/API-V3/rest.php?methodName=user.get", m_mono, m_responseHandler);
 
     m_request.AddField("applicationKey", APP_KEY);
     m_request.AddField("accessToken", accessKey);
