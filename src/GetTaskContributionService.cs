@@ -32,7 +32,7 @@ public class GetTaskContributionService : ServiceCallBase
                 break;
         }
 
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=groupTask.getContribution", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=groupTask.getContribution", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("userId", userId);
         m_request.AddField("accessToken", accessToken);
