@@ -16,7 +16,7 @@ public class GroupChangeMinService : ServiceCallBase
         m_responseHandler = new ResponseHandler();
 
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=group.update", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=group.update", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("userId", userId);
         m_request.AddField("accessToken", accessToken);
