@@ -17,7 +17,7 @@ public class GroupCreateService : ServiceCallBase
         m_responseHandler = new ResponseHandlerForCreateGroup();
         m_responseHandler.Init(typeof(GroupCreateResponse), OnRequestCompleted);
         m_responseHandler.SetMultipleResponseCodesExpected();
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=group.create", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=group.create", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("userId", userId);
         m_request.AddField("accessToken", accessToken);
@@ -90,6 +90,8 @@ public class GroupCreateService : ServiceCallBase
                 else
                 {
                     QDebug.Assert(false, " this needs to be handled ");
+                    OnResponseInvalid(response, responseBase.responseInfo);
+                    return;
                 }
 
                 OnResponseSuccess(obj);

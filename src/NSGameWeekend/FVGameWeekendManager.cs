@@ -461,6 +461,7 @@ namespace NSGameWeekend
                                     else
                                     {
                                         QDebug.Assert(false, string.Empty);
+                                        ui.EnableLoadingGear(false);
                                     }
                                 });
                             });
