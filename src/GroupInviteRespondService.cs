@@ -86,9 +86,10 @@ public class GroupInviteRespondService : ServiceCallBase
                 }
                 else
                 {
-                    // An unmapped code is still reported as success with the default status
-                    // SUCCESS.
+                    // An unmapped code is reported as an invalid response.
+                    OnResponseInvalid(response, responseBase.responseInfo);
                     QDebug.Assert(false, " this needs to be handled ");
+                    return;
                 }
 
                 OnResponseSuccess(inviteRespondResponse);
