@@ -105,9 +105,10 @@ public class GroupJoinService : ServiceCallBase
                 }
                 else
                 {
-                    // An unmapped code still reaches OnResponseSuccess with Status left at
-                    // SUCCESS.
+                    // An unmapped code is reported as an invalid response.
                     QDebug.Assert(false, " this needs to be handled ");
+                    OnResponseInvalid(response, responseBase.responseInfo);
+                    return;
                 }
 
                 OnResponseSuccess(groupJoinResponse);
