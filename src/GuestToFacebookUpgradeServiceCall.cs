@@ -47,7 +47,7 @@ public class GuestToFacebookUpgradeServiceCall : ServiceCallBase {
     m_responseHandler.Init (typeof(Response), OnRequestCompleted);
     m_responseHandler.SetMultipleResponseCodesExpected ();
 
-    m_request = new WWWPostRequest("http://api.gameserver.example/API-V3/rest.php?methodName=user.guestToRegisteredUser", m_mono, m_responseHandler);
+    m_request = new WWWPostRequest("https://api.gameserver.example/API-V3/rest.php?methodName=user.guestToRegisteredUser", m_mono, m_responseHandler);
     m_request.AddField("applicationKey", APP_KEY);
     m_request.AddField("accessToken", accessKey);
     m_request.AddField("userId", userID);
