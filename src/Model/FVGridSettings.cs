@@ -123,8 +123,8 @@ namespace Model {
 		}
 		public IntVector2 GetReverseIndex(IntVector2 index)
 		{
-            index.x = MaxColumns - index.x;
-            index.y = MaxRows - index.y;
+            index.x = MaxColumns - 1 - index.x;
+            index.y = MaxRows - 1 - index.y;
 			return index;
 		}
 		public void OnEnable()
