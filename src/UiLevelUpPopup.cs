@@ -61,7 +61,7 @@ public class UiLevelUpPopup : UiPopupBase, ITouchReciever
 
         // Item prefabs are read by child index: 0 is the icon, 2 the name, and for rewards 1/0 the
         // quantity and 3 a hidden extra.
-        foreach (ePlacableUnitType PlacableUnitType in playerdata.GetCurrentLevel.unlockedPlacableUnitList)
+        foreach (ePlacableUnitType PlacableUnitType in playerdata.GetCurrentLevel.unlockedPlacableUnitList ?? new ePlacableUnitType[0])
         {
             GameObject item = Instantiate(unlockedItem);
             item.transform.SetParent(unlockedItemParent,false);

@@ -196,7 +196,7 @@ namespace Model
 				}
 			}
 
-			if (levelData.unlockedPlacableUnitList != null)
+			if (levelData.AllAvailablePlacableUnits != null)
 			{
 				// Example: two units allowed by earlier levels plus one listed here gives 3 for
 				// this level.
