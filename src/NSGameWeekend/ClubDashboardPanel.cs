@@ -182,7 +182,7 @@ namespace NSGameWeekend
 					{
 						// Ownership is found by comparing the owner id as text with the login user
 						// id.
-						bool flag3 = this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
+						bool flag3 = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
 						if (flag3)
 						{
 							this.completedGrp_Admin.SetActive(true);
@@ -194,7 +194,7 @@ namespace NSGameWeekend
 					}
 					else
 					{
-						bool flag4 = this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
+						bool flag4 = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
 						if (flag4)
 						{
 							this.taskNeverStartedGrp_Admin.SetActive(true);
@@ -258,7 +258,7 @@ namespace NSGameWeekend
 			bool flag = FVApplication.instance.m_session.GameWeekendManager == null || FVApplication.instance.m_session.GameWeekendManager.CurrentGroup == null;
 			if (!flag)
 			{
-				bool flag2 = this.manager.CurrentGroup != null && !this.weekendPanel.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards() && this.manager.CurrentGroup.CurrentTask != null;
+				bool flag2 = this.manager.CurrentGroup != null && (this.weekendPanel.manager.CurrentGroup.GroupDetails == null || !this.weekendPanel.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards()) && this.manager.CurrentGroup.CurrentTask != null;
 				if (flag2)
 				{
 					bool flag3 = this.manager.CurrentGroup.CurrentTask.GroupTaskId != this.previousTaskID;
