@@ -50,9 +50,8 @@ namespace NSGameWeekend
         private void OnClubSearchComplete(object response)
         {
             groupList = response as GroupSearchService.GroupSearchResponse[];
-            // Assumes the response is always an array. A null or other type would throw here and
-            // leave the loading gear on.
-            if (groupList.Length > 0)
+            // A null or non-array response is treated the same as an empty result.
+            if (groupList != null && groupList.Length > 0)
             {
                 PopulateClubView();
                 noClubsFoundInSearchGO.SetActive(false);
