@@ -116,15 +116,24 @@ public class NotificationGetService : ServiceCallBase
         public bool isRemoved_dirty;
 
         /// <summary>
-        /// Enum.Parse is case-sensitive and throws on a name missing from eType, which fails
-        /// deserialization of the whole response.
+        /// Enum.Parse is case-sensitive; a null value or a name missing from eType leaves the
+        /// type at its default value and marks the entry removed, so it is not shown and the rest of
+        /// the response still deserializes.
         /// </summary>
         [JsonProperty("notification_type")]
         public string SetType
         {
             set
             {
-                type = (eType)Enum.Parse(typeof(eType), value);
+                try
+                {
+                    type = (eType)Enum.Parse(typeof(eType), value);
+                }
+                catch (Exception)
+                {
+                    type = default(eType);
+                    isRemoved_dirty = true;
+                }
             }
         }
 
