@@ -215,18 +215,18 @@ namespace Options
 
             m_isIngredientsDragged = false;
 
-            // The hovered unit is checked, but the queue request goes to the clicked unit; a drop
-            // on another building of the same type acts on the clicked one.
+            // The hovered unit is checked and receives the queue request; a drop on another
+            // building of the same type acts on that building.
             if (m_currenlyHoveringOverUnit != null && m_currenlyHoveringOverUnit.m_placableUnitData.isThisBuildingTypeClassification() && m_currenlyHoveringOverUnit.m_placableUnitData.CanProduceProduct(m_selectedProductType))
             {
                 if (m_currenlyHoveringOverUnit.m_placedUnitPlayerData.CanAddItemToQueue())
                 {
                     // Production is refused while finished goods wait to be collected.
-                    if (m_controller.clickedUnitOnMap.m_placedUnitPlayerData.DoWeHaveAnyFinishedProducts() == false)
+                    if (m_currenlyHoveringOverUnit.m_placedUnitPlayerData.DoWeHaveAnyFinishedProducts() == false)
                     {
                         if (FVApplication.instance.m_session.userSession.PlayerData.DoIHaveIngredientsToProduceThis(this.m_selectedProductType))
                         {
-                            AddToQueueAndConfirm(m_controller.clickedUnitOnMap, m_selectedProductType, (response) =>
+                            AddToQueueAndConfirm(m_currenlyHoveringOverUnit, m_selectedProductType, (response) =>
                             {
                                 if (response)
                                 {
