@@ -187,10 +187,10 @@ namespace Options
 			int time = 0;
 			int totalTime = 0;
 			// When the clicked unit is the parent of the selection, the bar follows the child with
-			// the most time left. That child is cached until Clear resets it.
+			// the most time left. That child is cached until Clear resets it or its product ends.
 			if(m_controller.parentOfSelectedUnitOnMap != null && m_controller.clickedUnitOnMap == m_controller.parentOfSelectedUnitOnMap)
 			{
-				if(m_unitWithMaxProductionTime == null)
+				if(m_unitWithMaxProductionTime == null || m_unitWithMaxProductionTime.GetCurrentProcessingProduct() == null)
 				{
 					m_unitWithMaxProductionTime = GetUnitWithMaxProductionTime ();
 				}
