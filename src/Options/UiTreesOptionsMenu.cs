@@ -50,7 +50,7 @@ namespace Options
 				}
 				else if(m_controller.clickedUnitOnMap.m_placedUnitPlayerData.completedItems.Count > 0)
 				{
-					EnableSythe(false);
+					EnableSythe(true);
 					EnableUI(false, false, false);
 
 				}
