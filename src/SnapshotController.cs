@@ -6,6 +6,7 @@ using System.Collections;
 public class SnapshotController : MonoBehaviour
 {
     public RawImage snap;
+    private Texture2D lastSnapTexture;
 
     private void Start()
     {
@@ -32,6 +33,11 @@ public class SnapshotController : MonoBehaviour
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         // Apply uploads the read pixels to the GPU; without it the RawImage would show stale data.
         tex.Apply();
+        if (lastSnapTexture != null)
+        {
+            Destroy(lastSnapTexture);
+        }
+        lastSnapTexture = tex;
         snap.texture = tex;
         snap.gameObject.SetActive(true);
     }
