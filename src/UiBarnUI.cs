@@ -86,6 +86,11 @@ public class UiBarnUI : MonoBehaviour
     {
     }
 
+    void OnDestroy()
+    {
+        FVDelegatesAndEvents.OnBuildingUpgraded_Event -= OnBuildingUpgraded;
+    }
+
     public void Init(FVPlacableUnitData barnData, FVPlacedUnitData barnInstanceData, FVStorageUnitData storageData, ReturnIntDelegate getinventoryItemCount, ReturnIntDelegate getInventoryMaxCountDelegate, ReturnIntDelegate getInventoryNextLevelMaxCountDelegate, GetProductData getProductDelegate, List<FVInventoryItem> inventoryItems, Action onBackButtonClicked, Action<eCurrency> onBarnUpgradeClicked)
     {
         m_getProductDataDelegate = getProductDelegate;
@@ -178,6 +183,7 @@ public class UiBarnUI : MonoBehaviour
                 }
                 else
                 {
+                    m_upgradeButtonForSapphiresSingleCurrency.SetActive(false);
                     m_upgradeButtonForSapphires.SetActive(true);
                     m_upgradeCurrencyValueTxtForSapphires.text = m_placableUnitData.GetCostOfUpgrade(m_placedUnitData.GetLevel() + 1, eCurrency.SAPPHIRES).ToString();
                     m_upgradeButtonForCoins.SetActive(true);
@@ -188,6 +194,7 @@ public class UiBarnUI : MonoBehaviour
             else
             {
                 m_upgradeToNextLevelTxt.text = "barn is fully upgraded !";
+                m_upgradeButtonForSapphiresSingleCurrency.SetActive(false);
                 m_upgradeButtonForSapphires.SetActive(false);
                 m_upgradeButtonForCoins.SetActive(false);
                 m_orText.SetActive(false);
