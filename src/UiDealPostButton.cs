@@ -28,8 +28,16 @@ public class UiDealPostButton : MonoBehaviour
     {
         m_dealBoxDetails = _dealBoxDetails;
         FVProductData productData = FVApplication.instance.m_session.GetProduct(_dealBoxDetails.productType);
-        icon.sprite = productData.Icon;   
-        productName.text = productData.Name;
+        if (productData != null)
+        {
+            icon.sprite = productData.Icon;
+            productName.text = productData.Name;
+        }
+        else
+        {
+            icon.sprite = null;
+            productName.text = string.Empty;
+        }
         userName.text = _dealBoxDetails.userName;
         quantity.text = "x" + _dealBoxDetails.quantity.ToString();
         itemPrice = _dealBoxDetails.cost;

@@ -154,10 +154,9 @@ public class UiMarketBoxButton : MonoBehaviour
             }
             else
             {
-                // The session must hold product data for every type but NONE, or the icon line
-                // fails.
+                // A type with no product data in the session shows no icon.
                 Model.FVProductData productData = FVApplication.instance.m_session.GetProduct(m_productType);
-                productIcon.sprite = productData.Icon;
+                productIcon.sprite = productData != null ? productData.Icon : null;
                 createDealGrp.SetActive(false);
                 itemAvailableGrp.SetActive(true);
                 costDetailsGrp.SetActive(true);
