@@ -121,6 +121,7 @@ public class UiLoadingScreen : MonoBehaviour
         {
             rtfMessages[i].SetActive(false);
         }
+        rtfMessages[rand].SetActive(true);
         rtfMessagesParent.SetActive(true);
         StartCoroutine(iMoveToPosition(rtfMessagesParent, initialPosition.localPosition, finalPosition.localPosition, 500));
 
