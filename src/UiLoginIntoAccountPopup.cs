@@ -120,7 +120,11 @@ public class UiLoginIntoAccountPopup : UiPopupBase, ITouchReciever
                             QDebug.Assert(response != null);
                             // An account that matches our own user ID counts as none, so the
                             // choice screen is skipped.
-                            if (response.DoWeHaveOneMoreAccout() && response.userID != myUserData.userIDCastedToInt)
+                            if (response == null)
+                            {
+                                SetNextState(State.RESTARTING);
+                            }
+                            else if (response.DoWeHaveOneMoreAccout() && response.userID != myUserData.userIDCastedToInt)
                             {
                                 SetNextState(State.CHOOSING_USER_DATA);
                             }
@@ -152,7 +156,7 @@ public class UiLoginIntoAccountPopup : UiPopupBase, ITouchReciever
 
                             var thisresponse = obj as GuestToFacebookUpgradeServiceCall.Response;
                             QDebug.Assert(thisresponse != null);
-                            if (thisresponse.DoWeHaveAccessToken())
+                            if (thisresponse != null && thisresponse.DoWeHaveAccessToken())
                             {
                                 // With a chosen id above zero, that id becomes the stored user;
                                 // otherwise our own ID is kept. The token is written along with it
