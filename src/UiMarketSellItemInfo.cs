@@ -340,6 +340,7 @@ public class UiMarketSellItemInfo : MonoBehaviour
                         else
                         {
                             currPrice--;
+                            setPrice = currPrice;
                         }
                     }
                     break;
