@@ -233,9 +233,9 @@ public class UiProductCompletedHoverFeedback : iParticle
     void DoTransation(int index)
     {
         GameObject anim = m_images[index].m_buttons.gameObject;
-        // The scale tween has no completion, so DoTransitionCompleted never runs from this path
-        // and the icon keeps isInTransition set.
-        LeanTween.scale(anim, Vector3.zero, 0.01f);
+        // When the scale tween completes, DoTransitionCompleted resets the icon and clears
+        // isInTransition.
+        LeanTween.scale(anim, Vector3.zero, 0.01f).setOnComplete(() => DoTransitionCompleted(index));
         m_images[index].isInTransition = true;
         EnableOrDisableShineIfNeeded();
     }
