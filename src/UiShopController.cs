@@ -515,9 +515,9 @@ public class UiShopController : MonoBehaviour, ITouchReciever
 				playerPlacedUnits += FVApplication.instance.m_session.m_myPlayerDataAdapter.GetPlacedUnitCount(placableUnitData.AliasTypes[i]);
 			}
 		}
-		// Unlike GenerateShopPanels, the tutorial restriction is not applied here, so a refreshed
-		// item can become enabled.
-		shopItem.Init(placableUnitData, playerMaxUnits > playerPlacedUnits, playerPlacedUnits, playerMaxUnits, nextUnlockLevelCount, true, OnClick);
+		// As in GenerateShopPanels, the tutorial restriction is applied here, so a refreshed
+		// item stays disabled unless the tutorial permits its type.
+		shopItem.Init(placableUnitData, (!m_tutorialProperties.IsShopScreenFunctionalityLimited() || m_tutorialProperties.GetShopScreenPlacableUnitTypeEnabled() == placableUnitData.type) && playerMaxUnits > playerPlacedUnits, playerPlacedUnits, playerMaxUnits, nextUnlockLevelCount, true, OnClick);
     }
 
     private UiShopItem GetShopItemOfType(Model.ePlacableUnitType type)
