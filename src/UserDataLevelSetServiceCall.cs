@@ -24,7 +24,7 @@ public class UserDataLevelSetServiceCall : ServiceCallBase {
     m_responseHandler = new ResponseHandler ();
     m_responseHandler.Init (typeof(bool), OnRequestCompleted);
 
-    m_request = new WWWPostRequest("http://api.gameserver.example/API-V3/rest.php?methodName=debug.levelUpdate", m_mono, m_responseHandler);
+    m_request = new WWWPostRequest("https://api.gameserver.example/API-V3/rest.php?methodName=debug.levelUpdate", m_mono, m_responseHandler);
     m_request.AddField("applicationKey", APP_KEY);
     m_request.AddField("accessToken", accessKey);
     m_request.AddField("userId", userID);
