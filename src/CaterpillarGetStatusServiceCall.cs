@@ -22,7 +22,7 @@ public class CaterpillarGetStatusServiceCall : ServiceCallBase
         this.Init(onResponseRecievedCallback);
         m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(Response), OnRequestCompleted);
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=caterpillar.getAttack", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=caterpillar.getAttack", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("accessToken", accessKey);
         m_request.AddField("userId", userID);

@@ -23,7 +23,7 @@ public class ChatGetCall : ServiceCallBase
         m_responseHandler.Init(typeof(ChatGetResponse), OnRequestCompleted);
         m_responseHandler.MarkThisLowPriority(true);
         m_responseHandler.SendCallbackOnFailure(onFailedCallback);
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=group.chatGet", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=group.chatGet", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("userId", userID);
         m_request.AddField("accessToken", accessKey);

@@ -21,7 +21,7 @@ public class Cheats_AwardSapphiresServiceCall : ServiceCallBase
         this.Init(callback);
         m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
-        m_request = new UniWWWKit.WWWPostRequest("http://api.game-server.example/API-V3/rest.php?methodName=debug.awardSapphires", m_mono, m_responseHandler);
+        m_request = new UniWWWKit.WWWPostRequest("https://api.game-server.example/API-V3/rest.php?methodName=debug.awardSapphires", m_mono, m_responseHandler);
         m_request.AddField("applicationKey", "YOUR_APPLICATION_KEY");
         m_request.AddField("accessToken", accessKey);
         m_request.AddField("userId", userID);
