@@ -55,8 +55,14 @@ namespace Game.Tests
 
             UiMarketSellItemInfo sell = OpenSellScreenOnFirstBox();
             Assert.Equal(eProductType.WHEAT, sell.item.type);
+            // a price raised and lowered again for one unit is the unit price that a second unit takes
+            sell.OnClickPlusDown((int)UiMarketSellItemInfo.IncrementType.cost);
+            sell.OnClickPlusUp();
+            sell.OnClickMinusDown((int)UiMarketSellItemInfo.IncrementType.cost);
+            sell.OnClickMinusUp();
             sell.OnClickPlusDown((int)UiMarketSellItemInfo.IncrementType.quantity);
             sell.OnClickPlusUp();
+            Assert.Equal(2, sell.currPrice);
             sell.OnClickPlusDown((int)UiMarketSellItemInfo.IncrementType.cost);
             sell.OnClickPlusUp();
             Assert.True(sell.IsFreeAdvertizementEnabled);
@@ -194,6 +200,13 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => PlayerPrefs.GetInt("TruckState") == (int)FVTruck.eState.WAITING_FOR_REWARDS_TO_BE_COLLECTED, 3000));
             int coins = user.Coins;
             Vector3 onScreen = Camera.main.WorldToScreenPoint(GameObject.Find("Truck/Collider").transform.position);
+            // a refused collection keeps the truck waiting with its rewards, for the next tap
+            string token = user.Token;
+            user.Token = "refused";
+            m_runner.Tap(onScreen.x, onScreen.y);
+            Until(() => !Session.m_myPlayerDataAdapter.IsBusy);
+            Assert.Equal((int)FVTruck.eState.WAITING_FOR_REWARDS_TO_BE_COLLECTED, PlayerPrefs.GetInt("TruckState"));
+            user.Token = token;
             m_runner.Tap(onScreen.x, onScreen.y);
             Until(() => PlayerPrefs.GetInt("TruckState") == (int)FVTruck.eState.WAITING_FOR_SHIPMENT);
 
