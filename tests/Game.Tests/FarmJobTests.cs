@@ -196,6 +196,8 @@ namespace Game.Tests
 
             Assert.Equal(1, Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.BREAD));
             Assert.True(Player.RunUntil(() => user.Inventory.ContainsKey((int)eProductType.BREAD) && user.Inventory[(int)eProductType.BREAD] == 1, 600), "the bread was not saved");
+            // the bread's icon over the bakery went with it
+            Assert.Empty(Active<UiProductCompletedHoverFeedback>());
         }
 
         [Fact]
@@ -425,6 +427,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATreeThatRipensWithItsMenuOpenIsHarvestedWithTheMenusScythe()
+        {
+            BootToTheFarm(account: u => Owns(u, ePlacableUnitType.ORANGE_TREE, 0, -4));
+            CloseTheDaysQuiz();
+
+            TapCell(0, -4);
+            Options.UiTreesOptionsMenu menu = Active<Options.UiTreesOptionsMenu>().Single();
+            // oranges grow 120 s
+            Pass(125);
+            Assert.True(menu.m_scytheBtn.activeInHierarchy);
+            HoldAndDragOver(Trigger(menu, "OnSytheClickDown"), new IntVector2(0, -4));
+            Player.Run(30);
+
+            Assert.True(Session.m_myPlayerDataAdapter.GetProductCountInInventory(eProductType.ORANGE) > 0);
+        }
+
+        [Fact]
         public void TheFarmHouseUpgradesACropForItsCoinPrice()
         {
             GameServer.User user = BootToTheFarm(account: u =>
@@ -533,6 +552,21 @@ namespace Game.Tests
             Assert.Null(BuyAndDrag(ePlacableUnitClassificationInStore.FARM, ePlacableUnitType.SOIL, -2, -4));
             Assert.Null(Session.userSession.PlacedUnitManager.UnitToBePlaced);
             Assert.Equal(5, user.Coins);
+        }
+
+        [Fact]
+        public void AFailedUserDataLoadStillAnswersAndTheNextRefreshLoads()
+        {
+            BootAndLogInAsGuest();
+            int port = m_server.Port;
+            m_server.Stop();
+            bool failed = false, loaded = false;
+            Session.m_myPlayerDataAdapter.RefreshUserData(() => failed = true);
+            Assert.True(Player.RunUntil(() => failed, 300), "a failed load never answered");
+
+            m_server.Start(port);
+            Session.m_myPlayerDataAdapter.RefreshUserData(() => loaded = true);
+            Assert.True(Player.RunUntil(() => loaded, 300), "the next refresh was ignored");
         }
 
         /// <summary>The ground point under a screen point.</summary>
