@@ -21,6 +21,8 @@ namespace Game.Tests
             Assert.Equal(user.Sapphires.ToString(), hud.m_saphiresCountTxt.text);
             Assert.Equal(user.Level.ToString(), hud.m_levelNumberTxt.text);
             Assert.Contains("m_coinCountTxt: \"" + user.Coins + "\"", CommandRunner.Screen());
+            // the loading screen on the way showed one of its tips
+            Assert.Single(FVApplication.instance.loadingScreenScript.rtfMessages, m => m.activeSelf);
             // no exception on the way (a QDebug assert only logs, as in the game's builds)
             Assert.DoesNotContain(Player.Errors, e => !e.StartsWith("ASSERT FAILED"));
         }
