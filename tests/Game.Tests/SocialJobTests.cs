@@ -142,6 +142,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LeavingAFriendsFarmWhileItIsStillLoadingLoadsTheWayHome()
+        {
+            GameServer.User bob = OtherPlayer("Bob", 7);
+            BootToTheFarm();
+            Active<UiUserHUDOptions>().Single().m_userID.text = bob.Id.ToString();
+            TestEnv.NotFinalized(Session.userSession);
+            Assert.True(m_runner.Call("UiUserHUDOptions", "OnLoadMapButtonClicked"));
+            Assert.True(Player.RunUntil(() => Session.userSession != null && Session.userSession.UserID == bob.Id.ToString() && Session.userSession.IsLoading, 600));
+            TestEnv.NotFinalized(Session.userSession);
+
+            // home again before the friend's farm has come in
+            Session.LoadMyMap(false);
+            Assert.True(Player.RunUntil(() => IsFarmLoaded() && Session.userSession.IsThisMe, 3000), "the way home did not load");
+            NoExceptions();
+        }
+
+        [Fact]
         public void VisitingIsRefusedDuringACaterpillarAttack()
         {
             GameServer.User bob = OtherPlayer("Bob", 7);
@@ -409,6 +426,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANotificationOfATypeThisGameDoesNotKnowIsLeftOutAndTheRestShown()
+        {
+            GameServer.User olga = OtherPlayer("Olga", 9);
+            GameServer.User me = BootToTheFarm();
+            lock (m_server.State)
+            {
+                m_server.State.Notify(me, "NOTIFICATION_TYPE_SOMETHING_NEW", "x", new Newtonsoft.Json.Linq.JObject());
+            }
+            As(olga, "group.create", "group_title", "Oaks", "minimum_level", "5");
+            As(olga, "group.invite", "group_id", m_server.State.Groups.Keys.Single().ToString(), "friend_user_id", me.Id.ToString());
+            Player.Run(60);
+
+            Assert.Equal(1, Session.NotificationRoutine.GetNotificationCount());
+            Assert.Equal(eType.NOTIFICATION_TYPE_GROUP_INVITE, OpenNotifications().Single().Notification.Type);
+            NoExceptions();
+        }
+
+        [Fact]
         public void EachNotificationTypeGetsItsTextAndButtons()
         {
             GameServer.User olga = OtherPlayer("Olga", 9);
@@ -468,6 +503,22 @@ namespace Game.Tests
             Assert.Equal(new[] { "Upgrade to Level 10 6/30", "Upgrade to Level 50 6/100", "Have 5 Members in your Club 0/20", "Upgrade Barn to level 3 1/10", "Upgrade any 5 Crops to level 6 0/20" },
                 Active<AcheivementButtonsScript>().Select(a => a.AcheivementContentText.text + " " + a.CurrentStatus.text));
             NoExceptions();
+        }
+
+        [Fact]
+        public void FiveCropsAtLevelSixEarnTheFirstCropStar()
+        {
+            BootToTheFarm(me =>
+            {
+                foreach (eProductType crop in new[] { eProductType.WHEAT, eProductType.TOMATO, eProductType.STRAWBERRY, eProductType.SUGARCANE, eProductType.ONION })
+                {
+                    me.ProductLevels[(int)crop] = 6;
+                }
+            });
+            Do(() => Assert.True(m_runner.Call("UiUserHUDOptions", "OnAchievementsButtonClicked")));
+            AcheivementButtonsScript crops = Active<AcheivementButtonsScript>().Last();
+            Assert.Equal("Upgrade any 10 Crops to level 6 5/20", crops.AcheivementContentText.text + " " + crops.CurrentStatus.text);
+            Assert.Same(crops.stars[1], crops.starPanel.GetComponent<UnityEngine.UI.Image>().sprite);
         }
     }
 }
