@@ -321,6 +321,39 @@ namespace Game.Tests
             Assert.Equal(FVApplication.eSessionTypes.Main, FVApplication.instance.CurrentActiveSession);
         }
 
+        /// <summary>A level 7 player starts the Maths mini game from the list; it is on its first question.</summary>
+        Farming.Maths.GameController FirstMathsQuestion()
+        {
+            OpenMiniGames(ReturningPlayer(LevelSeven));
+            Assert.True(m_runner.Call("UiMiniGamePopup", "OnMiniGameClicked", "0"));
+            Assert.True(Player.RunUntil(() => Find<MiniGameStartController>() != null, 60));
+            Assert.True(m_runner.Call("MiniGameStartController", "OnClickPlay"));
+            Farming.Maths.GameController game = Find<Farming.Maths.GameController>();
+            Assert.True(Player.RunUntil(() => game.status == Farming.Maths.GameController.Status.QuestionDisplayed, 600));
+            return game;
+        }
+
+        [Fact]
+        public void NoMathsQuestionIsBuiltWhenTheClockRunsOutAfterARightAnswer()
+        {
+            Farming.Maths.GameController game = FirstMathsQuestion();
+            Assert.True(m_runner.Call("GameController", "OnClickMole", game.molesList.First(m => m.numberText.text == game.answerText.text).name));
+            game.DisplayGameOverPopup();   // the clock's GameEnd, in the pause before the next question
+            Player.Run(90);
+            Assert.Equal(Farming.Maths.GameController.Status.GameOver, game.status);
+        }
+
+        [Fact]
+        public void ATapOnAMathsMoleThatHasSunkIsRefused()
+        {
+            Farming.Maths.GameController game = FirstMathsQuestion();
+            // a mole that has gone down below its slot and waits there to rise again
+            Farming.Maths.MoleController sunk = null;
+            Assert.True(Player.RunUntil(() => (sunk = game.molesList.FirstOrDefault(m => Mathf.Abs(m.moleObj.transform.position.y - (m.posObj.position.y - 350)) < 0.01f)) != null, 300));
+            Assert.True(m_runner.Call("GameController", "OnClickMole", sunk.name));
+            Assert.Equal(Farming.Maths.GameController.Status.QuestionDisplayed, game.status);
+        }
+
         [Fact]
         public void GrabItRunsToTheClockAndReplaysAndHatchHatchLaunches()
         {
