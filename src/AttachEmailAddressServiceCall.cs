@@ -28,7 +28,7 @@ public class AttachEmailAddressServiceCall : ServiceCallBase
     {
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Model.Wparam.METHOD + Model.Wparam.user_update,m_mono, m_responseHandler);

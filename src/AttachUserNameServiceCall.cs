@@ -27,7 +27,7 @@ public class AttachUserNameServiceCall : ServiceCallBase
     {
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Model.Wparam.METHOD + Model.Wparam.user_update, m_mono, m_responseHandler);

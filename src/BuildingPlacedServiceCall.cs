@@ -41,7 +41,7 @@ public class BuildingPlacedServiceCall : ServiceCallBase
 	{
 		Init (onResponseRecievedCallback);
 
-		m_responseHandler = (ResponseHandler)new ResponseHandler();
+		m_responseHandler = new ResponseHandler();
 		m_responseHandler.Init(typeof(temp), OnRequestCompleted);
 
 		m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.map_addPlaceableUnit, m_mono, m_responseHandler);

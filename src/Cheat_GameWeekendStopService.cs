@@ -23,7 +23,7 @@ public class Cheat_GameWeekendStopService : ServiceCallBase
     {
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.cheat_stopWeekend, m_mono, m_responseHandler);

@@ -23,7 +23,7 @@ public class Cheat_GameWeekendTaskQuickCompleteService : ServiceCallBase
     {
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.cheat_groupTaskComplete, m_mono, m_responseHandler);

@@ -60,7 +60,7 @@ public class MarketSellItemServiceCall : ServiceCallBase
         QDebug.Assert(!(freeAdvertize && paidAdvertize), string.Empty);
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.market_itemSale, m_mono, m_responseHandler);

@@ -26,7 +26,7 @@ public class PurchaseMapRegionServiceCall : ServiceCallBase
     {
 		base.Init (onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.mapRegion_purchase, m_mono, m_responseHandler);

@@ -39,7 +39,7 @@ using Model;
         {
             Init(onResponseRecievedCallback);
 
-            m_responseHandler = (ResponseHandler)new ResponseHandler();
+            m_responseHandler = new ResponseHandler();
             m_responseHandler.Init(typeof(RealFarmingResponse), OnRequestCompleted);
 
             m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.user_getExternalLink, m_mono, m_responseHandler);

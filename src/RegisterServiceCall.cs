@@ -37,7 +37,7 @@ public class RegisterServiceCall : ServiceCallBase
     {
 		base.Init(onResponseRecievedCallback);
 
-		m_responseHandler = (ResponseHandler)new ResponseHandler();
+		m_responseHandler = new ResponseHandler();
 		m_responseHandler.Init(typeof(ResponseObject), OnRequestCompleted);
 
             m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.user_register, m_mono, m_responseHandler);

@@ -57,7 +57,7 @@ public class SaveMapServiceCall : ServiceCallBase
     {
         Init(onResponseRecievedCallback);
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
 
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.map_save, m_mono, m_responseHandler);

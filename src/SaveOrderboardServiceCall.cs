@@ -65,7 +65,7 @@ public class SaveOrderboardServiceCall : ServiceCallBase
             ids.Add(orderboardItem[i].OrderID);
         }
 
-        m_responseHandler = (ResponseHandler)new ResponseHandler();
+        m_responseHandler = new ResponseHandler();
         m_responseHandler.Init(typeof(bool), OnRequestCompleted);
 
         m_request = new WWWPostRequest(QGlobalConstants.SERVER_URL + Wparam.METHOD + Wparam.order_complete, m_mono, m_responseHandler);
