@@ -1171,7 +1171,7 @@ public class FVUnitOnMap {
 			FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_COLLECTION, forSession: FVApplication.eSessionTypes.Main);
 			FVParticle p = FVApplication.instance.particleManager.GetParticle(ParticleConstants.ParticleNames.COLLECT_ITEM);
 			(p.script as UiProductVFX).Init(target, type, count, () => {
-				FVApplication.instance.EventManager.raiseSync(new QIEvent((int)FVEventTypes.LEVEL_XP_HC_SC_READY_TO_UPDATE, (int)FVMeta.InventoryItems.WHEAT));
+				FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.LEVEL_XP_HC_SC_READY_TO_UPDATE, (int)FVMeta.InventoryItems.WHEAT));
 			});
 			p.Spawn();
 		}

@@ -335,7 +335,7 @@ public class UiMarketSellItemInfo : MonoBehaviour
                         if (currQty != 1)
                         {
                             currPrice--;
-                            setPrice = (int)((currPrice / currQty) + ((currPrice % currQty) > 0 ? 1 : 0));
+                            setPrice = (currPrice / currQty) + ((currPrice % currQty) > 0 ? 1 : 0);
                         }
                         else
                         {

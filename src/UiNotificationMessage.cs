@@ -64,7 +64,7 @@ public class UiNotificationMessage : MonoBehaviour
                         Debug.Log("id :" + FVApplication.instance.m_session.GameWeekendManager.CurrentGroup.WeekendInfo.Tasks[i].GroupTaskId);
                         if (FVApplication.instance.m_session.GameWeekendManager.CurrentGroup.WeekendInfo.Tasks[i].GroupTaskId == m_notification.data.taskId )
                         {
-                            productIdFromTable =(int) FVApplication.instance.m_session.GameWeekendManager.CurrentGroup.WeekendInfo.Tasks[i].ProductId;
+                            productIdFromTable = FVApplication.instance.m_session.GameWeekendManager.CurrentGroup.WeekendInfo.Tasks[i].ProductId;
                         }
                     }
 

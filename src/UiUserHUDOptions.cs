@@ -853,7 +853,7 @@ public class UiUserHUDOptions : UIBase, ITouchReciever, Q.Game.QIEventRecv
     {
         QDebug.Assert(!(evnt == null));
 
-        if (evnt.GetTypeInInt() == (int)QEventType.UIUpdate)
+        if (evnt.GetTypeInInt() == QEventType.UIUpdate)
         {
             if (evnt.subType == (int)UIUpdateSubtype.HUD_XP_DOWN)
             {
@@ -880,7 +880,7 @@ public class UiUserHUDOptions : UIBase, ITouchReciever, Q.Game.QIEventRecv
             }
         }
 
-        else if (evnt.GetTypeInInt() == (int)QEventType.UIAnimation)
+        else if (evnt.GetTypeInInt() == QEventType.UIAnimation)
         {
             switch ((UIAnimationSubtype)evnt.subType)
             {

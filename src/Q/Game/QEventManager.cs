@@ -132,9 +132,9 @@ namespace Q.Game
 		public void raiseASync(QIEvent ev)
 		{
 			QDebug.Assert(ev != null, string.Empty);
-            if (m_EventCallbackGroupDictionary.ContainsKey((int)ev.type))
+            if (m_EventCallbackGroupDictionary.ContainsKey(ev.type))
             {
-                CallBacksGroup callbackGroup = m_EventCallbackGroupDictionary[(int)ev.type];
+                CallBacksGroup callbackGroup = m_EventCallbackGroupDictionary[ev.type];
 				if (callbackGroup != null)
 				{
 					callbackGroup.FireEvent(ev);
@@ -176,9 +176,9 @@ namespace Q.Game
 
 			foreach (QIEvent evnt in m_Events)
 			{
-                if (m_EventCallbackGroupDictionary.ContainsKey((int)evnt.type))
+                if (m_EventCallbackGroupDictionary.ContainsKey(evnt.type))
 				{
-                    CallBacksGroup callbackGroup = m_EventCallbackGroupDictionary[(int)evnt.type];
+                    CallBacksGroup callbackGroup = m_EventCallbackGroupDictionary[evnt.type];
 					if (callbackGroup != null)
 					{
                         callbackGroup.FireEvent(evnt);
@@ -189,7 +189,7 @@ namespace Q.Game
 			// group. Otherwise it is dropped silently.
 			foreach (EventCallbackGroup eventCallbackGroup in m_DirectEvents)
 			{
-                if (m_EventCallbackGroupDictionary.ContainsKey((int)eventCallbackGroup.evnt.type))
+                if (m_EventCallbackGroupDictionary.ContainsKey(eventCallbackGroup.evnt.type))
 				{
 					eventCallbackGroup.callbackDelegate(eventCallbackGroup.evnt);
 				}
