@@ -290,7 +290,7 @@ public class UiMyMarket : MonoBehaviour, ITouchReciever {
             {
                 FVProductData _itemInInventory = FVApplication.instance.m_session.GetProduct(i.type);
 
-                GameObject _gameObjectInventoryPrefab = Instantiate(invenentoryUiItem) as GameObject;
+                GameObject _gameObjectInventoryPrefab = Instantiate(invenentoryUiItem);
 
                 if (_itemInInventory.subType != eProductSubType.RAW_ITEM)
                 {

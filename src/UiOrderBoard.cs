@@ -113,7 +113,7 @@ public class UiOrderBoard : MonoBehaviour, ITouchReciever
                 QDebug.Assert(false, "orderboard raw material is empty in box index: " + i);
                 continue;
             }
-            UiOrderProduct raw_item_placeholder = (Instantiate(productBtn) as GameObject).GetComponent<UiOrderProduct>();
+            UiOrderProduct raw_item_placeholder = Instantiate(productBtn).GetComponent<UiOrderProduct>();
             raw_item_placeholder.transform.SetParent(rawItemParent, false);
             FVOrderBoardBox orderBoardBox = m_orderboardBoxes[FVOrderBoardBox.eOrderBoxType.RAW_MATERIALS][i];
             
@@ -130,7 +130,7 @@ public class UiOrderBoard : MonoBehaviour, ITouchReciever
                 QDebug.Assert(false, "orderboard finished goods is empty in box index: " + i);
                 continue;
             }
-            UiOrderProduct finished_item_placeholder = (Instantiate(productBtn) as GameObject).GetComponent<UiOrderProduct>();
+            UiOrderProduct finished_item_placeholder = Instantiate(productBtn).GetComponent<UiOrderProduct>();
             finished_item_placeholder.transform.SetParent(productsParent, false);
             FVOrderBoardBox orderBoardBox = m_orderboardBoxes[FVOrderBoardBox.eOrderBoxType.COMPLETED_GOODS][i];
             QDebug.Assert(orderBoardBox.OrderID > 0 && orderBoardBox.Filter == FVOrderBoardBox.eOrderBoxType.COMPLETED_GOODS && orderBoardBox.boxID >= 0 && orderBoardBox.Currency > 0 && orderBoardBox.Points > 0, "Orderboard data for raw materials is not proper");

@@ -279,11 +279,11 @@ public class UiShopController : MonoBehaviour, ITouchReciever
 			// Items with a description use the template that can show it.
 			if (string.IsNullOrEmpty(_placableUnitData.Description) == true)
 			{
-				shopItemObj = Instantiate(shopItems.gameObject) as GameObject;
+				shopItemObj = Instantiate(shopItems.gameObject);
 			}
 			else
 			{
-				shopItemObj = Instantiate(shopItemWithDescription.gameObject) as GameObject;
+				shopItemObj = Instantiate(shopItemWithDescription.gameObject);
 			}
 
             var shopItem = shopItemObj.GetComponent<UiShopItem>();

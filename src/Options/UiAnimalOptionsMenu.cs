@@ -267,7 +267,7 @@ namespace Options
             //Instantiate icons at drag
             for (int i = 0; i < m_ingredientList.Count; i++)
             {
-                GameObject instantiatedIcon = (GameObject)Instantiate(dragIcon);
+                GameObject instantiatedIcon = Instantiate(dragIcon);
                 instantiatedIcon.transform.SetParent(m_controller.rootForInstantiatedObjects.transform, false);
                 instantiatedIcon.GetComponent<Image>().sprite = m_ingredientList[i].Ingredient_Data.Icon;
                 instantiatedIcon.transform.position = FVUtilities.GetTouchPosition();

@@ -302,7 +302,7 @@ namespace Options
 				m_ingredientList.Clear();
 				foreach (ProductAndCount ingredient in ingredients) 
 				{
-					GameObject productObj = (GameObject)Instantiate(ingredientItem);
+					GameObject productObj = Instantiate(ingredientItem);
 					productObj.transform.SetParent (IngredientsParent, false);
 					UiIngredientItem item = productObj.GetComponent<UiIngredientItem> ();
 					FVProductData ingredientData = m_controller.GetProductDataDelegate(ingredient.productType);
@@ -345,7 +345,7 @@ namespace Options
 				{
 					type = UiOptionsMenuQueueItem.eType.SHOW_LOCKED;
 				}
-				GameObject productObj = (GameObject)Instantiate(queuedItem);
+				GameObject productObj = Instantiate(queuedItem);
 				productObj.transform.SetParent (productsQueueParent, false);
 				UiOptionsMenuQueueItem item = productObj.GetComponent<UiOptionsMenuQueueItem> ();
 
