@@ -370,7 +370,7 @@ public class FVPlacedUnitManager
             if (m_gridSettings.m_sortedMapUnits[m_temp_for_conversion.x, m_temp_for_conversion.y].
                     SecondaryAllocatedUnitOnMap_ObjectFormat != null &&
                         m_gridSettings.m_sortedMapUnits[m_temp_for_conversion.x, m_temp_for_conversion.y].
-                                SecondaryAllocatedUnitOnMap_ObjectFormat != (object)unitOnMap)
+                                SecondaryAllocatedUnitOnMap_ObjectFormat != unitOnMap)
             {
                 return false;
             }
@@ -451,7 +451,7 @@ public class FVPlacedUnitManager
                     continue;
                 }
                 
-                Model.FVPlacableUnitData pd = (Model.FVPlacableUnitData)m_placableUnitDataList.GetPlacableUnitData(placedUnitData.type);
+                Model.FVPlacableUnitData pd = m_placableUnitDataList.GetPlacableUnitData(placedUnitData.type);
                 QDebug.Assert(pd != null, string.Empty);
                 if (pd.GetBehaviorClassification() == classifications[ctrOfClassification])
                 {

@@ -998,7 +998,7 @@ public class ServiceCallManager : MonoBehaviour
 				}
 
 				// The entry was created just above if it was missing, so the lookup cannot fail.
-				List<ServiceCallBase> serviceList = (List<ServiceCallBase>)m_servicesList [eServiceCall.GAMEWEEKEND_TOTAL_CONTRIBUTION_COUNT_FOR_A_TASK];
+				List<ServiceCallBase> serviceList = m_servicesList [eServiceCall.GAMEWEEKEND_TOTAL_CONTRIBUTION_COUNT_FOR_A_TASK];
 		
 				ServiceCallBase service = GetFreeService (serviceList);
 				// Every pooled object is busy, or the pool is new: grow it by one. The pool never

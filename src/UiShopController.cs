@@ -245,7 +245,7 @@ public class UiShopController : MonoBehaviour, ITouchReciever
                 QDebug.Assert(componenet != null, string.Empty); 
                 // In the limited tutorial mode, only the tab picked by the tutorial can be
                 // clicked, and tab scrolling is turned off.
-                componenet.interactable = ((Model.ePlacableUnitClassificationInStore)m_tutorialProperties.GetShopScreenClassificiationEnabled() == (Model.ePlacableUnitClassificationInStore)i);
+                componenet.interactable = (m_tutorialProperties.GetShopScreenClassificiationEnabled() == (Model.ePlacableUnitClassificationInStore)i);
                 tabScroll.enabled = false;
               
             }
