@@ -34,7 +34,7 @@ public class ChatMessage : MonoBehaviour
 		// One extra 30-unit line per started 39 characters beyond a single line; 80 characters
 		// gives 3 lines and 90 more height. The height is added, so calling Init twice grows it
 		// twice.
-		this.layout.minHeight += (float)(num * 30);
+		this.layout.minHeight += num * 30;
 		this.senderName.text = conversation.name;
 		this.messageTxt.text = conversation.message;
 		this.msgTimeTxt.text = conversation.elapsed_time;

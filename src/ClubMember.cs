@@ -91,6 +91,6 @@ public class ClubMember : MonoBehaviour
 	private void GotDP(Texture2D tex)
 	{
 		// The sprite covers the whole downloaded texture and is centred on it.
-		this.memberDp.sprite = Sprite.Create(tex, new Rect(0f, 0f, (float)tex.width, (float)tex.height), new Vector2(0.5f, 0.5f));
+		this.memberDp.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 	}
 }

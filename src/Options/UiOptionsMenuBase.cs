@@ -200,13 +200,13 @@ namespace Options
 					totalTime = 0;
 					// With no producing child, totalTime is 0, so the fraction is 0/0 and
 					// evaluates to NaN in float arithmetic.
-					m_controller.UpdateProgress(ShouldProgressBeShownWhenChildrenAreOnBusy(), ShouldProgressBarInstantCompletionBeShownWhenIHaveChildren() , ((float)totalTime - (float)time)/totalTime, time, 0,"Hungry");
+					m_controller.UpdateProgress(ShouldProgressBeShownWhenChildrenAreOnBusy(), ShouldProgressBarInstantCompletionBeShownWhenIHaveChildren() , ((float)totalTime - time)/totalTime, time, 0,"Hungry");
 				}
 				else
 				{
 					time = m_unitWithMaxProductionTime.GetTimeLeftToCompleteCurrentProduct();
 					totalTime = m_unitWithMaxProductionTime.GetCurrentProcessingProduct().GetTotalTimeInSeconds();
-					m_controller.UpdateProgress(ShouldProgressBeShownWhenChildrenAreOnBusy(), false , ((float)totalTime - (float)time)/totalTime, time, m_unitWithMaxProductionTime.GetInstantProductCompletionCost());
+					m_controller.UpdateProgress(ShouldProgressBeShownWhenChildrenAreOnBusy(), false , ((float)totalTime - time)/totalTime, time, m_unitWithMaxProductionTime.GetInstantProductCompletionCost());
 				}
 			}
 			else if (m_controller.clickedUnitOnMap.GetCurrentProcessingProduct() != null)
@@ -215,7 +215,7 @@ namespace Options
 				totalTime = m_controller.clickedUnitOnMap.GetCurrentProcessingProduct().GetTotalTimeInSeconds();
 				// The instant-complete button is shown only while time is left. For example, 30 s
 				// left of 120 s gives a progress of (120-30)/120 = 0.75.
-				m_controller.UpdateProgress(EnableProgressBarForProgress(), (time > 0) ? true :false,((float)totalTime - (float)time)/totalTime, time, m_controller.clickedUnitOnMap.GetInstantProductCompletionCost());
+				m_controller.UpdateProgress(EnableProgressBarForProgress(), (time > 0) ? true :false,((float)totalTime - time)/totalTime, time, m_controller.clickedUnitOnMap.GetInstantProductCompletionCost());
 
 			}
 			else if (m_controller.clickedUnitOnMap.IsReadyToCollect())
