@@ -393,7 +393,7 @@ public class FVApplication : MonoBehaviour
 
         if (PlayerPrefs.HasKey("RateUsStatus") == false)
         {
-            PlayerPrefs.SetInt("RateUsStatus", 0);
+            PlayerPrefs.SetInt("RateUsStatus", (int)RateUsStatus.NEVER_AND_SKIP);
         }
     }
 

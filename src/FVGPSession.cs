@@ -83,9 +83,9 @@ public class FVGPSession : ISession, QIEventRecv
         FVDelegatesAndEvents.OnProductCollected_Event += OnProductCollected;
         FVDelegatesAndEvents.SetErrorMessageObserver(OnErrorOccurred);
         FVDelegatesAndEvents.OnNewLevelReached_Event += OnLevelReached;
-        FVApplication.instance.EventManager.attach(10, OnEvent);
-        FVApplication.instance.EventManager.attach(11, OnEvent);
-        FVApplication.instance.EventManager.attach(15, OnNewNotification); 
+        FVApplication.instance.EventManager.attach(FVEventTypes.FB_AND_GOOGLE, OnEvent);
+        FVApplication.instance.EventManager.attach(FVEventTypes.BARN, OnEvent);
+        FVApplication.instance.EventManager.attach(FVEventTypes.NOTIFICATIONS, OnNewNotification); 
         FVApplication.instance.OnApplicationPaused += OnApplicationPause;
 
         
@@ -176,9 +176,9 @@ public class FVGPSession : ISession, QIEventRecv
 
         FVDelegatesAndEvents.OnProductCollected_Event -= OnProductCollected;
         FVDelegatesAndEvents.OnNewLevelReached_Event -= OnLevelReached;
-        FVApplication.instance.EventManager.detach(10, OnEvent);
-        FVApplication.instance.EventManager.detach(11, OnEvent);
-        FVApplication.instance.EventManager.detach(15, OnNewNotification);
+        FVApplication.instance.EventManager.detach(FVEventTypes.FB_AND_GOOGLE, OnEvent);
+        FVApplication.instance.EventManager.detach(FVEventTypes.BARN, OnEvent);
+        FVApplication.instance.EventManager.detach(FVEventTypes.NOTIFICATIONS, OnNewNotification);
 
         if (m_gridSettings != null)
         {
@@ -414,14 +414,14 @@ public class FVGPSession : ISession, QIEventRecv
     public void OnEvent(QIEvent evnt)
     {
         QDebug.Assert(evnt != null, string.Empty);
-        if (evnt.GetTypeInInt() == 10)
+        if (evnt.GetTypeInInt() == FVEventTypes.FB_AND_GOOGLE)
         {
-            if (evnt.subType == 1)
+            if (evnt.subType == FVEventSubTypes.FB_ON_LOGIN_CLICKED)
             {
                 QDebug.Log("Session.OnEvent: FB_ON_LOGIN_CLICKED", QDebug.DebugType.Verbose);
                 DoActionFBLogin();
             }
-            else if (evnt.subType == 5)
+            else if (evnt.subType == FVEventSubTypes.GOOGLE_ON_LOGIN_CLICKED)
             {
                 QDebug.Log("Session.OnEvent: GOOGLE_ON_LOGIN_CLICKED", QDebug.DebugType.Verbose);
                 DoActionGoogleLogin();
@@ -431,7 +431,7 @@ public class FVGPSession : ISession, QIEventRecv
                 QDebug.Assert(false, "ERROR. un handle case");
             }
         }
-        else if(evnt.GetTypeInInt() == 11 && evnt.subType == 7)
+        else if(evnt.GetTypeInInt() == FVEventTypes.BARN && evnt.subType == FVEventSubTypes.BARN_ITEMS_ADDED)
         {
             if (IsThisMe())
             {

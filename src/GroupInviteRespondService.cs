@@ -76,7 +76,7 @@ public class GroupInviteRespondService : ServiceCallBase
                 {
                     inviteRespondResponse.Status = ResponseExt.eStatus.FAILED_GROUP_DOES_NOT_EXIST;
                 }
-                else if (responseBase.responseCode == 252)
+                else if (responseBase.responseCode == WebServicesEnum.eMethodReturnCodes.WAIT_BEFORE_PERFORMING_AN_ACTION)
                 {
                     inviteRespondResponse.Status = ResponseExt.eStatus.FAILED_COOLDOWN;
                 }

@@ -95,7 +95,7 @@ public class GroupJoinService : ServiceCallBase
                 {
                     groupJoinResponse.Status = GroupJoinResponse.eStatus.FAILED_GROUP_DOES_NOT_EXIST;
                 }
-                else if (responseBase.responseCode == 252)
+                else if (responseBase.responseCode == WebServicesEnum.eMethodReturnCodes.WAIT_BEFORE_PERFORMING_AN_ACTION)
                 {
                     groupJoinResponse.Status = GroupJoinResponse.eStatus.FAILED_COOLDOWN;
                 }

@@ -300,8 +300,8 @@ public class UiBarnUI : MonoBehaviour
     /// </summary>
     void OnBuildingUpgraded()
     {
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(13, 23, null));
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(13, 24, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.LEVEL_XP_HC_SC_UPDATED, FVEventSubTypes.SC_UPDATED, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.LEVEL_XP_HC_SC_UPDATED, FVEventSubTypes.HC_UPDATED, null));
         FVApplication.instance.EnableMiniLoadingScreen(false);
         RefreshCounts();
     }

@@ -90,22 +90,22 @@ public class UiHUDFriends : UIBase
 
     public void OnLoginButtonClicked()
     {
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 1, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.FB_ON_LOGIN_CLICKED, null));
     }
 
     public void ConnectToFacebook()
     {
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 3, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.FB_CONNECT_CLICKED, null));
     }
 
     public void OnLogOutButtonClicked()
     {
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 2, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.FB_ON_LOGOUT_CLICKED, null));
     }
 
     public void OnFriendInviteButtonClicked()
     {        
-        FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 4, null));
+        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.FB_INVITE_CLICKED, null));
     }
 
     public void OnFriendsButtonClicked()

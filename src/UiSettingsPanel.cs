@@ -115,7 +115,7 @@ public class UiSettingsPanel : MonoBehaviour, ITouchReciever
         }
         else if (facebookTxt.text == "Connect")
         {
-            FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 1, null));
+            FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.FB_ON_LOGIN_CLICKED, null));
         }
         else
         {
@@ -147,7 +147,7 @@ public class UiSettingsPanel : MonoBehaviour, ITouchReciever
         }
         else if (googleTxt.text == "Connect")
         {
-            FVApplication.instance.EventManager.raiseSync(new QIEvent(10, 5, null));
+            FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.FB_AND_GOOGLE, FVEventSubTypes.GOOGLE_ON_LOGIN_CLICKED, null));
         }
         else
         {

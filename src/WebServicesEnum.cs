@@ -7,8 +7,8 @@ public static class WebServicesEnum
     public static class eMethodReturnCodes
     {
         /// <summary>
-        /// The user has to wait (cooldown) before doing this again; the join and invite calls
-        /// name the same code 252.
+        /// The user has to wait (cooldown) before doing this again; the create, join and invite
+        /// calls all check for it.
         /// </summary>
         public const int WAIT_BEFORE_PERFORMING_AN_ACTION = 252;
         /// <summary>

@@ -82,7 +82,7 @@ namespace NSGameWeekend
 
                 // Creation is requested by event rather than a direct service call. The result
                 // comes back through OnEvent as 14/76 (success) or 14/85 (failure with status).
-                FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 50, data));
+                FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_TRY_TO_CREATE_CLAN, data));
                 weekendPanel.EnableLoadingGear(true);
             }
             else
@@ -118,10 +118,10 @@ namespace NSGameWeekend
 
             switch (evnt.GetTypeInInt())
             {
-                case 14:
+                case FVEventTypes.GAME_WEEKEND:
                     switch (evnt.subType)
                     {
-                        case 76:
+                        case FVEventSubTypes.GW_ON_CLAN_CREATED:
                             weekendPanel.EnableLoadingGear(false);
                             createClub.SetActive(false);
                             clubCreated.SetActive(true);
@@ -132,7 +132,7 @@ namespace NSGameWeekend
                             weekendPanel.EnableLoadingGear(false);
                             break;
 
-                        case 85:
+                        case FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED:
 
                             // userData is cast directly to the status enum, so this subtype must
                             // always carry that type.
@@ -157,9 +157,9 @@ namespace NSGameWeekend
                             break;
                         // These subtypes only restore the create form and clear the loading gear,
                         // without any popup.
-                        case 86:
-                        case 87:
-                        case 89:
+                        case FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_USER_DID_NOT_HAVE_ENOUGH_COINS:
+                        case FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_USER_DECLINED_COSTS:
+                        case FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_COOL_DOWN_TIMER:
 
 
                             createClub.SetActive(true);

@@ -142,7 +142,7 @@ namespace NSGameWeekend
             }
 
             FVApplication.instance.EventManager.attach(
-                                                     14,
+                                                     FVEventTypes.GAME_WEEKEND,
                                                      OnEvent
                                                   );
 
@@ -276,7 +276,7 @@ namespace NSGameWeekend
                 // after the callback below has already run.
                 FVApplication.instance.m_session.m_myPlayerDataAdapter.RefreshUserData(() =>
                 {
-                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 80, null));
+                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_WEEKEND_DATA_REFRESHED, null));
                 });
 
                 if (callback != null)
@@ -361,11 +361,11 @@ namespace NSGameWeekend
         public void OnEvent(QIEvent evnt)
         {
             QDebug.Assert(evnt != null, string.Empty);
-            if (evnt.GetTypeInInt() == 14)
+            if (evnt.GetTypeInInt() == FVEventTypes.GAME_WEEKEND)
             {
                 switch (evnt.subType)
                 {
-                    case 53: // claim reward
+                    case FVEventSubTypes.GW_TRY_TO_CLAIM_REWARD_FOR_PREVIOUS_TASK: // claim reward
                         FVApplication.instance.m_session.m_myPlayerDataAdapter.ClaimRewardsFromGameWeekendTask(
                                     CurrentGroup.GroupDetails.UnClaimedRewardID,
                                     (bool status) =>
@@ -375,14 +375,14 @@ namespace NSGameWeekend
                                             LoadGroupDetailsAndWeekendDetails_SetGroup_RefreshUI(
                                                 currentGroup,
                                                 () => {
-                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 78, null));
+                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_PREVIOUS_REWARD_CLAIMED, null));
                                                 }
                                             );
                                         }
                                     }
                             );
                         break;
-                    case 54:  // contribute product. evnt.userData = quantity
+                    case FVEventSubTypes.GW_TRY_TO_CONTRIBUTE:  // contribute product. evnt.userData = quantity
                         // Any non-positive or non-int quantity is ignored without feedback.
                         if (evnt.userData is int && ((int)evnt.userData) > 0)
                         {
@@ -409,7 +409,7 @@ namespace NSGameWeekend
                                                 FVApplication.instance.m_session.m_myPlayerDataAdapter.ConsumeInventoryItem(currentGroup.CurrentTask.ProductData.type, currentQtyToBeSent);
                                                 Progress = (resp as GWContributeProductService.GWContributeProductResponse).TotalContribution;
                                                 currentGroup.CurrentTask.SetProgressDirty(Progress);
-                                                FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 79, null));
+                                                FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CONTRIBUTION_COMPLETE, null));
                                                 if (currentGroup.CurrentTask.ContributionNeeded == 0 && currentGroup != null)
                                                     LoadGroupDetailsAndWeekendDetails_SetGroup_RefreshUI(currentGroup, null);
                                             }
@@ -419,7 +419,7 @@ namespace NSGameWeekend
                         }
                         break;
 
-                    case 50: // create club
+                    case FVEventSubTypes.GW_TRY_TO_CREATE_CLAN: // create club
                         {
                             // The cost is for the club count after this one; -1 means the limit is
                             // reached, 0 means free, and anything above 0 is a Sapphire price.
@@ -449,13 +449,13 @@ namespace NSGameWeekend
                                                 LoadAllTheGroups(() =>
                                                 {
                                                     ui.EnableLoadingGear(false);
-                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 76, null));
+                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_CREATED, null));
                                                 });
                                             });
                                         }
                                         else
                                         {
-                                            FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 85, (res as GroupCreateService.GroupCreateResponse).Status));
+                                            FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED, (res as GroupCreateService.GroupCreateResponse).Status));
                                         }
                                     }
                                     else
@@ -478,7 +478,7 @@ namespace NSGameWeekend
                                                     string.Empty,
                                                     "This will cost you " + cost + " Sapphires. You can get more Sapphires from store.",
                                                     (object ob) => {
-                                                        FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 86, null));
+                                                        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_USER_DID_NOT_HAVE_ENOUGH_COINS, null));
                                                     },
                                                     null
                                         );
@@ -491,7 +491,7 @@ namespace NSGameWeekend
                                                     createClubDel();
                                                 },
                                                 (object o) => {
-                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 87, null));
+                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_USER_DECLINED_COSTS, null));
                                                 },
                                                 null
                                     );
@@ -506,7 +506,7 @@ namespace NSGameWeekend
                                 if ((obj as GetCoolDownTimeService.RemainingTimeResponse).IsAnyWaitingTimerActive())
                                 {
                                     ShowCoolDownTimerPopUp(obj as GetCoolDownTimeService.RemainingTimeResponse);
-                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 89, null));
+                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_CREATE_FAILED_COOL_DOWN_TIMER, null));
                                 }
                                 else
                                 {
@@ -516,7 +516,7 @@ namespace NSGameWeekend
                             break;
                         }
 
-                    case 51: // join club
+                    case FVEventSubTypes.GW_TRY_TO_SEND_REQUEST_TO_JOIN_CLAN: // join club
                         {
                             // For join, -1 is reported as a generic error, not as the club limit.
                             int cost = FVApplication.instance.m_references.m_serverData.serverConstantsData.GetCostForJoiningClub(AllGroups.Length+1);
@@ -540,7 +540,7 @@ namespace NSGameWeekend
                                             if ((res as GroupJoinService.GroupJoinResponse).Status == GroupJoinService.GroupJoinResponse.eStatus.SUCCESS)
                                             {
                                                 FVApplication.instance.m_session.ShowNormalOKPopup("Request has been sent to admin", null);
-                                                FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 75, null));
+                                                FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_JOIN_REQUEST_SENT, null));
                                             }
                                             else if ((res as GroupJoinService.GroupJoinResponse).Status == GroupJoinService.GroupJoinResponse.eStatus.FAILED_COOLDOWN)
                                             {
@@ -573,7 +573,7 @@ namespace NSGameWeekend
                                                     string.Empty,
                                                     "This will cost you " + cost + " Sapphires. You can get more Sapphires from store.",
                                                     (object ob) => {
-                                                        FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 88, null));
+                                                        FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_JOIN_FAILED, null));
                                                     },
                                                     null
                                         );
@@ -586,7 +586,7 @@ namespace NSGameWeekend
                                                     joinClubDel();
                                                 },
                                                 (object o) => {
-                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 88, null));
+                                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_JOIN_FAILED, null));
                                                 },
                                                 null
                                     );
@@ -599,7 +599,7 @@ namespace NSGameWeekend
                                 if ((obj as GetCoolDownTimeService.RemainingTimeResponse).IsAnyWaitingTimerActive())
                                 {
                                     ShowCoolDownTimerPopUp(obj as GetCoolDownTimeService.RemainingTimeResponse);
-                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 88, null));
+                                    FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_JOIN_FAILED, null));
                                 }
                                 else
                                 {
@@ -610,14 +610,14 @@ namespace NSGameWeekend
                             break;
                         }
 
-                    case 52: // leave club
+                    case FVEventSubTypes.GW_TRY_TO_LEAVE_CLAN: // leave club
                         //User has clicked on the group to be exited. Call Service.
                         FVApplication.instance.m_serviceCallManager.GroupsLeaveGroup(CurrentGroup.GroupId, (object res) =>
                         {
                             // The selection is cleared whatever the response, and the club list is
                             // reloaded afterwards.
                             currentGroup = null;  // If current group is left
-                            LoadAllTheGroups(() => { FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 77, null)); });
+                            LoadAllTheGroups(() => { FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_CLAN_LEFT, null)); });
                         });
                         break;
                 }

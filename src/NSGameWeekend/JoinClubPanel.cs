@@ -98,7 +98,7 @@ namespace NSGameWeekend
 
                 // The join request is raised as event 14/51 with the club id. The reply arrives as
                 // 14/75 (request sent) or 14/88.
-                FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 51, clubID));
+                FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_TRY_TO_SEND_REQUEST_TO_JOIN_CLAN, clubID));
             }
         }
 
@@ -122,10 +122,10 @@ namespace NSGameWeekend
             QDebug.Assert(evnt != null);
             switch (evnt.GetTypeInInt())
             {
-                case 14:
+                case FVEventTypes.GAME_WEEKEND:
                     switch (evnt.subType)
                     {
-                        case 75:
+                        case FVEventSubTypes.GW_ON_CLAN_JOIN_REQUEST_SENT:
                             weekendPanel.EnableLoadingGear(false);
                             if (entryInSearch != null)
                             {
@@ -133,7 +133,7 @@ namespace NSGameWeekend
                             }
 
                             break;
-                        case 88:
+                        case FVEventSubTypes.GW_ON_CLAN_JOIN_FAILED:
                             weekendPanel.EnableLoadingGear(false);
                             break;
 

@@ -75,7 +75,7 @@ namespace NSGameWeekend
             weekendPanel.manager.LoadGroupDetailsAndWeekendDetails_SetGroup_RefreshUI(group, ()=> {
                 weekendPanel.SetPanelActive(UiWeekendPanel.Panels.Dashboard);
 
-                FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 81));
+                FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_ON_WEEKEND_NEW_GROUP_LOADED));
             });
         }
 
@@ -95,7 +95,7 @@ namespace NSGameWeekend
 
             switch (evnt.GetTypeInInt())
             {
-                case 14:
+                case FVEventTypes.GAME_WEEKEND:
                     break;
                 default:
                     break;

@@ -83,13 +83,13 @@ namespace NSGameWeekend
             friendInvitePanel.Init(this);
             chatPanel.Init(this);
 
-            FVApplication.instance.EventManager.attach(14, createClubPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, joinClubPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, myClubsPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, dashboardPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, clubTaskPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, clubInfoPanel.OnEvent);
-            FVApplication.instance.EventManager.attach(14, friendInvitePanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, createClubPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, joinClubPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, myClubsPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, dashboardPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, clubTaskPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, clubInfoPanel.OnEvent);
+            FVApplication.instance.EventManager.attach(FVEventTypes.GAME_WEEKEND, friendInvitePanel.OnEvent);
 
             HideAllPanels();
             EnableLoadingGear(false);

@@ -533,7 +533,7 @@ namespace Options
 
 			FVApplication.instance.m_audioManager.Play(AudioConstants.SoundName.SFX_PRODUCT_COLLECTION, null,FVApplication.eSessionTypes.Main);
 			FVParticle productXPParticle = FVApplication.instance.particleManager.GetParticle(ParticleConstants.ParticleNames.COLLECT_ITEM, true);
-			(productXPParticle.script as UiProductVFX).Init(target, type, count, ()=>{FVApplication.instance.EventManager.raiseSync(new QIEvent(11, 7, null));});
+			(productXPParticle.script as UiProductVFX).Init(target, type, count, ()=>{FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.BARN, FVEventSubTypes.BARN_ITEMS_ADDED, null));});
 			productXPParticle.Spawn();
 		}
 		
