@@ -102,13 +102,11 @@ namespace NSGameWeekend
 			// Starts at zero scale so it stays hidden until the weekend panel shows it.
 			base.transform.localScale = Vector3.zero;
 			this.weekendPanel = _weekendPanel;
-			bool flag = this.debugStopweekendButton != null;
-			if (flag)
+			if (this.debugStopweekendButton != null)
 			{
 				this.debugStopweekendButton.SetActive(false);
 			}
-			bool flag2 = this.debugQuickCompleteWeekendTaskButton != null;
-			if (flag2)
+			if (this.debugQuickCompleteWeekendTaskButton != null)
 			{
 				this.debugQuickCompleteWeekendTaskButton.SetActive(false);
 			}
@@ -140,14 +138,12 @@ namespace NSGameWeekend
 			this.ResetCounts();
 			// Unclaimed rewards take priority over every other state, and the claim group only
 			// appears once the task info call returns.
-			bool flag = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards();
-			if (flag)
+			if (this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards())
 			{
 				int groupTaskId = this.weekendPanel.manager.CurrentGroup.GroupDetails.UnClaimedRewardID;
 				FVApplication.instance.m_serviceCallManager.GameWeekendGetTaskInfo(groupTaskId, delegate(object Response)
 				{
-					bool flag4 = Response == null;
-					if (flag4)
+					if (Response == null)
 					{
 						QDebug.Assert(false, string.Empty);
 					}
@@ -161,8 +157,7 @@ namespace NSGameWeekend
 						// The task number shown is its position in the weekend task list plus one.
 						for (int j = 0; j < this.weekendPanel.manager.CurrentGroup.WeekendInfo.Tasks.Length; j++)
 						{
-							bool flag5 = t.GroupTaskId == this.weekendPanel.manager.CurrentGroup.WeekendInfo.Tasks[j].GroupTaskId;
-							if (flag5)
+							if (t.GroupTaskId == this.weekendPanel.manager.CurrentGroup.WeekendInfo.Tasks[j].GroupTaskId)
 							{
 								this.taskTxt.text = "Task " + (j + 1);
 								break;
@@ -174,16 +169,14 @@ namespace NSGameWeekend
 			}
 			else
 			{
-				bool flag2 = !this.manager.CurrentGroup.IsWeekendActive;
-				if (flag2)
+				if (!this.manager.CurrentGroup.IsWeekendActive)
 				{
-					bool isWeekendCompleted = this.manager.CurrentGroup.IsWeekendCompleted;
-					if (isWeekendCompleted)
+					if (this.manager.CurrentGroup.IsWeekendCompleted)
 					{
 						// Ownership is found by comparing the owner id as text with the login user
 						// id.
-						bool flag3 = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
-						if (flag3)
+						bool isOwner = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
+						if (isOwner)
 						{
 							this.completedGrp_Admin.SetActive(true);
 						}
@@ -194,8 +187,8 @@ namespace NSGameWeekend
 					}
 					else
 					{
-						bool flag4 = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
-						if (flag4)
+						bool isOwner = this.manager.CurrentGroup.GroupDetails != null && this.manager.CurrentGroup.GroupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
+						if (isOwner)
 						{
 							this.taskNeverStartedGrp_Admin.SetActive(true);
 						}
@@ -207,11 +200,9 @@ namespace NSGameWeekend
 				}
 				else
 				{
-					bool isWeekendActive = this.manager.CurrentGroup.IsWeekendActive;
-					if (isWeekendActive)
+					if (this.manager.CurrentGroup.IsWeekendActive)
 					{
-						bool flag5 = this.manager.CurrentGroup.CurrentTask != null;
-						if (flag5)
+						if (this.manager.CurrentGroup.CurrentTask != null)
 						{
 							this.activeGrp.SetActive(true);
 							this.productData = this.manager.CurrentGroup.CurrentTask.ProductData;
@@ -227,8 +218,7 @@ namespace NSGameWeekend
 					}
 				}
 			}
-			bool flag6 = this.manager.CurrentGroup.IsWeekendActive && this.manager.CurrentGroup.WeekendInfo != null && this.manager.CurrentGroup.WeekendInfo.Tasks != null;
-			if (flag6)
+			if (this.manager.CurrentGroup.IsWeekendActive && this.manager.CurrentGroup.WeekendInfo != null && this.manager.CurrentGroup.WeekendInfo.Tasks != null)
 			{
 				this.tasksGO.SetActive(true);
 				// Indexes taskTags by task position, so it needs at least as many tags as there
@@ -255,34 +245,30 @@ namespace NSGameWeekend
 		/// </summary>
 		private void Update()
 		{
-			bool flag = FVApplication.instance.m_session.GameWeekendManager == null || FVApplication.instance.m_session.GameWeekendManager.CurrentGroup == null;
-			if (!flag)
+			bool noCurrentGroup = FVApplication.instance.m_session.GameWeekendManager == null || FVApplication.instance.m_session.GameWeekendManager.CurrentGroup == null;
+			if (!noCurrentGroup)
 			{
-				bool flag2 = this.manager.CurrentGroup != null && (this.weekendPanel.manager.CurrentGroup.GroupDetails == null || !this.weekendPanel.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards()) && this.manager.CurrentGroup.CurrentTask != null;
-				if (flag2)
+				bool hasTaskToTrack = this.manager.CurrentGroup != null && (this.weekendPanel.manager.CurrentGroup.GroupDetails == null || !this.weekendPanel.manager.CurrentGroup.GroupDetails.DoIHaveUnClaimedRewards()) && this.manager.CurrentGroup.CurrentTask != null;
+				if (hasTaskToTrack)
 				{
-					bool flag3 = this.manager.CurrentGroup.CurrentTask.GroupTaskId != this.previousTaskID;
-					if (flag3)
+					if (this.manager.CurrentGroup.CurrentTask.GroupTaskId != this.previousTaskID)
 					{
 						this.ShowUI();
 					}
 					else
 					{
-						bool flag4 = this.manager.CurrentGroup.CurrentTask.TotalContributionDone != this.previousCountForItemsDonated;
-						if (flag4)
+						if (this.manager.CurrentGroup.CurrentTask.TotalContributionDone != this.previousCountForItemsDonated)
 						{
 							this.UpdateProgressCounts();
 						}
 					}
 				}
-				bool isWeekendActive = this.manager.IsWeekendActive;
-				if (isWeekendActive)
+				if (this.manager.IsWeekendActive)
 				{
 					// Remaining time is counted from server UTC; once 60 seconds or less are left,
 					// it reads "few seconds" rather than a clock.
 					this.seconds = (int)(this.manager.CurrentGroup.WeekendInfo.Data.EndDate - QServerTime.GetUTC).TotalSeconds;
-					bool flag5 = this.seconds > 60;
-					if (flag5)
+					if (this.seconds > 60)
 					{
 						this.taskTime.text = FVUtilities.GetFullDigitalTimeString(this.seconds);
 					}
@@ -314,8 +300,8 @@ namespace NSGameWeekend
 		{
 			// The amount to ship cannot go above what the player holds or above the task's needed
 			// contribution.
-			bool flag = FVApplication.instance.m_session.m_myPlayerDataAdapter.GetInventoryItemQuantity(this.productData.type) > this.itemGiveAwayCount && this.itemGiveAwayCount < this.weekendPanel.manager.CurrentGroup.CurrentTask.ContributionNeeded;
-			if (flag)
+			bool canAddOne = FVApplication.instance.m_session.m_myPlayerDataAdapter.GetInventoryItemQuantity(this.productData.type) > this.itemGiveAwayCount && this.itemGiveAwayCount < this.weekendPanel.manager.CurrentGroup.CurrentTask.ContributionNeeded;
+			if (canAddOne)
 			{
 				this.itemGiveAwayCount++;
 				this.itemCount.text = this.itemGiveAwayCount.ToString();
@@ -324,8 +310,7 @@ namespace NSGameWeekend
 
 		public void OnMinusClick()
 		{
-			bool flag = this.itemGiveAwayCount > 0;
-			if (flag)
+			if (this.itemGiveAwayCount > 0)
 			{
 				this.itemGiveAwayCount--;
 				this.itemCount.text = this.itemGiveAwayCount.ToString();
@@ -347,15 +332,13 @@ namespace NSGameWeekend
 		{
 			// Inventory is checked again at ship time because it may have changed since the amount
 			// was chosen.
-			bool flag = FVApplication.instance.m_session.m_myPlayerDataAdapter.GetInventoryItemQuantity(this.productData.type) < this.itemGiveAwayCount;
-			if (flag)
+			if (FVApplication.instance.m_session.m_myPlayerDataAdapter.GetInventoryItemQuantity(this.productData.type) < this.itemGiveAwayCount)
 			{
 				FVApplication.instance.m_references.m_popUpManager.ShowHeadsUpText("You do not have enough products to Ship !", 5f, false);
 			}
 			else
 			{
-				bool flag2 = this.itemGiveAwayCount > 0;
-				if (flag2)
+				if (this.itemGiveAwayCount > 0)
 				{
 					// The ship button is disabled until the completion event enables it again,
 					// which blocks double submits.
@@ -397,8 +380,7 @@ namespace NSGameWeekend
 		public void OnEvent(QIEvent evnt)
 		{
 			QDebug.Assert(evnt != null, string.Empty);
-			bool flag = evnt.GetTypeInInt() == 14;
-			if (flag)
+			if (evnt.GetTypeInInt() == 14)
 			{
 				int subType = evnt.subType;
 				if (subType != 77)
@@ -415,11 +397,9 @@ namespace NSGameWeekend
 						this.shipButton.interactable = true;
 						// The message for one product is singular; the count is cleared after the
 						// message so that message can show it.
-						bool flag2 = this.itemGiveAwayCount > 0;
-						if (flag2)
+						if (this.itemGiveAwayCount > 0)
 						{
-							bool flag3 = this.itemGiveAwayCount == 1;
-							if (flag3)
+							if (this.itemGiveAwayCount == 1)
 							{
 								FVApplication.instance.m_references.m_popUpManager.ShowHeadsUpText("Product Shipped", 5f, false);
 							}

@@ -44,8 +44,7 @@ namespace NSGameWeekend
 			this.tickBtn.gameObject.SetActive(false);
 			this.groupDetails = this.weekendPanel.manager.CurrentGroup.GroupDetails;
 			// Without group details the screen keeps the text it showed before.
-			bool flag = this.groupDetails != null;
-			if (flag)
+			if (this.groupDetails != null)
 			{
 				this.PopulateMembers();
 			}
@@ -56,8 +55,7 @@ namespace NSGameWeekend
 			this.clubName.text = this.groupDetails.GroupDetail.Title;
 			this.memberCount.text = "Participants (" + this.groupDetails.GroupDetail.MemberCount + ")";
 			// Minimum levels up to 5 are shown as open to all.
-			bool flag2 = this.groupDetails.GroupDetail.Minimumlevel > this.minimumLvl;
-			if (flag2)
+			if (this.groupDetails.GroupDetail.Minimumlevel > this.minimumLvl)
 			{
 				this.minLevel.text = "Level " + this.groupDetails.GroupDetail.Minimumlevel;
 			}
@@ -72,8 +70,8 @@ namespace NSGameWeekend
 			// Existing rows are removed before they are rebuilt, so refreshes after a removal do
 			// not duplicate members.
 			FVUtilities.DeleteAllChildren(this.memberView);
-			bool flag = this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
-			if (flag)
+			bool isOwner = this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id;
+			if (isOwner)
 			{
 				this.adminThings.SetActive(true);
 			}
@@ -83,9 +81,9 @@ namespace NSGameWeekend
 			}
 			foreach (MemberList current in this.groupDetails.member_list)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.clubMembers);
-				gameObject.transform.SetParent(this.memberView, false);
-				gameObject.GetComponent<ClubMember>().Init(this.groupDetails.GroupDetail.GroupId, current, new Action<ClubMember>(this.OnRemoveUserClicked), current.UserId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id, this.groupDetails.GroupDetail.OwnerId == current.UserId, this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id);
+				GameObject memberRow = UnityEngine.Object.Instantiate<GameObject>(this.clubMembers);
+				memberRow.transform.SetParent(this.memberView, false);
+				memberRow.GetComponent<ClubMember>().Init(this.groupDetails.GroupDetail.GroupId, current, new Action<ClubMember>(this.OnRemoveUserClicked), current.UserId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id, this.groupDetails.GroupDetail.OwnerId == current.UserId, this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id);
 			}
 		}
 
@@ -94,8 +92,7 @@ namespace NSGameWeekend
 			FVApplication.instance.m_serviceCallManager.GroupsRemoveUserFromGroup(member.GroupID, member.UserId.ToString(), delegate(object obj)
 			{
 				// The callback result is cast to bool, so the service must return a bool here.
-				bool flag = (bool)obj;
-				if (flag)
+				if ((bool)obj)
 				{
 					this.weekendPanel.manager.LoadCurrentGroupDetailsAndWeekendDetails_SetGroup_RefreshUI(this.GetClubDetails);
 				}
@@ -118,8 +115,7 @@ namespace NSGameWeekend
 		{
 			// A rename request is sent only for a non-empty name that differs from the current
 			// title.
-			bool flag = this.clubName.text != this.groupDetails.GroupDetail.Title && !string.IsNullOrEmpty(this.clubName.text);
-			if (flag)
+			if (this.clubName.text != this.groupDetails.GroupDetail.Title && !string.IsNullOrEmpty(this.clubName.text))
 			{
 				FVApplication.instance.m_serviceCallManager.GroupsChangeGroupDetails(this.groupDetails.GroupDetail.GroupId, this.clubName.text, new Action<object>(this.OnGroupNameUpdate));
 			}
@@ -127,8 +123,7 @@ namespace NSGameWeekend
 
 		private void OnGroupNameUpdate(object Response)
 		{
-			bool flag = (bool)Response;
-			if (flag)
+			if ((bool)Response)
 			{
 				Debug.Log("Group name changed>>>>>>>>>>>");
 				this.clubName.interactable = false;
@@ -153,8 +148,7 @@ namespace NSGameWeekend
 		public void OnEvent(QIEvent evnt)
 		{
 			QDebug.Assert(evnt != null, string.Empty);
-			bool flag = evnt.GetTypeInInt() == 14;
-			if (flag)
+			if (evnt.GetTypeInInt() == 14)
 			{
 				int subType = evnt.subType;
 				// Event 77 follows the leave request; it hides the loading gear and returns to the
