@@ -287,7 +287,7 @@ namespace NSGameWeekend
 		public void ClaimReward()
 		{
 			this.weekendPanel.EnableLoadingGear(true);
-			FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 53, null));
+			FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_TRY_TO_CLAIM_REWARD_FOR_PREVIOUS_TASK, null));
 		}
 
 		public void ResetCounts()
@@ -344,7 +344,7 @@ namespace NSGameWeekend
 					// which blocks double submits.
 					this.shipButton.interactable = false;
 					Debug.LogWarning("Interactive made false");
-					FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 54, this.itemGiveAwayCount));
+					FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_TRY_TO_CONTRIBUTE, this.itemGiveAwayCount));
 				}
 			}
 		}
@@ -380,18 +380,18 @@ namespace NSGameWeekend
 		public void OnEvent(QIEvent evnt)
 		{
 			QDebug.Assert(evnt != null, string.Empty);
-			if (evnt.GetTypeInInt() == 14)
+			if (evnt.GetTypeInInt() == FVEventTypes.GAME_WEEKEND)
 			{
 				int subType = evnt.subType;
-				if (subType != 77)
+				if (subType != FVEventSubTypes.GW_ON_CLAN_LEFT)
 				{
 					switch (subType)
 					{
-					case 78:
+					case FVEventSubTypes.GW_ON_PREVIOUS_REWARD_CLAIMED:
 						this.Refresh();
 						this.weekendPanel.EnableLoadingGear(false);
 						break;
-					case 79:
+					case FVEventSubTypes.GW_ON_CONTRIBUTION_COMPLETE:
 						this.weekendPanel.EnableLoadingGear(false);
 						this.UpdateProgressCounts();
 						this.shipButton.interactable = true;
@@ -411,7 +411,7 @@ namespace NSGameWeekend
 						this.itemGiveAwayCount = 0;
 						this.itemCount.text = this.itemGiveAwayCount.ToString();
 						break;
-					case 80:
+					case FVEventSubTypes.GW_ON_WEEKEND_DATA_REFRESHED:
 						this.Refresh();
 						break;
 					}

@@ -142,18 +142,18 @@ namespace NSGameWeekend
 		public void OnLeaveClubClick()
 		{
 			this.weekendPanel.EnableLoadingGear(true);
-			FVApplication.instance.EventManager.raiseSync(new QIEvent(14, 52, null));
+			FVApplication.instance.EventManager.raiseSync(new QIEvent(FVEventTypes.GAME_WEEKEND, FVEventSubTypes.GW_TRY_TO_LEAVE_CLAN, null));
 		}
 
 		public void OnEvent(QIEvent evnt)
 		{
 			QDebug.Assert(evnt != null, string.Empty);
-			if (evnt.GetTypeInInt() == 14)
+			if (evnt.GetTypeInInt() == FVEventTypes.GAME_WEEKEND)
 			{
 				int subType = evnt.subType;
-				// Event 77 follows the leave request; it hides the loading gear and returns to the
-				// club list.
-				if (subType == 77)
+				// GW_ON_CLAN_LEFT follows the leave request; it hides the loading gear and returns
+				// to the club list.
+				if (subType == FVEventSubTypes.GW_ON_CLAN_LEFT)
 				{
 					this.weekendPanel.EnableLoadingGear(false);
 					this.weekendPanel.SetPanelActive(UiWeekendPanel.Panels.My_Clubs, true, false, null);
