@@ -83,7 +83,7 @@ namespace NSGameWeekend
 			{
 				GameObject memberRow = UnityEngine.Object.Instantiate<GameObject>(this.clubMembers);
 				memberRow.transform.SetParent(this.memberView, false);
-				memberRow.GetComponent<ClubMember>().Init(this.groupDetails.GroupDetail.GroupId, current, new Action<ClubMember>(this.OnRemoveUserClicked), current.UserId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id, this.groupDetails.GroupDetail.OwnerId == current.UserId, this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id);
+				memberRow.GetComponent<ClubMember>().Init(this.groupDetails.GroupDetail.GroupId, current, this.OnRemoveUserClicked, current.UserId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id, this.groupDetails.GroupDetail.OwnerId == current.UserId, this.groupDetails.GroupDetail.OwnerId.ToString() == FVApplication.instance.m_serviceCallManager.m_loginDetails.user_id);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace NSGameWeekend
 			// title.
 			if (this.clubName.text != this.groupDetails.GroupDetail.Title && !string.IsNullOrEmpty(this.clubName.text))
 			{
-				FVApplication.instance.m_serviceCallManager.GroupsChangeGroupDetails(this.groupDetails.GroupDetail.GroupId, this.clubName.text, new Action<object>(this.OnGroupNameUpdate));
+				FVApplication.instance.m_serviceCallManager.GroupsChangeGroupDetails(this.groupDetails.GroupDetail.GroupId, this.clubName.text, this.OnGroupNameUpdate);
 			}
 		}
 
