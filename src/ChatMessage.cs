@@ -20,21 +20,19 @@ public class ChatMessage : MonoBehaviour
 
 	public void Init(ChatGetCall.ConversationList conversation)
 	{
-		int num = 0;
-		bool flag = conversation.message.Length > this.minChar;
-		if (flag)
+		int extraLines = 0;
+		if (conversation.message.Length > this.minChar)
 		{
-			num = conversation.message.Length / this.minChar;
-			bool flag2 = conversation.message.Length % this.minChar > 0;
-			if (flag2)
+			extraLines = conversation.message.Length / this.minChar;
+			if (conversation.message.Length % this.minChar > 0)
 			{
-				num++;
+				extraLines++;
 			}
 		}
 		// One extra 30-unit line per started 39 characters beyond a single line; 80 characters
 		// gives 3 lines and 90 more height. The height is added, so calling Init twice grows it
 		// twice.
-		this.layout.minHeight += num * 30;
+		this.layout.minHeight += extraLines * 30;
 		this.senderName.text = conversation.name;
 		this.messageTxt.text = conversation.message;
 		this.msgTimeTxt.text = conversation.elapsed_time;

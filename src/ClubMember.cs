@@ -51,8 +51,7 @@ public class ClubMember : MonoBehaviour
 		// The avatar arrives later through GotDP, so the previous image shows until the download
 		// finishes.
 		FVApplication.instance.m_serviceCallManager.DownloadImageFromURL(memberData.Avatar, new System.Action<Texture2D>(this.GotDP));
-		bool flag = isThisMe;
-		if (flag)
+		if (isThisMe)
 		{
 			this.memberName.text += " (You)";
 		}
@@ -62,8 +61,7 @@ public class ClubMember : MonoBehaviour
 		this.callbackOnRemoved = onremoveClicked;
 		this.removeButton.SetActive(false);
 		// Owners cannot remove themselves, and non-owners see no remove button at all.
-		bool flag2 = AmIOwner && !isThisMe;
-		if (flag2)
+		if (AmIOwner && !isThisMe)
 		{
 			this.removeButton.SetActive(true);
 		}
@@ -71,8 +69,7 @@ public class ClubMember : MonoBehaviour
 
 	public void RemoveClicked()
 	{
-		bool flag = this.callbackOnRemoved != null;
-		if (flag)
+		if (this.callbackOnRemoved != null)
 		{
 			this.callbackOnRemoved(this);
 		}
@@ -80,8 +77,7 @@ public class ClubMember : MonoBehaviour
 
 	private void OnRemoveMemberComplete(object Response)
 	{
-		bool flag = Response is GroupRemoveUserService;
-		if (flag)
+		if (Response is GroupRemoveUserService)
 		{
 			Debug.Log(this.memberName.text + "REMOVED FROM GROUP >>>>>>>>>>>>");
 			UnityEngine.Object.Destroy(base.gameObject);
