@@ -80,8 +80,7 @@ public class UiCropUpgradeController : MonoBehaviour, ITouchReciever, ITableView
 	{
 		foreach (KeyValuePair<eProductType, FVProductPropertyData> current in this.prodList)
 		{
-			bool flag = current.Value.GetMaxLevel() > 1;
-			if (flag && FVApplication.instance.m_session.m_myPlayerDataAdapter.IsProductUnlocked(current.Value.Type))
+			if (current.Value.GetMaxLevel() > 1 && FVApplication.instance.m_session.m_myPlayerDataAdapter.IsProductUnlocked(current.Value.Type))
 			{
 				this.upgradableCrops.Add(current.Value);
 			}
@@ -106,17 +105,17 @@ public class UiCropUpgradeController : MonoBehaviour, ITouchReciever, ITableView
 		// confirm popup and server call.
 		this.upgradedItemRowIndex = rowIndex;
 		this.selectedCell = selectedLevel.Parent;
-		int num = selectedLevel.Parent.Data.CostOfUpgradePerLevel[selectedLevel.Level];
-		bool flag = FVApplication.instance.m_session.m_myPlayerDataAdapter.IsCurrencyAvailable(eCurrency.COINS, num);
+		int upgradeCost = selectedLevel.Parent.Data.CostOfUpgradePerLevel[selectedLevel.Level];
+		bool hasEnoughCoins = FVApplication.instance.m_session.m_myPlayerDataAdapter.IsCurrencyAvailable(eCurrency.COINS, upgradeCost);
 		// Without enough coins the player gets the coins-required popup and no upgrade request is
 		// sent.
-		if (!flag)
+		if (!hasEnoughCoins)
 		{
-			FVApplication.instance.m_session.ShowCoinsRequiredPopup(num);
+			FVApplication.instance.m_session.ShowCoinsRequiredPopup(upgradeCost);
 		}
 		else
 		{
-			FVApplication.instance.m_references.m_popUpManager.ShowNormalPopupWithYesNoButton(string.Empty, "Would you like to Upgrade with " + num + " Coins!", delegate(object obj)
+			FVApplication.instance.m_references.m_popUpManager.ShowNormalPopupWithYesNoButton(string.Empty, "Would you like to Upgrade with " + upgradeCost + " Coins!", delegate(object obj)
 			{
 				FVApplication.instance.EnableMiniLoadingScreen(true);
 				FVApplication.instance.m_session.m_myPlayerDataAdapter.UpgradeProduct(selectedLevel.Parent.Data.Type, delegate

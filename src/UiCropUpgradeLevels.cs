@@ -53,25 +53,24 @@ public class UiCropUpgradeLevels : MonoBehaviour
 		this.parent = _parent;
 		this.level = _level;
 		// Levels are stored from zero but shown from one, so level 0 reads "Upgrade 1".
-		string text = "Upgrade " + (_level + 1);
-		this.titleLocked.text = text;
-		this.titleUpgraded.text = text;
-		this.titleUpgrade.text = text;
-		text = string.Concat(new object[]
+		string title = "Upgrade " + (_level + 1);
+		this.titleLocked.text = title;
+		this.titleUpgraded.text = title;
+		this.titleUpgrade.text = title;
+		string productionText = string.Concat(new object[]
 		{
 			"Produces ",
 			this.parent.Data.ProductionQuantityPerLevel[_level],
 			" ",
 			this.parent.Data.Type.ToString().ToLower()
 		});
-		this.lockedMessage.text = text;
-		this.upgradeMessage.text = text;
+		this.lockedMessage.text = productionText;
+		this.upgradeMessage.text = productionText;
 		this.price.text = this.parent.Data.CostOfUpgradePerLevel[_level].ToString();
 		int currentLevel = this.parent.Data.GetCurrentLevel();
 		// With current level 2, levels 0 and 1 show as upgraded, level 2 as buyable and level 3
 		// and above as locked.
-		bool flag = currentLevel - 1 >= this.level;
-		if (flag)
+		if (currentLevel - 1 >= this.level)
 		{
 			this.upgrade.SetActive(false);
 			this.upgraded.SetActive(true);
@@ -79,8 +78,7 @@ public class UiCropUpgradeLevels : MonoBehaviour
 		}
 		else
 		{
-			bool flag2 = currentLevel == this.level;
-			if (flag2)
+			if (currentLevel == this.level)
 			{
 				this.upgrade.SetActive(true);
 				this.upgraded.SetActive(false);

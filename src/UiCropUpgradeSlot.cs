@@ -34,8 +34,7 @@ public class UiCropUpgradeSlot : TableViewCell
 		FVProductData product = FVApplication.instance.m_session.GetProduct(this.Data.Type);
 		// A product with no session data keeps the previous sprite, which in a reused cell is
 		// another crop's icon.
-		bool flag = product != null;
-		if (flag)
+		if (product != null)
 		{
 			this.icon.sprite = product.Icon;
 		}
@@ -50,9 +49,9 @@ public class UiCropUpgradeSlot : TableViewCell
 		FVUtilities.DeleteAllChildren(this.upgradeSlotParent);
 		for (int i = 0; i < this.Data.CostOfUpgradePerLevel.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.smallUpgradeSlot);
-			gameObject.transform.SetParent(this.upgradeSlotParent, false);
-			gameObject.GetComponent<UiCropUpgradeLevels>().Init(this, i);
+			GameObject levelTile = UnityEngine.Object.Instantiate<GameObject>(this.smallUpgradeSlot);
+			levelTile.transform.SetParent(this.upgradeSlotParent, false);
+			levelTile.GetComponent<UiCropUpgradeLevels>().Init(this, i);
 		}
 	}
 }
