@@ -394,11 +394,11 @@ public class FVUnitOnMap {
 	protected void CollectFirstCompletedProduct() {
 		QDebug.Assert(!FVApplication.instance.m_session.IsBarnFull(), "Barn is full, why are we collecting products. Handle this");
 		FVProductData productData = m_getProductDataDelegate(m_placedUnitPlayerData.completedItems[0]);
-		int num = productData.GetProductionQuantity();
-		PlayProductCollectEffect(m_placedUnitPlayerData.completedItems[0], num, m_collectedItemRoot);
-		PlayEffectOnCollection(m_placedUnitPlayerData.completedItems[0], num, m_collectedItemRoot);
+		int quantity = productData.GetProductionQuantity();
+		PlayProductCollectEffect(m_placedUnitPlayerData.completedItems[0], quantity, m_collectedItemRoot);
+		PlayEffectOnCollection(m_placedUnitPlayerData.completedItems[0], quantity, m_collectedItemRoot);
 
-		m_collectCompletedItemDelegate(m_placedUnitPlayerData.completedItems[0], num);
+		m_collectCompletedItemDelegate(m_placedUnitPlayerData.completedItems[0], quantity);
 		m_placedUnitPlayerData.completedItems.RemoveAt(0);
 		m_placedUnitPlayerData.MarkAsDirty();
 		// call callback
