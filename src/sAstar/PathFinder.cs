@@ -223,8 +223,8 @@ namespace sAstar
                 }
             }
 
-            int maxIteration = 0;
-            PathFoundedFrom flag = PathFoundedFrom.PathNotFound;
+            int maxIteration;
+            PathFoundedFrom foundFrom = PathFoundedFrom.PathNotFound;
             if (isCheckMainTarget)
             {
                 // The reverse search only runs when isCheckMainTarget is set, which is why that
@@ -237,7 +237,6 @@ namespace sAstar
             }
 
             List<Node> path = new List<Node>();
-            List<Node> path2 = new List<Node>();
 
             Node end = new Node(null, null, 1, endIndex.x, endIndex.y, userdataForWeightFinding);
             Node start = new Node(null, null, 1, startIndex.x, startIndex.y, userdataForWeightFinding);
@@ -246,15 +245,15 @@ namespace sAstar
             Node endToStartNode = new Node(null, start, 1, endIndex.x, endIndex.y, userdataForWeightFinding);
 
             SortedCostNodeList openList = new SortedCostNodeList();
-            SortedCostNodeList openList2 = new SortedCostNodeList();
+            SortedCostNodeList reverseOpenList = new SortedCostNodeList();
 
             SortedCostNodeList closeList = new SortedCostNodeList();
-            SortedCostNodeList closeList2 = new SortedCostNodeList();
+            SortedCostNodeList reverseClosedList = new SortedCostNodeList();
 
             openList.push(startToEndNode);
-            openList2.push(endToStartNode);
+            reverseOpenList.push(endToStartNode);
 
-            for (int i = 0; (openList.Count > 0 && openList2.Count > 0) && i < maxIteration; i++)
+            for (int i = 0; (openList.Count > 0 && reverseOpenList.Count > 0) && i < maxIteration; i++)
             {
                 // get the square with the lowest F score
                 Node currentNode = openList.pop();
@@ -263,7 +262,7 @@ namespace sAstar
 
                 if (currentNode.isMatch(end))
                 {
-                    flag = PathFoundedFrom.PathFoundedFromSource;
+                    foundFrom = PathFoundedFrom.PathFoundedFromSource;
                     end = currentNode;
                     end.parentNode = currentNode.parentNode;
                     break;
@@ -271,13 +270,13 @@ namespace sAstar
 
                 // Meeting point: the forward node is already present in the reverse open list, so
                 // the two partial chains are joined there.
-                int closeListIndex = openList2.IndexOf(currentNode);
-                if (closeListIndex != -1 && (!(currentNode.isMatch(end))))
+                int indexInReverseOpen = reverseOpenList.IndexOf(currentNode);
+                if (indexInReverseOpen != -1 && (!(currentNode.isMatch(end))))
                 {
-                    flag = PathFoundedFrom.PathFoundedBoth;
+                    foundFrom = PathFoundedFrom.PathFoundedBoth;
                     end = currentNode;
                     end.parentNode = currentNode.parentNode;
-                    Node currentReversedNode = openList2.NodeAt(closeListIndex);
+                    Node currentReversedNode = reverseOpenList.NodeAt(indexInReverseOpen);
                     start = currentReversedNode;
                     start.parentNode = currentReversedNode.parentNode;
                     break;
@@ -316,24 +315,24 @@ namespace sAstar
 
                 if (isCheckMainTarget)
                 {
-                    Node currentReverseNode = openList2.pop();
-                    closeList2.push(currentReverseNode);
+                    Node currentReverseNode = reverseOpenList.pop();
+                    reverseClosedList.push(currentReverseNode);
 
                     if (currentReverseNode.isMatch(start))
                     {
-                        flag = PathFoundedFrom.PathFoundedFromTarget;
+                        foundFrom = PathFoundedFrom.PathFoundedFromTarget;
                         start = currentReverseNode;
                         start.parentNode = currentReverseNode.parentNode;
                         break;
                     }
 
-                    int closeListIndexReverse = openList.IndexOf(currentReverseNode);
-                    if (closeListIndexReverse != -1 && (!(currentReverseNode.isMatch(start))))
+                    int indexInForwardOpen = openList.IndexOf(currentReverseNode);
+                    if (indexInForwardOpen != -1 && (!(currentReverseNode.isMatch(start))))
                     {
-                        flag = PathFoundedFrom.PathFoundedBoth;
+                        foundFrom = PathFoundedFrom.PathFoundedBoth;
                         start = currentReverseNode;
                         start.parentNode = currentReverseNode.parentNode;
-                        Node currentReversedNode = openList.NodeAt(closeListIndexReverse);
+                        Node currentReversedNode = openList.NodeAt(indexInForwardOpen);
                         end = currentReversedNode;
                         end.parentNode = currentReversedNode.parentNode;
                         break;
@@ -345,10 +344,10 @@ namespace sAstar
                         int currentPassCost = currentReverseNode.g + neighbor.localCost;
                         int totalCost = currentPassCost + neighbor.h;
 
-                        int neighborIdx = closeList2.IndexOf(neighbor);
+                        int neighborIdx = reverseClosedList.IndexOf(neighbor);
                         if (neighborIdx != -1)
                         {
-                            Node oldNeighbor = closeList2.NodeAt(neighborIdx);
+                            Node oldNeighbor = reverseClosedList.NodeAt(neighborIdx);
 
                             // Unlike the forward side, equal cost on a closed node is also skipped
                             // here, so ties are never reopened.
@@ -359,14 +358,14 @@ namespace sAstar
                                 continue;
                         }
 
-                        int indexInOpen = openList2.IndexOf(neighbor);
+                        int indexInOpen = reverseOpenList.IndexOf(neighbor);
                         if (indexInOpen == -1)
                         {
-                            openList2.push(neighbor);
+                            reverseOpenList.push(neighbor);
                         }
                         else
                         {
-                            Node oldNeighbor = openList2.NodeAt(indexInOpen);
+                            Node oldNeighbor = reverseOpenList.NodeAt(indexInOpen);
                             if (totalCost < oldNeighbor.totalCost)
                             {
                                 neighbor.ReInitNode(currentReverseNode);
@@ -378,18 +377,18 @@ namespace sAstar
 
             // The reverse chain is built from the end back to the meeting cell, so it is reversed
             // before being appended to the forward chain.
-            if (flag == PathFoundedFrom.PathFoundedBoth)
+            if (foundFrom == PathFoundedFrom.PathFoundedBoth)
             {
                 path = end.GetPathArrayList();
-                path2 = start.GetPathArrayList();
-                path2.Reverse();
-                path.AddRange(path2);
+                List<Node> reversePath = start.GetPathArrayList();
+                reversePath.Reverse();
+                path.AddRange(reversePath);
             }
-            else if (flag == PathFoundedFrom.PathFoundedFromSource)
+            else if (foundFrom == PathFoundedFrom.PathFoundedFromSource)
             {
                 path = end.GetPathArrayList();
             }
-            else if (flag == PathFoundedFrom.PathFoundedFromTarget)
+            else if (foundFrom == PathFoundedFrom.PathFoundedFromTarget)
             {
                 path = start.GetPathArrayList();
                 path.Reverse();
@@ -557,7 +556,7 @@ namespace sAstar
             }
 
             
-            PathFoundedFrom flag = PathFoundedFrom.PathNotFound;
+            PathFoundedFrom foundFrom = PathFoundedFrom.PathNotFound;
             int maxIteration = 20;
             List<Node> path = new List<Node>();
 
@@ -594,7 +593,7 @@ namespace sAstar
                     // Check if we've arrived at our destination
                     if (currentNode.isMatch(end))
                     {
-                        flag = PathFoundedFrom.PathFoundedFromSource;
+                        foundFrom = PathFoundedFrom.PathFoundedFromSource;
                         end = currentNode;
                         end.parentNode = currentNode.parentNode;
                         break;
@@ -635,7 +634,7 @@ namespace sAstar
                 }
             }
 
-            if (flag == PathFoundedFrom.PathFoundedFromSource)
+            if (foundFrom == PathFoundedFrom.PathFoundedFromSource)
             {
                 path = end.GetPathArrayList();
             }
