@@ -289,11 +289,7 @@ public class FVUserSession
         return m_playerData.m_playerData.IsRegionPurchased(regionID);
     }
 
-    /// <summary>
-    /// Returns whether the region is unlocked at the current level, even though the method name
-    /// says locked.
-    /// </summary>
-    public bool IsRegionLocked(int regionID)
+    public bool IsRegionUnlocked(int regionID)
     {
         return PlayerData.GetCurrentLevel.IsRegionUnlocked(regionID);
     }

@@ -36,7 +36,7 @@ namespace LocalisationFramework
         private static LocalisationManager instance = null;
 
         public const string LOCALISED_ENGLISH = "/en.json";
-        public const string LOCALISED_ARABIC = "/fr.json";
+        public const string LOCALISED_FRENCH = "/fr.json";
 
         private LocalisedObject localisedObj;
 

@@ -158,21 +158,19 @@ namespace Model {
             }
 
 
-            // Here x holds the column count and y the row count, so rowIndex actually walks
-            // columns and colIndex walks rows.
             IntVector2 cellMaxIndex = new IntVector2(MaxColumns, MaxRows);
             // Z order counts up from -10000, so a grid with more than 10000 cells gives positive
             // values to the last diagonals.
             int zOrderTracker = -10000;
-            int rowIndex = cellMaxIndex.x - 1;
-            int colIndex = cellMaxIndex.y-1;
+            int colIndex = cellMaxIndex.x - 1;
+            int rowIndex = cellMaxIndex.y-1;
             while (true)
             {
                 // Each pass walks one anti-diagonal, column rising as row falls. The start moves
                 // from the top-right corner leftwards along the top row, then down column 0. In a
                 // 3x3 grid the first cell is [2,2], with -10000; the next diagonal is [1,2],[2,1];
                 // the last cell is [0,0].
-                for (int i = rowIndex, j = colIndex; i < cellMaxIndex.x && i >= 0 && j < cellMaxIndex.y && j >= 0; j--, i++)
+                for (int i = colIndex, j = rowIndex; i < cellMaxIndex.x && i >= 0 && j < cellMaxIndex.y && j >= 0; j--, i++)
                 {
 					m_sortedMapUnits[i,j].SetZOrder(zOrderTracker);
                     zOrderTracker++;
@@ -181,10 +179,10 @@ namespace Model {
 
                 // The start moves left along the top row first, then down the leftmost column; the
                 // loop ends after the [0,0] diagonal.
-                if (rowIndex > 0)
-                    rowIndex--;
-                else if (colIndex > 0)
+                if (colIndex > 0)
                     colIndex--;
+                else if (rowIndex > 0)
+                    rowIndex--;
                 else
                     break;
             }

@@ -22,11 +22,7 @@ namespace NSGameWeekend
 
         private GameWeekendGroup currentGroup;
         private GameWeekendGroup[] allGroups;
-        /// <summary>
-        /// Despite the name, this accumulates the time elapsed since the last progress request and
-        /// is reset to zero after each request.
-        /// </summary>
-        private float nextProgressLoadTime;
+        private float timeSinceProgressLoad;
 
         private UiWeekendPanel ui;
         private bool isFetchingWeekendStatus = false;
@@ -299,8 +295,8 @@ namespace NSGameWeekend
             //================= PROGRESS ===============
             if (IsUserJoinedClub() && currentGroup != null && currentGroup.CurrentTask != null && currentGroup.IsWeekendActive)
             {
-                nextProgressLoadTime += Time.deltaTime;
-                if (nextProgressLoadTime >= (IsUIOpen() ? PROGRESS_LOAD_REQUEST_SECONDS_WHEN_UI_IS_OPEN : PROGRESS_LOAD_REQUEST_SECONDS_WHEN_UI_IS_CLOSED))
+                timeSinceProgressLoad += Time.deltaTime;
+                if (timeSinceProgressLoad >= (IsUIOpen() ? PROGRESS_LOAD_REQUEST_SECONDS_WHEN_UI_IS_OPEN : PROGRESS_LOAD_REQUEST_SECONDS_WHEN_UI_IS_CLOSED))
                 {
                     // The timer resets right after the request is sent, not when it returns, so
                     // slow responses can overlap with the next request.
@@ -316,7 +312,7 @@ namespace NSGameWeekend
                             }
                         }
                     });
-                    nextProgressLoadTime = 0;
+                    timeSinceProgressLoad = 0;
                 }
 
                 // Once the end time has passed, reloads the group about every 3 s until the server

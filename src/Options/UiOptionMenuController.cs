@@ -541,11 +541,11 @@ namespace Options
 
             if (parentIfNotClickedUnitOnMap.IsConstructing())
             {
-                float t = parentIfNotClickedUnitOnMap.GetTimeToCompleteConstruction();
-                float t2 = parentIfNotClickedUnitOnMap.GetTotalTimeForConstruction();
+                float timeLeft = parentIfNotClickedUnitOnMap.GetTimeToCompleteConstruction();
+                float totalTime = parentIfNotClickedUnitOnMap.GetTotalTimeForConstruction();
                 // Fill is elapsed over total, so 30 s left of 120 gives 0.75. A total of zero
                 // gives a non-finite ratio, and the clamp does not reliably catch NaN.
-                UpdateProgress(true, true, (t2 - t) / t2, (int)t, parentIfNotClickedUnitOnMap.GetInstantConstructionCompletionCost());
+                UpdateProgress(true, true, (totalTime - timeLeft) / totalTime, (int)timeLeft, parentIfNotClickedUnitOnMap.GetInstantConstructionCompletionCost());
             }
             else
             {

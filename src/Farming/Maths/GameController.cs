@@ -311,48 +311,48 @@ namespace Farming.Maths
             {
                 val = UnityEngine.Random.Range(1, 5);
             }
-            float numb1 = 0;
-            float numb2 = 0;
+            float leftOperand = 0;
+            float rightOperand = 0;
             answerValue = 0;
             string question;
             switch (val)
             {
                 case 1:
-                    numb1 = GetAdditionNmuber1();
-                    numb2 = GetAdditionNumber2();
-                    question = uiTextQuestion.text + " " + numb1 + " + " + numb2 + " ? ";
-                    answerValue = numb1 + numb2;
-                    ArrangeQuestion(numb1, numb2, question);
+                    leftOperand = GetAdditionNmuber1();
+                    rightOperand = GetAdditionNumber2();
+                    question = uiTextQuestion.text + " " + leftOperand + " + " + rightOperand + " ? ";
+                    answerValue = leftOperand + rightOperand;
+                    ArrangeQuestion(leftOperand, rightOperand, question);
                     break;
                 case 2:
-                    numb1 = GetSubtractionNmuber1();
-                    numb2 = GetSubtractionNumber2();
-                    question = uiTextQuestion.text + " " + numb1 + " - " + numb2 + " ? ";
-                    answerValue = numb1 - numb2;
-                    ArrangeQuestion(numb1, numb2, question);
+                    leftOperand = GetSubtractionNmuber1();
+                    rightOperand = GetSubtractionNumber2();
+                    question = uiTextQuestion.text + " " + leftOperand + " - " + rightOperand + " ? ";
+                    answerValue = leftOperand - rightOperand;
+                    ArrangeQuestion(leftOperand, rightOperand, question);
                     break;
                 case 3:
-                    numb1 = GetMultiplicationNmuber1();
-                    numb2 = GetMultiplicationNumber2();
-                    question = uiTextQuestion.text + " " + numb1 + " * " + numb2 + " ? ";
-                    answerValue = numb1 * numb2;
-                    ArrangeQuestion(numb1, numb2, question);
+                    leftOperand = GetMultiplicationNmuber1();
+                    rightOperand = GetMultiplicationNumber2();
+                    question = uiTextQuestion.text + " " + leftOperand + " * " + rightOperand + " ? ";
+                    answerValue = leftOperand * rightOperand;
+                    ArrangeQuestion(leftOperand, rightOperand, question);
 
                     break;
                 case 4:
-                    numb1 = GetDivisionNmuber1();
-                    numb2 = GetDivisionNmuber2();
-                    // Can be fractional; ValidateDivision raises numb1 until the quotient is whole
-                    // before the question is shown.
-                    answerValue = numb1 / numb2;
-                    StartCoroutine(ValidateDivision(numb1, numb2));
+                    leftOperand = GetDivisionNmuber1();
+                    rightOperand = GetDivisionNmuber2();
+                    // Can be fractional; ValidateDivision raises leftOperand until the quotient is
+                    // whole before the question is shown.
+                    answerValue = leftOperand / rightOperand;
+                    StartCoroutine(ValidateDivision(leftOperand, rightOperand));
                     break;
                 default:
-                    numb1 = GetAdditionNmuber1();
-                    numb2 = GetAdditionNumber2();
-                    question = uiTextQuestion.text + " " + numb1 + " + " + numb2 + " ? ";
-                    answerValue = numb1 + numb2;
-                    ArrangeQuestion(numb1, numb2, question);
+                    leftOperand = GetAdditionNmuber1();
+                    rightOperand = GetAdditionNumber2();
+                    question = uiTextQuestion.text + " " + leftOperand + " + " + rightOperand + " ? ";
+                    answerValue = leftOperand + rightOperand;
+                    ArrangeQuestion(leftOperand, rightOperand, question);
                     break;
             }
         }
@@ -361,16 +361,16 @@ namespace Farming.Maths
         /// Adds 1 to the dividend each frame until it divides evenly; divisors 5 to 15 mean at most
         /// 14 frames. Example: 52/5 takes 3 steps, giving 55/5 = 11.
         /// </summary>
-        IEnumerator ValidateDivision(float numb1, float numb2)
+        IEnumerator ValidateDivision(float leftOperand, float rightOperand)
         {
             while (!IsNearlyInteger(answerValue))
             {
                 yield return 0;
-                numb1 = numb1 + 1;
-                answerValue = numb1 / numb2;
+                leftOperand = leftOperand + 1;
+                answerValue = leftOperand / rightOperand;
             }
-            string question = "How much is " + numb1 + " / " + numb2 + " ? ";
-            ArrangeQuestion(numb1, numb2, question);
+            string question = "How much is " + leftOperand + " / " + rightOperand + " ? ";
+            ArrangeQuestion(leftOperand, rightOperand, question);
         }
 
         public bool IsNearlyInteger(float number)
@@ -380,7 +380,7 @@ namespace Farming.Maths
             return (Math.Round(number, 2) == (Math.Round(number)));
         }
 
-        void ArrangeQuestion(float numb1, float numb2, string question)
+        void ArrangeQuestion(float leftOperand, float rightOperand, string question)
         {
             float ansVal = answerValue;
             questionText.text = question;
