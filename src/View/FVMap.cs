@@ -408,8 +408,9 @@ namespace View
                 m_GroundPositionTracking_endpoint = m_groundRay.origin + m_groundRay.direction * m_GroundPositionTracking_CameraToGroundDistance;
 
                 globalPosition = m_GroundPositionTracking_endpoint;
-                // Multiplying a Vector3 by a Matrix4x4 applies the full point transform,
-                // translation included.
+                // The Vector3 widens to a Vector4 with w = 0, so only rotation and scale apply, not
+                // translation. That matches the grid's local positions, which are mapped to global
+                // the same way and already include the centre's localPosition.
                 m_GroundPositionTracking_endpoint = GroundTransform.worldToLocalMatrix * m_GroundPositionTracking_endpoint;
                 return m_GroundPositionTracking_endpoint;
             }
