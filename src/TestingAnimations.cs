@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TestingAnimations1 : MonoBehaviour {
+public class TestingAnimations : MonoBehaviour {
 
   public Animation m_animation;
 
