@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The app jobs (issue 10) as a player runs them: the start (CommandRunner) against the
+    /// The app jobs as a player runs them: the start (CommandRunner) against the
     /// in-process server stand-in, then the handler a button would call.
     /// </summary>
     public class AppJobTests : GameTest
@@ -35,7 +35,7 @@ namespace Game.Tests
             m_runner.Execute(line);
         }
 
-        // ---------- job 2 (login screen): register and log in by email ----------
+        // ---------- login screen: register and log in by email ----------
 
         [Fact]
         public void RegisterThenLoginByEmailOnTheLoginScreenLoadsThatAccountsFarm()
@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Equal(Me.Token, PlayerPrefs.GetString("TOT"));
         }
 
-        // ---------- job 1: settings ----------
+        // ---------- settings ----------
 
         [Fact]
         public void SettingsTogglesReachTheAudioManagerAndTheNameEditIsSent()
@@ -123,7 +123,7 @@ namespace Game.Tests
             Assert.Contains("OpenURL: " + (string)m_server.State.Settings["real_farming_link"], printed.ToString());
         }
 
-        // ---------- job 2: account linking ----------
+        // ---------- account linking ----------
 
         [Fact]
         public void GuestLinksFacebookPicksTheOtherAccountAndPlaysOnWithItAfterTheRestart()
@@ -176,7 +176,7 @@ namespace Game.Tests
             Assert.Equal(guest.Token, PlayerPrefs.GetString("TOT"));
         }
 
-        // ---------- job 1: the staged restart ----------
+        // ---------- the staged restart ----------
 
         [Fact]
         public void TheRestartRunsItsStagesOneAFrameAndBringsTheFarmBack()
@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.Equal(Me.Id.ToString(), app.m_session.m_myPlayerDataAdapter.UserID);
         }
 
-        // ---------- job 5: content packs ----------
+        // ---------- content packs ----------
 
         List<string> PackDownloads()
         {
@@ -240,7 +240,7 @@ namespace Game.Tests
             Assert.Empty(Packs(requests));
         }
 
-        // ---------- job 7: cheats ----------
+        // ---------- cheats ----------
 
         [Fact]
         public void CoinsBoughtWithSapphiresAreAwardedThroughTheCoinCheat()
@@ -258,7 +258,7 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => Session.m_myPlayerDataAdapter.m_userData.Currency_SC == coins + 500, 100));
         }
 
-        // ---------- job 3: localisation ----------
+        // ---------- localisation ----------
 
         [Fact]
         public void LoadingRegistersTheLocalisationWithTheEnglishTexts()
@@ -270,7 +270,7 @@ namespace Game.Tests
             Assert.Equal(string.Empty, texts.GetLocalizedText("NO_SUCH_KEY"));
         }
 
-        // ---------- job 6: sync calls ----------
+        // ---------- sync calls ----------
 
         [Fact]
         public void TheNoInternetPanelShowsOnlyWhileTheNetworkIsAway()
@@ -309,7 +309,7 @@ namespace Game.Tests
             Assert.Equal(7, Session.m_myPlayerDataAdapter.GetPlayerPrefs().GetInt("APP_TEST_KEY", 0));
         }
 
-        // ---------- job 4: audio ----------
+        // ---------- audio ----------
 
         [Fact]
         public void TheFarmsMusicPlaysAndTheMusicToggleMutesItUntilTheNextLaunchWhileSoundsOfAnotherSessionAreDropped()

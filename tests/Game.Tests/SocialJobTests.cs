@@ -109,7 +109,7 @@ namespace Game.Tests
             return Active<UiNotificationMessage>();
         }
 
-        // ---------- 1. friends' farms ----------
+        // ---------- friends' farms ----------
 
         [Fact]
         public void AFriendsFarmIsVisitedWithTheGuestHUDAndLeftForHome()
@@ -176,7 +176,7 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // ---------- 2. clubs ----------
+        // ---------- clubs ----------
 
         [Fact]
         public void ATapOnTheCarnivalOpensTheClubs()
@@ -283,7 +283,7 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // ---------- 3. club chat ----------
+        // ---------- club chat ----------
 
         [Fact]
         public void TheClubChatSendsAndShowsTheNewestMessages()
@@ -309,7 +309,7 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // ---------- 4. game weekend ----------
+        // ---------- game weekend ----------
 
         [Fact]
         public void TheWeekendRunsFromItsStartThroughContributionsAndClaimToItsResults()
@@ -389,7 +389,7 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // ---------- 5. notifications ----------
+        // ---------- notifications ----------
 
         [Fact]
         public void NotificationsArePolledShownActedOnAndDeleted()
@@ -477,7 +477,7 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        // ---------- 6. leaderboard and achievements ----------
+        // ---------- leaderboard and achievements ----------
 
         [Fact]
         public void TheLeaderboardAndTheAchievementsShowWhatTheServerKeeps()
