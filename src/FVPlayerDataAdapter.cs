@@ -779,24 +779,18 @@ public class FVPlayerDataAdapter
         {
             UpdateInventoryItems(m_temp_inventoryItemsLoaded as Model.FVInventoryItem[]);
             m_playerData.OnLoaded();
-            if (m_onLoadingInventoryCompleted != null)
-                m_onLoadingInventoryCompleted(); // load completion - called
-
-            m_onLoadingInventoryCompleted = null;
-
-            m_loadingInventory = false;
         }
         else
         {
             QDebug.Assert(false, "we are supposed to get array here");
-
-            if (m_onLoadingInventoryCompleted != null)
-                m_onLoadingInventoryCompleted();
-
-            m_onLoadingInventoryCompleted = null;
-
-            m_loadingInventory = false;
         }
+
+        if (m_onLoadingInventoryCompleted != null)
+            m_onLoadingInventoryCompleted(); // load completion - called
+
+        m_onLoadingInventoryCompleted = null;
+
+        m_loadingInventory = false;
     }
     #endregion
 
@@ -943,25 +937,18 @@ public class FVPlayerDataAdapter
             //Note: m_currentLevelData should not be null else a bug in Start up data sequence
             m_currentLevelData = m_serverData.LevelPropertyData[m_playerData.m_userData.Level];
             QDebug.Assert(m_currentLevelData != null);
-
-            if (m_onUserDataLoadedCallback != null)
-                m_onUserDataLoadedCallback();
-
-            m_onUserDataLoadedCallback = null;
-
-            m_loadingUserData = false;
         }
         else
         {
             QDebug.Assert(false, "Why did we get wrong response");
-
-            if (m_onUserDataLoadedCallback != null)
-                m_onUserDataLoadedCallback();
-
-            m_onUserDataLoadedCallback = null;
-
-            m_loadingUserData = false;
         }
+
+        if (m_onUserDataLoadedCallback != null)
+            m_onUserDataLoadedCallback();
+
+        m_onUserDataLoadedCallback = null;
+
+        m_loadingUserData = false;
     }
     #endregion
 
