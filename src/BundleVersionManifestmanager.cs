@@ -173,7 +173,6 @@ public class BundleVersionManifestManager
                     catch (System.Exception e)
                     {
                         Debug.LogWarning("Deserialize Error:" + e.Message);
-                        remoteManifest = null;
                     }
 
                     if (remoteManifest != null && remoteManifest.Version > 0)
