@@ -45,13 +45,12 @@ public class UiRealFarmingPanel : MonoBehaviour, ITouchReciever
         {
             RealFarmingServiceCall.RealFarmingResponse realfarmingRes = response as RealFarmingServiceCall.RealFarmingResponse;
             url = realfarmingRes.realFarmingLink;
-            // On a null response the loading screen is never turned off.
-            FVApplication.instance.EnableMiniLoadingScreen(false);
 
 
         }
         else
             Debug.Log("Not getting any LINK from server .....");
+        FVApplication.instance.EnableMiniLoadingScreen(false);
     }
 
     #region Interface ITouchReciever

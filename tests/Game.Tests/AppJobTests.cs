@@ -121,6 +121,13 @@ namespace Game.Tests
                 Console.SetOut(console);
             }
             Assert.Contains("OpenURL: " + (string)m_server.State.Settings["real_farming_link"], printed.ToString());
+
+            // with the server out of reach, the panel's loading screen still goes once the call fails
+            Run("call UiRealFarmingPanel OnCloseClick");
+            m_server.Stop();
+            Run("call FVUiManager OnClickRealFarming");
+            Run("frames 30");
+            Assert.False(FVApplication.instance.m_uiMiniLoading.gameObject.activeSelf);
         }
 
         // ---------- account linking ----------
