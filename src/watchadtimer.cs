@@ -38,9 +38,9 @@ public class watchadtimer : MonoBehaviour {
         temp = Convert.ToInt64(PlayerPrefs.GetString("noadbin"));
         noadstill = DateTime.FromBinary(temp);
 
-        // Only the time of day is compared and dates are ignored: 10:00:00 stored and 09:30:00 now
-        // shows 00:30:00.
-        timeleft = noadstill.TimeOfDay - QServerTime.GetUTC.TimeOfDay;
+        // The whole date and time are compared, so a cooldown that ends after midnight counts down
+        // across it.
+        timeleft = noadstill - QServerTime.GetUTC;
 
         t_text.text = string.Format("{0:00}:{1:00}:{2:00}", timeleft.Hours, timeleft.Minutes, timeleft.Seconds);
 

@@ -276,6 +276,8 @@ namespace Game.Tests
             Player.Run(2);
             Assert.True(panel.watch_ad_button.interactable);
             Assert.Equal("Unity", ActiveOne<adcompanyscr>().txt.text);
+            // the ad is watched two seconds before midnight: its cooldown ends on the next day
+            FVApplication.instance.m_serviceCallManager.serverTime.SetServerTime(QServerTime.GetUTC.Date.AddDays(1).AddSeconds(-2));
             panel.showad();
             Until(() => user.Sapphires != sapphires && !Session.m_myPlayerDataAdapter.IsBusy);
             Player.Step();
