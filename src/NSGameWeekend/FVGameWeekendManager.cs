@@ -153,16 +153,15 @@ namespace NSGameWeekend
         {
             m_isLoading = true;
             FVApplication.instance.m_serviceCallManager.GroupsGetUserGroupList((object response)=> {
-                // This cast and the one below throw if the response is not a GameWeekendGroup[],
-                // including null.
-                Debug.Log("Resonpse while fetching clubs has length:"+ (response as GameWeekendGroup[]).Length);
+                // A failed load (no GameWeekendGroup[]) keeps the clubs loaded before.
+                Debug.Log("Resonpse while fetching clubs has length:"+ (response as GameWeekendGroup[])?.Length);
 
                 //We need a list of all the clubs. And we need the latest club that should be displayed to the user
-                if ((response as GameWeekendGroup[]).Length > 0)
+                if ((response as GameWeekendGroup[])?.Length > 0)
                 {
                     allGroups = (response as GameWeekendGroup[]);
                 }
-                else //User has no clubs joined.
+                else if (response is GameWeekendGroup[]) //User has no clubs joined.
                 {
                     // With no clubs, both the list and the selection are cleared, so the
                     // IsUserJoinedClub checks turn false.
@@ -263,11 +262,12 @@ namespace NSGameWeekend
                         callback();
                     return;
                 }
-                // A null or wrong-typed response is stored as null, which makes later
-                // WeekendInfo.Data reads throw.
-                CurrentGroup.SetWeekendInfo(response as GameWeekendDetails); //updated here
+                // A response that is not a GameWeekendDetails keeps the previous weekend info, as the
+                // group details do.
+                if (response is GameWeekendDetails)
+                    CurrentGroup.SetWeekendInfo(response as GameWeekendDetails); //updated here
 
-                Debug.LogWarning("Start Time---->" + currentGroup.WeekendInfo.Data.StartDate + "\nEnd Time---->" + currentGroup.WeekendInfo.Data.EndDate);
+                Debug.LogWarning("Start Time---->" + currentGroup.WeekendInfo?.Data.StartDate + "\nEnd Time---->" + currentGroup.WeekendInfo?.Data.EndDate);
                 // Notification 80 is raised only after user data is refreshed, and that can happen
                 // after the callback below has already run.
                 FVApplication.instance.m_session.m_myPlayerDataAdapter.RefreshUserData(() =>

@@ -365,6 +365,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClubAndWeekendLoadThatFailsKeepsWhatWasLoadedAndTheClubsOpenAgain()
+        {
+            BootToTheFarm();
+            UiWeekendPanel weekend = OpenClubs();
+            CreateAndSelectClub(weekend);
+            int port = m_server.Port;
+            m_server.Stop();
+
+            // the weekend's start fails, and so does the reload after it: the dashboard keeps its weekend
+            Do(() => weekend.dashboardPanel.StartNewWeekendButtonPress(), 120);
+            Assert.NotNull(weekend.manager.CurrentGroup.WeekendInfo);
+            // the club list's reload fails: the clubs loaded before stay listed
+            Do(() => weekend.OnCloseClicked());
+            OpenClubs();
+            Assert.Equal(UiWeekendPanel.Panels.My_Clubs, weekend.CurrentPanel);
+            Assert.Single(Rows<UiMyClubEntry>(weekend.myClubsPanel.clubListParent));
+            NoExceptions();
+
+            m_server.Start(port);
+            Do(() => Rows<UiMyClubEntry>(weekend.myClubsPanel.clubListParent).Single().OnClick());
+            Do(() => weekend.dashboardPanel.StartNewWeekendButtonPress(), 120);
+            Assert.True(weekend.dashboardPanel.activeGrp.activeSelf);
+        }
+
+        [Fact]
         public void AShipmentIsCutToWhatTheTaskStillNeeds()
         {
             GameServer.User bob = OtherPlayer("Bob", 7);
