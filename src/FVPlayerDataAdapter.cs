@@ -461,6 +461,10 @@ public class FVPlayerDataAdapter
 
     void OnMapSaved(object response)
     {
+        // A failed save marks its units dirty again, so the next save sends them.
+        if (response == null)
+            temp_MapUnitsDirty.ForEach(unit => unit.MarkAsDirty());
+
          if (m_onSavingMapCompleted != null)
             m_onSavingMapCompleted();
 

@@ -569,6 +569,20 @@ namespace Game.Tests
             Assert.True(Player.RunUntil(() => loaded, 300), "the next refresh was ignored");
         }
 
+        [Fact]
+        public void AFieldSownWhileTheServerIsOutOfReachIsSavedOnceItIsBack()
+        {
+            GameServer.User user = BootToTheFarm();
+            int port = m_server.Port;
+            m_server.Stop();
+            PlantWheat(new IntVector2(2, -2));
+            // the map saves every 5 s: one save fails
+            Player.Run(200);
+
+            m_server.Start(port);
+            Assert.True(Player.RunUntil(() => (int)SavedUnitAt(user, ePlacableUnitType.SOIL, 2, -2)["state"] == (int)ePlacableUnitState.BUSY, 300), "the sown field was never saved");
+        }
+
         /// <summary>The ground point under a screen point.</summary>
         static Vector3 GroundUnder(Vector2 at)
         {
