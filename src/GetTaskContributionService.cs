@@ -101,7 +101,7 @@ public class GetTaskContributionService : ServiceCallBase
         {
             ACTIVE = 1,
             COMPLETED = 12,
-            INACTIVE = 12
+            INACTIVE = 2
         }
     }
 
