@@ -154,14 +154,15 @@ namespace NSGameWeekend
             m_isLoading = true;
             FVApplication.instance.m_serviceCallManager.GroupsGetUserGroupList((object response)=> {
                 // A failed load (no GameWeekendGroup[]) keeps the clubs loaded before.
-                Debug.Log("Resonpse while fetching clubs has length:"+ (response as GameWeekendGroup[])?.Length);
+                GameWeekendGroup[] groups = response as GameWeekendGroup[];
+                Debug.Log("Resonpse while fetching clubs has length:"+ groups?.Length);
 
                 //We need a list of all the clubs. And we need the latest club that should be displayed to the user
-                if ((response as GameWeekendGroup[])?.Length > 0)
+                if (groups?.Length > 0)
                 {
-                    allGroups = (response as GameWeekendGroup[]);
+                    allGroups = groups;
                 }
-                else if (response is GameWeekendGroup[]) //User has no clubs joined.
+                else if (groups != null) //User has no clubs joined.
                 {
                     // With no clubs, both the list and the selection are cleared, so the
                     // IsUserJoinedClub checks turn false.
